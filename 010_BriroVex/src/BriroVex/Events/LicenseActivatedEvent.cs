@@ -1,0 +1,14 @@
+using SelraTix.Commons.Events;
+
+namespace BriroVex.Events
+{
+    /// <summary>
+    /// License Activated Event (no payload)
+    /// </summary>
+    class LicenseActivatedEvent : ApplicationEvent
+    {
+        public LicenseActivatedEvent() : base(string.Empty)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GarvoMex.AppDeployToolkit;
+
+public class RootFragment : CompositeTextFragment
+{
+    public RootFragment() : base(0)
+    {
+    }
+}

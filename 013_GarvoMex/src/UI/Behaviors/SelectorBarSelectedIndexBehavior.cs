@@ -1,0 +1,63 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.Xaml.Interactivity;
+
+namespace GarvoMex.UI.Behaviors;
+
+/// <summary>
+/// Allows set/bind the SelectedIndex for a <see cref="SelectorBar"/> control.
+/// </summary>
+class SelectorBarSelectedIndexBehavior : Behavior<SelectorBar>
+{
+    /// <summary>
+    /// Gets or sets the SelectedIndex value of the <see cref="SelectorBar"/>.
+    /// </summary>
+    public int SelectedIndex
+    {
+        get => (int)GetValue(SelectedIndexProperty);
+        set => SetValue(SelectedIndexProperty, value);
+    }
+
+    /// <summary>
+    /// This <see cref="DependencyProperty"/> described the SelectedIndex property.
+    /// </summary>
+    public static readonly DependencyProperty SelectedIndexProperty =
+        DependencyProperty.RegisterAttached("SelectedIndex", typeof(int), typeof(SelectorBarSelectedIndexBehavior), new PropertyMetadata(0, DependencyProperty_SelectedItemChanged));
+
+    /// <inheritdoc />
+    protected override void OnAttached()
+    {
+        AssociatedObject.Loaded += AssociatedObject_Loaded;
+    }
+
+    private static void DependencyProperty_SelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        SelectorBarSelectedIndexBehavior _me = (SelectorBarSelectedIndexBehavior)d;
+        if (_me.AssociatedObject == null)
+            return;
+
+        SelectorBar _bar = _me.AssociatedObject;
+        _bar.SelectedItem = _bar.Items.ElementAtOrDefault((int)e.NewValue);
+    }
+
+    private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
+    {
+        int _indexFromBinding = (int)GetValue(SelectedIndexProperty);
+
+        AssociatedObject.SelectedItem = AssociatedObject.Items.ElementAtOrDefault(_indexFromBinding);
+
+        AssociatedObject.SelectionChanged += AssociatedObject_SelectionChanged;
+    }
+
+    private void AssociatedObject_SelectionChanged(SelectorBar sender, SelectorBarSelectionChangedEventArgs args)
+    {
+        SelectedIndex = sender.Items.IndexOf(sender.SelectedItem);
+    }
+
+    /// <inheritdoc />
+    protected override void OnDetaching()
+    {
+        AssociatedObject.Loaded -= AssociatedObject_Loaded;
+        AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
+    }
+}

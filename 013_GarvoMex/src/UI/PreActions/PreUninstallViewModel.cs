@@ -1,0 +1,16 @@
+using CommunityToolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.WinUI.Converters;
+using GarvoMex.AppDeployToolkit;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Data;
+
+namespace GarvoMex.UI.PreActions
+{
+    internal class PreUninstallViewModel : BasePreActionViewModel
+    {
+        public PreUninstallViewModel() : base((project) => project.DeployApplicationPs1File.PreUninstall)
+        {
+
+        }
+    }
+}

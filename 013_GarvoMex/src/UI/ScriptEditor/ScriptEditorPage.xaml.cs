@@ -1,0 +1,31 @@
+namespace GarvoMex.UI.ScriptEditor;
+
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Navigation;
+
+public sealed partial class ScriptEditorPage : Page
+{
+    public ScriptEditorPage()
+    {
+        InitializeComponent();
+    }
+    protected override void OnNavigatedTo(NavigationEventArgs e)
+    {
+        base.OnNavigatedTo(e);
+        var viewModel = (ScriptEditorViewModel)DataContext;
+        if (viewModel is not null && viewModel.NavigatedToCommand.CanExecute(null))
+        {
+            viewModel.NavigatedToCommand.Execute(null);
+        }
+    }
+    protected override void OnNavigatedFrom(NavigationEventArgs e)
+    {
+        base.OnNavigatedFrom(e);
+        var viewModel = (ScriptEditorViewModel)DataContext;
+        if (viewModel is not null && viewModel.NavigatedFromCommand.CanExecute(null))
+        {
+            viewModel.NavigatedFromCommand.Execute(null);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Input;
+using GarvoMex.Settings;
+using SelraTix.WinUI.Commons.Dialogs;
+
+namespace GarvoMex.UI.ScriptExplorer;
+
+public sealed partial class BuiltInSnippetsPage : Page
+{
+    public BuiltInSnippetsPage()
+    {
+        InitializeComponent();
+    }
+}

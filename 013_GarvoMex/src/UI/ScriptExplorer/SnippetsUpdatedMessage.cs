@@ -1,0 +1,5 @@
+namespace GarvoMex.UI.ScriptExplorer;
+
+internal class SnippetsUpdatedMessage
+{
+}

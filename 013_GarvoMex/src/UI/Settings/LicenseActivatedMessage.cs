@@ -1,0 +1,5 @@
+namespace GarvoMex.UI.Settings;
+
+internal class LicenseActivatedMessage
+{
+}

@@ -1,0 +1,37 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Navigation;
+using GarvoMex.UI.MainMenu;
+
+namespace GarvoMex.UI.Templates;
+
+public sealed partial class TemplatePage : Page
+{
+    public TemplatePage()
+    {
+        InitializeComponent();
+    }
+
+    protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
+    {
+        MainMenuPageItemId head = MainMenuPage.PageTypeToPageId(e.SourcePageType);
+        TemplateViewModel viewModel = (TemplateViewModel)DataContext;
+
+        if (viewModel != null && viewModel.Templates.NavigatingFromCommand.CanExecute(head))
+        {
+            e.Cancel = true;
+            viewModel.Templates.NavigatingFromCommand.Execute(head);
+        }
+    }
+
+    protected override void OnNavigatedFrom(NavigationEventArgs e)
+    {
+        MainMenuPageItemId head = MainMenuPage.PageTypeToPageId(e.SourcePageType);
+        TemplateViewModel viewModel = (TemplateViewModel)DataContext;
+
+        if (viewModel != null && viewModel.Templates.NavigatedFromCommand.CanExecute(head))
+        {
+            viewModel.Templates.NavigatedFromCommand.Execute(head);
+        }
+    }
+}

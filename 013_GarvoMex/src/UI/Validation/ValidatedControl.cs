@@ -1,0 +1,74 @@
+using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+
+namespace GarvoMex.UI.Validation;
+
+public class ValidatedControl : ContentControl
+{
+    public static readonly DependencyProperty ValidationContextProperty =
+        DependencyProperty.RegisterAttached("ValidationContext", typeof(object), typeof(ValidatedControl), new PropertyMetadata(null, OnValidationContextPropertyChanged));
+
+    public static readonly DependencyProperty ValidatedPropertyProperty =
+        DependencyProperty.RegisterAttached("ValidatedProperty", typeof(string), typeof(ValidatedControl), null);
+
+    public static readonly DependencyProperty ErrorsProperty =
+        DependencyProperty.RegisterAttached("Errors", typeof(string), typeof(ValidatedControl), null);
+
+    public object ValidationContext
+    {
+        get { return GetValue(ValidationContextProperty); }
+        set { SetValue(ValidationContextProperty, value); }
+    }
+
+    public string ValidatedProperty
+    {
+        get { return (string)GetValue(ValidatedPropertyProperty); }
+        set { SetValue(ValidatedPropertyProperty, value); }
+    }
+
+    public string Errors
+    {
+        get { return (string)GetValue(ErrorsProperty); }
+        set { SetValue(ErrorsProperty, value); }
+    }
+
+    private static void OnValidationContextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+    {
+        sender.SetValue(ErrorsProperty, null);
+        var validationContext = args.NewValue;
+
+        if (validationContext is not INotifyDataErrorInfo validationInfo)
+        {
+            return;
+        }
+
+        var propName = (string)sender.GetValue(ValidatedPropertyProperty);
+
+        if (string.IsNullOrEmpty(propName))
+        {
+            return;
+        }
+
+        validationInfo.ErrorsChanged += (source, eventArgs) =>
+        {
+            if (eventArgs.PropertyName == propName)
+            {
+                sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
+            }
+        };
+
+        sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
+    }
+
+    private static string ErrorsToString(IEnumerable errors)
+    {
+        var messages = errors.OfType<ValidationResult>()
+               .Where(vr => vr is not ObjectValidationResult)
+               .Select(vr => vr.ErrorMessage);
+
+        return string.Join(Environment.NewLine, messages);
+    }
+}

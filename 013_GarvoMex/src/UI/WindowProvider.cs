@@ -1,0 +1,25 @@
+using System.Diagnostics.CodeAnalysis;
+using Microsoft.UI.Xaml;
+
+namespace GarvoMex.UI;
+
+internal class WindowProvider<[DynamicallyAccessedMembers(DynamicallyAccessedMemberTypes.PublicParameterlessConstructor)] T> where T : Window
+{
+    private T? _window;
+
+    public virtual T Provide()
+    {
+        if (_window is null)
+        {
+            _window = Activator.CreateInstance<T>();
+            _window.Closed += Window_Closed;
+        }
+
+        return _window;
+    }
+
+    private void Window_Closed(object sender, WindowEventArgs args)
+    {
+        _window = null;
+    }
+}

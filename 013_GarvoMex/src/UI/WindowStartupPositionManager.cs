@@ -1,0 +1,171 @@
+using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml;
+
+namespace GarvoMex.UI;
+
+internal static class WindowStartupPositionManager
+{
+    public static void Setup(Window window, IWindowStartupPostionSettings settings)
+    {
+        var displayArea = GetDisplayArea(settings);
+
+        SizeToFit(displayArea, settings);
+
+        MoveIntoView(displayArea, settings);
+
+        SetupWindow(window, displayArea, settings);
+    }
+
+    private static void SizeToFit(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    {
+        int workingAreaHeight = displayArea.WorkArea.Height;
+
+        if (settings.WindowHeight > workingAreaHeight)
+        {
+            settings.WindowHeight = workingAreaHeight - 100;
+        }
+
+        int workingAreaWidth = displayArea.WorkArea.Width;
+
+        if (settings.WindowWidth > workingAreaWidth)
+        {
+            settings.WindowWidth = workingAreaWidth - 100;
+        }
+    }
+
+    private static void MoveIntoView(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    {
+        int workingAreaWidth = displayArea.WorkArea.Width;
+        int workingAreaHeight = displayArea.WorkArea.Height;
+        int workingAreaX = displayArea.WorkArea.X;
+        int workingAreaY = displayArea.WorkArea.Y;
+
+        var halfHeight = settings.WindowHeight / 2;
+        var middleWindowTop = settings.WindowTop + halfHeight;
+        var workingAreaBottom = workingAreaHeight + workingAreaY;
+
+        if (middleWindowTop > workingAreaBottom)
+        {
+            settings.WindowTop = workingAreaHeight + workingAreaY - settings.WindowHeight;
+        }
+
+        var halfWidth = settings.WindowWidth / 2;
+        var middleWindowLeft = settings.WindowLeft + halfWidth;
+        var workingAreaRight = workingAreaWidth + workingAreaX;
+
+        if (middleWindowLeft > workingAreaRight)
+        {
+            settings.WindowLeft = workingAreaWidth + workingAreaX - settings.WindowWidth;
+        }
+
+        if (settings.WindowTop < workingAreaY)
+        {
+            settings.WindowTop = workingAreaY;
+        }
+
+        if (settings.WindowLeft < workingAreaX)
+        {
+            settings.WindowLeft = workingAreaX;
+        }
+    }
+
+    private static void SetupWindow(Window window, DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    {
+        var appWindow = window.AppWindow;
+
+        if (settings.WindowHeight is not null &&
+            settings.WindowWidth is not null &&
+            settings.WindowTop is not null &&
+            settings.WindowLeft is not null)
+        {
+            appWindow.MoveAndResize(
+                new Windows.Graphics.RectInt32(
+                    settings.WindowLeft.Value,
+                    settings.WindowTop.Value,
+                    settings.WindowWidth.Value,
+                    settings.WindowHeight.Value));
+        }
+        else if (settings.WindowHeight != null && settings.WindowWidth != null)
+        {
+            var workAreaWidth = displayArea.WorkArea.Width;
+            var workAreaHeight = displayArea.WorkArea.Height;
+
+            int x = (workAreaWidth - settings.WindowWidth.Value) / 2;
+            int y = (workAreaHeight - settings.WindowHeight.Value) / 2;
+
+            appWindow.MoveAndResize(
+                new Windows.Graphics.RectInt32(
+                    x,
+                    y,
+                    settings.WindowWidth.Value,
+                    settings.WindowHeight.Value));
+        }
+
+        if (settings.WindowState == WindowState.Maximized)
+        {
+            if (appWindow.Presenter is OverlappedPresenter presenter)
+            {
+                presenter.Maximize();
+            }
+        }
+
+        appWindow.Closing += (appWindow, args) =>
+        {
+            if (appWindow.Presenter is OverlappedPresenter presenter)
+            {
+                var windowState = presenter.State switch
+                {
+                    OverlappedPresenterState.Maximized => WindowState.Maximized,
+                    OverlappedPresenterState.Minimized => WindowState.Minimized,
+                    _ => WindowState.Restored
+                };
+
+                settings.WindowState = windowState;
+            }
+
+            if (settings.WindowState == WindowState.Minimized)
+            {
+                return;
+            }
+
+            var height = appWindow.Size.Height;
+            var width = appWindow.Size.Width;
+
+            var top = appWindow.Position.Y;
+            var left = appWindow.Position.X;
+
+            settings.WindowHeight = height;
+            settings.WindowWidth = width;
+
+            settings.WindowTop = top;
+            settings.WindowLeft = left;
+            settings.DisplayId = displayArea.DisplayId.Value;
+
+            settings.Save();
+        };
+    }
+
+    private static DisplayArea GetDisplayArea(IWindowStartupPostionSettings settings)
+    {
+        DisplayArea displayArea;
+        if (settings.DisplayId != null)
+        {
+            try
+            {
+                displayArea = DisplayArea.GetFromDisplayId(new Microsoft.UI.DisplayId(settings.DisplayId.Value));
+
+                displayArea ??= DisplayArea.Primary;
+            }
+            catch
+            {
+                displayArea = DisplayArea.Primary;
+            }
+        }
+        else
+        {
+            displayArea = DisplayArea.Primary;
+        }
+
+        return displayArea;
+    }
+}
