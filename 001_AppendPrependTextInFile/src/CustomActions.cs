@@ -74,6 +74,7 @@ namespace AppendPrependTextInFile
                                     updatedContents.Add(item);
                                 }
 
+                                var prependAt = 0; // keeps prepended lines in the given order
                                 foreach (var line in linesArray)
                                 {
                                     if (IsNotEmpty(line))
@@ -83,7 +84,7 @@ namespace AppendPrependTextInFile
                                         // see if lines already exist, if not we'll want to add new one
                                         if (isCheckingExisting)
                                         {
-                                            var regEx = new Regex(Regex.Escape(line) + @"(\r)?$", regOptions);
+                                            var regEx = new Regex("^" + Regex.Escape(line) + @"(\r)?$", regOptions);
                                             var lineExistsInFile = oldContentsArray.Where(x => regEx.IsMatch(x)).FirstOrDefault();
 
                                             if (lineExistsInFile != null)
@@ -105,7 +106,7 @@ namespace AppendPrependTextInFile
                                             else if (!isAppendingData)
                                             {
                                                 // prepend
-                                                updatedContents.Insert(0, line);
+                                                updatedContents.Insert(prependAt++, line);
 
 
                                                 session.Log("Prepending line \"" + line + "\" to \"" + path + "\"");
@@ -259,7 +260,7 @@ namespace AppendPrependTextInFile
         private static void BackupFile(string path, Session session)
         {
             DateTime now = DateTime.Now;
-            string date = now.ToString("yyyy-MM-dd_HH-mm-ss");
+            string date = now.ToString("yyyy-MM-dd_HH-mm-ss-fff");
 
             string backupPath = path + "_" + date + ".bak";
 
