@@ -66,7 +66,7 @@ namespace RemoveFromUserProfile
                 {
                     Delete(filePath, session);
                 }
-                if (includeUsers)
+                if (includeUsers && !string.Equals(di.Name, "default", StringComparison.OrdinalIgnoreCase))
                 {
                     Delete(filePath, session);
                 }
