@@ -1,0 +1,8 @@
+namespace SelraTix.Licensing
+{
+    public enum LicenseStatus
+    {
+        INVALID,
+        VALID
+    }
+}

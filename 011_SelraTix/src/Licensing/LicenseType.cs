@@ -1,0 +1,8 @@
+namespace SelraTix.Licensing
+{
+    public enum LicenseType
+    {
+        Perpetual,
+        Subscription
+    }
+}
