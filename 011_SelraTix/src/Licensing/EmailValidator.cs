@@ -14,8 +14,7 @@ namespace SelraTix.Licensing
                 validationMsg = "Email is required";
                 status = LicenseStatus.INVALID;
             }
-
-            if (!string.Equals(validationParams.Email, license.Email, StringComparison.OrdinalIgnoreCase))
+            else if (!string.Equals(validationParams.Email, license.Email, StringComparison.OrdinalIgnoreCase))
             {
                 validationMsg = "License does not belong to entered email address";
                 status = LicenseStatus.INVALID;

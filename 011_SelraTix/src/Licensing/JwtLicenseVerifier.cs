@@ -53,7 +53,7 @@ namespace SelraTix.Licensing
             if (idx.Length < 2) return null;
             try
             {
-                var decodedBytes = Convert.FromBase64String(idx[0].PadRight(4 * (((int)idx[0].Length + 3) / 4), '='));
+                var decodedBytes = Base64UrlEncoder.DecodeBytes(idx[0]);
                 return JsonSerializer.Deserialize<License>(Encoding.UTF8.GetString(decodedBytes));
             }
             catch
