@@ -51,7 +51,7 @@ namespace BriroVex.Services {
                 // if this directory is excluded than its children are excluded
                 if (exclusions.IsExcluded(entry.Key, true)) {
                     entry.Value.SetExclusionsDownTheTree(true);
-                    entry.Value.Parent.EvaluateExclusionsUpTheTree();
+                    entry.Value.Parent?.EvaluateExclusionsUpTheTree();
                 }
             });
 
@@ -61,7 +61,7 @@ namespace BriroVex.Services {
                 // check for exclusion
                 if (exclusions.IsExcluded(entry.Key, false)) {
                     entry.Value.IsExcluded = true;
-                    entry.Value.Parent.EvaluateExclusionsUpTheTree();
+                    entry.Value.Parent?.EvaluateExclusionsUpTheTree();
                 }
             });
             
@@ -78,7 +78,7 @@ namespace BriroVex.Services {
 
             // Find all folders in order until the directory already exists in the structure
             List<string> paths = new List<string>();
-            for (string p = path; p.IsNotEmpty(); p = Path.GetDirectoryName(p))
+            for (string p = path; p.IsNotEmpty(); p = GetDirectoryName(p))
             {
                 paths.Add(p);
             }
@@ -91,7 +91,7 @@ namespace BriroVex.Services {
             foreach (string p in paths)
             {
                 var thisPath = p.TrimEnd(_delimiter);
-                var parentPath = Path.GetDirectoryName(thisPath)?.TrimEnd(_delimiter);
+                var parentPath = GetDirectoryName(thisPath)?.TrimEnd(_delimiter);
 
                 var thisDirectory = buildContext.DirectoriesByPath[thisPath];
                 var parentDirectory = buildContext.DirectoriesByPath[parentPath];
@@ -117,13 +117,20 @@ namespace BriroVex.Services {
             }
         }
 
+        // The parent of a Windows path, cut at the last delimiter (null for a root such as "C:"),
+        // so the tree comes out the same on every platform that reads the snapshot.
+        private static string GetDirectoryName(string path) {
+            var index = path.TrimEnd(_delimiter).LastIndexOf(_delimiter);
+            return index > 0 ? path.Substring(0, index) : null;
+        }
+
         private void AddFile(string path, CapturedFileTreeBuilderContext buildContext) {
             var file = buildContext.FilesByPath[path];
 
             // Has this item been added yet?
             if (file == null)
             {
-                var parentPath = Path.GetDirectoryName(path).TrimEnd(_delimiter);
+                var parentPath = GetDirectoryName(path).TrimEnd(_delimiter);
 
                 var parentDirectory = buildContext.DirectoriesByPath[parentPath];
                 if (parentDirectory == null)

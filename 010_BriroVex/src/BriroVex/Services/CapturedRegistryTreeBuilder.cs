@@ -164,8 +164,9 @@ namespace BriroVex.Services {
 
             if (exclusions != null) {
 
-                // Evaluate exclusion rules.
-                capturedRegistryValue.IsExcluded = capturedRegistryValue.Parent.IsExcluded || exclusions.IsExcluded(capturedRegistryValue.Item.Key, capturedRegistryValue.Item.Name, true);
+                // Evaluate exclusion rules. The key's rules match its values too; the key's own flag
+                // also follows the content met so far (in no set order), so it is not inherited.
+                capturedRegistryValue.IsExcluded = exclusions.IsExcluded(capturedRegistryValue.Item.Key, capturedRegistryValue.Item.Name, true);
 
             } else {
 
