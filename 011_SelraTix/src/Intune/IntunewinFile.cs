@@ -63,7 +63,8 @@ namespace SelraTix.Intune
             _tempDir = Directory.CreateDirectory(Path.Combine(AppTempDirManager.GetTempFileDirPath(), Guid.NewGuid().ToString("N"))).FullName;
             var contentZipPath = Path.Combine(_tempDir, "content.zip");
 
-            progressCallback.SetStage("Decoding", $"Decoding '{_path}'.");
+            progressCallback.SetStage("Starting", $"Extracting '{_path}' to '{OutputDir}'.");
+            progressCallback.SetStage("Decoding", "Decoding the content.");
             using (var input = contentsEntry.Open())
             using (var hmac = new HMACSHA256(Info("MacKey")))
             using (var aes = Aes.Create())
@@ -94,7 +95,7 @@ namespace SelraTix.Intune
                 }
             }
 
-            progressCallback.SetStage("Extracting", $"Extracting to '{OutputDir}'.");
+            progressCallback.SetStage("Extracting", "Extracting the setup files.");
             using (var content = new ZipArchive(File.OpenRead(contentZipPath), ZipArchiveMode.Read))
             {
                 var total = content.Entries.Sum(e => e.Length);
@@ -116,8 +117,6 @@ namespace SelraTix.Intune
                     }
                 }
             }
-
-            progressCallback.SetStage("Completed", $"Setup files extracted to '{OutputDir}'.");
         }
 
         public void Cleanup()

@@ -64,6 +64,7 @@ namespace SelraTix.Toolbox.CL
                     intunewinFile = IntunewinFile.Open(intunewinPath);
 
                     intunewinFile.Extract(intuneProgressCallback);
+                    Console.WriteLine();
                 }
                 catch
                 {

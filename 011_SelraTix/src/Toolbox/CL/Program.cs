@@ -4,6 +4,8 @@ using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using SelraTix.CLBase;
 using SelraTix.Commons;
+using SelraTix.Intune;
+using SelraTix.Intune.Config;
 using SelraTix.Logging;
 
 namespace SelraTix.Toolbox.CL
@@ -25,6 +27,10 @@ namespace SelraTix.Toolbox.CL
             var serviceProvider = new ServiceCollection()
                 .AddSingleton<CommandLineExecutor>()
                 .AddSingleton<ICLCommand, HelpCommand>()
+                .AddSingleton<IntuneSettings>()
+                .AddSingleton<IIntunewinFileBuilder, IntunewinFileBuilder>()
+                .AddSingleton<ICLCommand, IntunewinExtractCommand>()
+                .AddSingleton<ICLCommand, IntunewinConvertCommand>()
                 .BuildServiceProvider();
 
             try
