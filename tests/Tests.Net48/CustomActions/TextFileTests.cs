@@ -19,6 +19,7 @@ namespace Tests.Net48.CustomActions
             var data = $"path={path}|lines=a=1@split@b=2@split@c=3|checkExisting=true|isAppend={isAppend}|encoding=utf8|isCaseSensitive=true|action=install";
 
             Assert.Equal(ActionResult.Success, Run(AppendPrepend.AppendPrependTextInFile, data));
+            System.Threading.Thread.Sleep(5); // backups are named to the millisecond
             Assert.Equal(ActionResult.Success, Run(AppendPrepend.AppendPrependTextInFile, data));
             Assert.Equal(expected, File.ReadAllText(path));
             Assert.Equal(2, Directory.GetFiles(Dir, "app.ini_*.bak").Length);
