@@ -53,5 +53,13 @@ namespace SelraTix.Commons
         {
             return new List<T> { value };
         }
+
+        /// <summary>
+        /// Passes the value to the function and gives its result.
+        /// </summary>
+        public static TResult Apply<T, TResult>(this T value, Func<T, TResult> func)
+        {
+            return func(value);
+        }
     }
 }
