@@ -22,12 +22,12 @@ internal class Ps1FileFragmentBuilder : ITextFragmentBuilder<RootFragment>
                 break;
 
             CompositeTextFragment currentComposite = parentFragments.Peek();
-            var lastFragment = currentComposite.Children.LastOrDefault();
             if (CanCloseBeforeFragmentCreated(currentComposite, token))
             {
                 parentFragments.Pop();
                 currentComposite = parentFragments.Peek();
             }
+            var lastFragment = currentComposite.Children.LastOrDefault();
 
             var offsetCharacters = CalculateOffsetCharacters(token, prevToken);
             var fragment = CreateNextFragment(token, currentComposite, offsetCharacters);

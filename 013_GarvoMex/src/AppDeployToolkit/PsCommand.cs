@@ -115,7 +115,7 @@ public class PsCommand
             var argPattern = BuildArgReplacePattern(argName, currentArgValue);
             var replaceValue = $" {argName} {argValue} ";
 
-            CommandLine.Text = Regex.Replace(CommandLine.Text, argPattern, replaceValue).TrimEnd();
+            CommandLine.Text = Regex.Replace(CommandLine.Text, argPattern, _ => replaceValue).TrimEnd();
         }
         else
         {
@@ -269,7 +269,7 @@ public class PsCommand
 
     private string BuildArgReplacePattern(string argName, string argValue)
     {
-        var pattern = $@"\s*{argName}";
+        var pattern = $@"\s*{argName}(?![\w-])";
         if (argValue.IsNotEmpty())
         {
             pattern += $@"\s+{Regex.Escape(argValue)}";

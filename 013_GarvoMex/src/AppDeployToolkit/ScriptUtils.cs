@@ -149,20 +149,9 @@ internal static class ScriptUtils
             SingleQuoteStringEscapeSequence.ForEach(ch => text = text.Replace(ch.Value, ch.Key));
         else if(quoteType == "\"")
         {
-            DoubleQuoteStringUnEscapeSequence.ForEach(ch =>
-            {
-                if (ch.Key == "regex")
-                {
-                    foreach (var match in Regex.Matches(text, ch.Value).Cast<Match>().Select(match => match.Value).Distinct())
-                    {
-                        text = text.Replace(match, match.Substring(1));
-                    }
-                }
-                else
-                {
-                    text = text.Replace(ch.Key, ch.Value);
-                }
-            });
+            // One pass from left to right, so that a doubled backtick is read before the character after it
+            text = Regex.Replace(text, DoubleQuoteStringUnEscapeSequence["regex"] + "|\"\"", match =>
+                DoubleQuoteStringUnEscapeSequence.TryGetValue(match.Value, out var value) ? value : match.Value.Substring(1));
         }
 
         return text;

@@ -41,7 +41,7 @@ namespace GarvoMex.AppDeployToolkit.V4
                     if (text.IsEmpty())
                         return default;
 
-                    var parts = text.Split('=', StringSplitOptions.RemoveEmptyEntries);
+                    var parts = text.Split('=', 2, StringSplitOptions.RemoveEmptyEntries);
                     if (parts.Length <= 1)
                         return default;
 

@@ -33,7 +33,7 @@ namespace GarvoMex.AppDeployToolkit.V4
 
         protected override RegexGroupParser<string> AppScriptAuthorParser { get; } = new(@"\$adtSession\s*=\s*@\{[\s\S]*?(AppScriptAuthor)(\s*=\s*(?:(?:'.*')|(?:"".*"")))", [2], typeof(StringAssignmentWithNullAsEmptyStringTransformation));
 
-        protected override RegexGroupParser<string> DeployAppScriptVersionParser { get; } = new(@"\$adtSession\s*=\s*@\{[\s\S]*?DeployAppScriptVersion(\s*=\s*(?:(?:'.*')|(?:"".*"")))", [2], typeof(StringAssignmentWithNullAsEmptyStringTransformation));
+        protected override RegexGroupParser<string> DeployAppScriptVersionParser { get; } = new(@"\$adtSession\s*=\s*@\{[\s\S]*?(DeployAppScriptVersion)(\s*=\s*(?:(?:'.*')|(?:"".*"")))", [2], typeof(StringAssignmentWithNullAsEmptyStringTransformation));
 
 
         public AdtSessionVariables(RootFragment rootFragment)
