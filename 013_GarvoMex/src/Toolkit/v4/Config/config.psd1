@@ -1,0 +1,5 @@
+@{
+    Toolkit = @{
+        CompanyName = 'PSAppDeployToolkit'
+    }
+}
