@@ -13,7 +13,7 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Commons;
 using GarvoMex.AppDeployToolkit;
-using GarvoMex.AppDeployToolkit.V41;
+using IAdtSessionVariables = GarvoMex.AppDeployToolkit.V41.IAdtSessionVariables;
 using GarvoMex.UI.Messages;
 using GarvoMex.UI.PackageProject;
 using Microsoft.Extensions.DependencyInjection;

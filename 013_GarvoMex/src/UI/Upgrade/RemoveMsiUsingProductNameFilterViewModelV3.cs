@@ -10,7 +10,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Validation;
-using GarvoMex.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
+using static GarvoMex.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
 using System.ComponentModel.DataAnnotations;
 
 namespace GarvoMex.UI.Upgrade;
