@@ -36,7 +36,12 @@ namespace SelraTix.Presentation
             return Application.Current.Windows.OfType<Window>().Where(x => x.IsActive).FirstOrDefault();
         }
 
-        public static void CreateWindow<TW>(IWindowViewModel viewModel, bool setOwner = true, bool setMainWindowAsOwner = false) where TW : Window
+        /// <summary>
+        /// Creates the window (or takes the open one) and links it with the view model, which
+        /// then shows it. A modal window stays out of the taskbar, centred on its owner; a wider
+        /// dialog is at least half the screen wide.
+        /// </summary>
+        public static TW CreateWindow<TW>(IWindowViewModel viewModel, bool setOwner = true, bool setMainWindowAsOwner = false, bool isModal = false, bool isWiderDialog = false) where TW : Window
         {
             TW foundWindow = GetWindow<TW>();
 
@@ -52,6 +57,17 @@ namespace SelraTix.Presentation
                         foundWindow.Owner = GetActiveWindow();
                 }
 
+                if (isModal)
+                {
+                    foundWindow.ShowInTaskbar = false;
+                    foundWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                }
+
+                if (isWiderDialog)
+                {
+                    foundWindow.MinWidth = SystemParameters.PrimaryScreenWidth / 2;
+                }
+
                 HandleTopmostProperty(foundWindow);
 
                 foundWindow.Closing += (o, e) =>
@@ -63,6 +79,8 @@ namespace SelraTix.Presentation
             foundWindow.DataContext = viewModel;
 
             LinkWindowWithViewModel(foundWindow, viewModel);
+
+            return foundWindow;
         }
 
         public static string OpenFileDialog(string defaultExt, string filter, string initialDirectory)

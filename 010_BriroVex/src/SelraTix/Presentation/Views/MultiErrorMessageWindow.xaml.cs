@@ -1,0 +1,12 @@
+namespace SelraTix.Presentation.Views
+{
+    using MahApps.Metro.Controls;
+
+    public partial class MultiErrorMessageWindow : MetroWindow
+    {
+        public MultiErrorMessageWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
