@@ -24,7 +24,7 @@ namespace BriroVexCL
             LicenseManager licenseManager = DependencyManager.Find<LicenseManager>();
             licenseManager.ValidateAndCreateLicense(GetParamValue(args, LicenseKeyParam), GetParamValue(args, EmailParam), this.GetLicensePath(args));
 
-            if (licenseManager.LastValidationAttempt.License == null || licenseManager.LastValidationAttempt?.Status != LicenseStatus.Valid)
+            if (licenseManager.LastValidationAttempt.License == null || licenseManager.LastValidationAttempt?.Status != LicenseStatus.VALID)
             {
                 Logger.Error("License activation failed. Reason: " + licenseManager.LastValidationAttempt.ValidationMsg);
             }

@@ -28,11 +28,9 @@ namespace BriroVexCL
             var serviceProvider = new ServiceCollection()
                 .AddSingleton<CommandLineExecutor>()
                 .AddSingleton<ICLCommand, ActivateLicenseCommand>()
-                .AddSingleton<ICLCommand, ApplyTemplateCommand>()
-                .AddSingleton<ICLCommand, BuildMsiCommand>()
                 .AddSingleton<ICLCommand, CaptureSnapshotsCommand>()
+                .AddSingleton<ICLCommand, DisableUpdatesCommand>()
                 .AddSingleton<ICLCommand, HelpCommand>()
-                .AddSingleton<ICLCommand, MsixValidateCommand>()
                 .BuildServiceProvider();
 
             try

@@ -136,5 +136,22 @@ namespace BriroVex.Config
             get { return Get<bool?>(); }
             set { Set(value); }
         }
+
+        /// <summary>
+        /// True turns the update notification off.
+        /// </summary>
+        public bool? DisableUpdates
+        {
+            get { return Get<bool?>(); }
+        }
+
+        /// <summary>
+        /// Stores DisableUpdates in the user's settings, or in the application's for every user.
+        /// </summary>
+        public void SetDisableUpdates(bool value, bool allUsers)
+        {
+            Set(nameof(DisableUpdates), value, allUsers);
+            Save(allUsers, false, null);
+        }
     }
 }

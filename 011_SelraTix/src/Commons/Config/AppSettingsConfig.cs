@@ -75,6 +75,12 @@ namespace SelraTix.Commons.Config
             _userSettings[key] = value;
         }
 
+        /// <param name="forApp">Sets the application's value (every user's), which Save(true, ...) writes.</param>
+        protected void Set(string key, object value, bool forApp)
+        {
+            (forApp ? _appSettings : _userSettings)[key] = value;
+        }
+
         public void Save()
         {
             Save(false, false, null);
