@@ -9,7 +9,8 @@ namespace Tests.BriroVex
     /// <summary>
     /// What the BriroVex tests share: %AppData% in a temp folder, Windows paths (read through
     /// MONO_IOMAP=all) and, because Mono has no PresentationFramework, a run-time stand-in for the
-    /// one WPF type that MrpAppSettingsConfig names (System.Windows.WindowState).
+    /// one WPF type that MrpAppSettingsConfig names (System.Windows.WindowState) and for WPF's
+    /// BindingOperations, which the view models' ObservableList calls.
     /// </summary>
     public static class BriroVexEnv
     {
@@ -30,6 +31,10 @@ namespace Tests.BriroVex
                 windowState.DefineLiteral("Minimized", 1);
                 windowState.DefineLiteral("Maximized", 2);
                 windowState.CreateType();
+                // ObservableList registers its lock with WPF's bindings; with no WPF there is none.
+                var bindings = assembly.GetDynamicModule("PresentationFramework").DefineType("System.Windows.Data.BindingOperations", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+                bindings.DefineMethod("EnableCollectionSynchronization", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(System.Collections.IEnumerable), typeof(object) }).GetILGenerator().Emit(OpCodes.Ret);
+                bindings.CreateType();
                 return assembly;
             };
             Environment.SetEnvironmentVariable("AppData", Path.Combine(Dir, "AppData"));
