@@ -90,7 +90,8 @@ namespace Microsoft.Deployment.Compression.Cab
                     {
                         throw new FileNotFoundException("Cannot find file to pack: " + source, source);
                     }
-                    IntPtr gfile = NativeMethods.g_file_new_for_path(NativeMethods.Utf8(source));
+                    // A Windows path (\dir\file, which Mono reads under MONO_IOMAP) names the same file to libgcab with /.
+                    IntPtr gfile = NativeMethods.g_file_new_for_path(NativeMethods.Utf8(source.Replace('\\', '/')));
                     IntPtr file = NativeMethods.gcab_file_new_with_file(NativeMethods.Utf8(fileNames == null ? sourceFileNames[i] : fileNames[i]), gfile);
                     NativeMethods.g_object_unref(gfile);
                     NativeMethods.gcab_folder_add_file(folder, file, false, IntPtr.Zero, out IntPtr error);
