@@ -13,7 +13,6 @@ namespace BriroVex.Presentation
     using SelraTix.Msix;
     using SelraTix.Msix.Package;
     using SelraTix.Presentation.Views;
-    using SelraTix.Signature.TrustedSigning;
 
     public class ExceptionHandler : IExceptionHandler
     {

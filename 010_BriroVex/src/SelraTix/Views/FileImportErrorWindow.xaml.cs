@@ -1,0 +1,12 @@
+namespace SelraTix.Views
+{
+    using MahApps.Metro.Controls;
+
+    public partial class FileImportErrorWindow : MetroWindow
+    {
+        public FileImportErrorWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
