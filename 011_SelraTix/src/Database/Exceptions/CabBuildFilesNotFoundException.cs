@@ -4,16 +4,16 @@ using System.Collections.Generic;
 namespace SelraTix.Database.Exceptions
 {
     /// <summary>
-    /// A cabinet could not be built because files it should hold are missing.
+    /// Files that a cabinet of the package was to hold were not found.
     /// </summary>
     public class CabBuildFilesNotFoundException : Exception
     {
-        public CabBuildFilesNotFoundException(IReadOnlyCollection<string> missingFiles)
-            : base("Files to put into the cabinet were not found.")
+        public CabBuildFilesNotFoundException(List<string> missingFiles)
+            : base("Files to build the cabinet from were not found: " + string.Join(", ", missingFiles))
         {
             MissingFiles = missingFiles;
         }
 
-        public IReadOnlyCollection<string> MissingFiles { get; }
+        public List<string> MissingFiles { get; }
     }
 }

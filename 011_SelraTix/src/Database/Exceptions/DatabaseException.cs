@@ -3,12 +3,15 @@ using System;
 namespace SelraTix.Database.Exceptions
 {
     /// <summary>
-    /// An MSI database could not be opened, read or written; the message is for the user.
+    /// A database could not be opened, read, changed or saved; the message is meant for the user.
     /// </summary>
     public class DatabaseException : Exception
     {
-        public DatabaseException(string message, Exception innerException = null)
-            : base(message, innerException)
+        public DatabaseException(string message) : base(message)
+        {
+        }
+
+        public DatabaseException(string message, Exception innerException) : base(message, innerException)
         {
         }
     }

@@ -3,13 +3,12 @@ using System;
 namespace SelraTix.Database.Exceptions
 {
     /// <summary>
-    /// Committing an MSI database failed and its earlier state was restored; the inner exception
-    /// tells why the commit failed.
+    /// Saving a database failed (the inner exception tells why) and the database was opened again as it is
+    /// on disk, without the changes that were not saved.
     /// </summary>
     public class RecoveredDatabaseCommitException : Exception
     {
-        public RecoveredDatabaseCommitException(string message, Exception innerException)
-            : base(message, innerException)
+        public RecoveredDatabaseCommitException(string message, Exception innerException) : base(message, innerException)
         {
         }
     }
