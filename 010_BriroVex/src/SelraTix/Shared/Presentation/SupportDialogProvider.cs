@@ -170,7 +170,7 @@ namespace SelraTix.Shared.Presentation
                 // Same process-wide TLS addition as the telemetry check, applied before every
                 // request.
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                HttpResponseMessage response = await client.GetAsync("https://functions-host.example/api/GetUpdateURL?code=<function-key>");
+                HttpResponseMessage response = await client.GetAsync(DependencyManager.Find<SupportSettings>().UpdateUrlApi);
 
                 return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
             }
