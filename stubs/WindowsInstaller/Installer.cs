@@ -10,7 +10,7 @@ namespace Microsoft.Deployment.WindowsInstaller
     public static class Installer
     {
         // The 85 characters of a compressed GUID, by value; 20 of them make a GUID's four 32-bit words, low digit first.
-        private const string Base85 = "!$%&'()*+-./0123456789=?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[]^_`abcdefghijklmnopqrstuvwxyz{|}";
+        private const string Base85 = "!$%&'()*+,-.0123456789=?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[]^_`abcdefghijklmnopqrstuvwxyz{}~";
         private const int HeaderSize = 0x4C, DarwinSignature = unchecked((int)0xA0000006), MaxFeatureChars = 38;
 
         /// <summary>The product, feature and component an advertised shortcut starts; error 1627 for any other file.</summary>
