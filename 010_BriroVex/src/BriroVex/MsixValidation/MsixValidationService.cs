@@ -1,4 +1,3 @@
-using SelraTix.AppLibrary;
 using SelraTix.Commons;
 using SelraTix.Database;
 using SelraTix.Msi.Builder;
@@ -27,12 +26,12 @@ namespace BriroVex.MsixValidation
         {
             var result = new MsixValidationRules();
             var msixValidationConfig = DependencyManager.Find<MsixValidationConfig>();
-            var latestVersion = await GetApiResult("https://rules-service.example/api/GetValidationRulesVersion?code=YOUR_FUNCTION_KEY").ConfigureAwait(false);
+            var latestVersion = await GetApiResult(msixValidationConfig.RulesServiceUrl + "/api/GetValidationRulesVersion?code=YOUR_FUNCTION_KEY").ConfigureAwait(false);
             var rulesConfigValidations = ReadRules(msixValidationConfig.Rules);
             var rulesToUseInValidation = rulesConfigValidations;
             if (latestVersion == null || rulesConfigValidations == null || Version.Parse(latestVersion) > Version.Parse(rulesToUseInValidation.Version))
             {
-                var latestValidationsDownloaded = await GetApiResult("https://rules-service.example/api/GetValidationRules?code=YOUR_FUNCTION_KEY").ConfigureAwait(false);
+                var latestValidationsDownloaded = await GetApiResult(msixValidationConfig.RulesServiceUrl + "/api/GetValidationRules?code=YOUR_FUNCTION_KEY").ConfigureAwait(false);
                 var latestValidations = ReadRules(latestValidationsDownloaded);
                 if (latestValidations == null)
                 {
@@ -66,6 +65,12 @@ namespace BriroVex.MsixValidation
                 {
                     ActionsExtensions.SafeInvoke(() => { ExecuteRule(validation, fileDiff, registryDiff, listOfValidations); });
                 }
+                // The paths are hidden only now, so that MatchKeyOnce and MatchOnlyIfMultipleKeys
+                // find the paths of the earlier findings without a Pro licence too.
+                if (!ProLicenseFeatureController.IsProLicense)
+                {
+                    listOfValidations.ForEach(x => x.Path = ProText);
+                }
             }
             return listOfValidations;
         }
@@ -94,7 +99,7 @@ namespace BriroVex.MsixValidation
                         var msixValidationResult = new MsixValidationResult();
                         msixValidationResult.Type = rule.Type;
                         msixValidationResult.Description = rule.Description;
-                        msixValidationResult.Path = ProLicenseFeatureController.IsProLicense ? r : ProText;
+                        msixValidationResult.Path = r;
                         msixValidationResult.Url = rule.Url;
                         listOfValidations.Add(msixValidationResult);
                     }
@@ -138,7 +143,7 @@ namespace BriroVex.MsixValidation
 
                         msixValidationResult.Type = rule.Type;
                         msixValidationResult.Description = rule.Description;
-                        msixValidationResult.Path = ProLicenseFeatureController.IsProLicense ? path : ProText;
+                        msixValidationResult.Path = path;
                         msixValidationResult.Url = rule.Url;
                         if (rule.MatchKeyOnce)
                         {
@@ -151,11 +156,11 @@ namespace BriroVex.MsixValidation
                         {
                             //MatchOnlyIfMultipleKeys
                             var progID = Regex.Replace(registryValidation.Key, @"\\shell\\[^\\]+\\Command", String.Empty, RegexOptions.IgnoreCase);
-                            if(validationResults.Where(x => registryValidation.Key.StartsWith(progID)).IsNotEmpty())
+                            if(validationResults.Where(x => x.Key.StartsWith(progID)).Select(x => x.Key).Distinct().Count() > 1)
                             {
                                 if(listOfValidations.Where(x => x.Path.Equals(progID)).FirstOrDefault().IsEmpty())
                                 {
-                                    msixValidationResult.Path = ProLicenseFeatureController.IsProLicense ? progID : ProText;
+                                    msixValidationResult.Path = progID;
                                     listOfValidations.Add(msixValidationResult);
                                 }
                             }
@@ -180,14 +185,14 @@ namespace BriroVex.MsixValidation
                         {
                             continue;
                         }
-                        else if (shortcutTargetFile.Arguments.IsNotEmpty())
+                        else if (shortcutTargetFile != null && shortcutTargetFile.Arguments.IsNotEmpty())
                         {
                             var target = shortcutTarget.IsNotEmpty() ? shortcutTarget : shortcutTargetFile.TargetPath;
                             var msixValidationResult = new MsixValidationResult()
                             {
                                 Type = rule.Type,
                                 Description = rule.Description + " Target:\"" + target + "\" Arguments: \"" + shortcutTargetFile.Arguments + "\"",
-                                Path = ProLicenseFeatureController.IsProLicense ? r : ProText,
+                                Path = r,
                                 Url = rule.Url
                             };
                             listOfValidations.Add(msixValidationResult);
@@ -208,13 +213,13 @@ namespace BriroVex.MsixValidation
                         {
                             continue;
                         }
-                        else if (shortcutTargetFile.WorkingDirectory.IsNotEmpty())
+                        else if (shortcutTargetFile != null && shortcutTargetFile.WorkingDirectory.IsNotEmpty())
                         {
                             var msixValidationResult = new MsixValidationResult()
                             {
                                 Type = rule.Type,
                                 Description = rule.Description + " Working Directory:\"" + shortcutTargetFile.WorkingDirectory + "\"",
-                                Path = ProLicenseFeatureController.IsProLicense ? r : ProText,
+                                Path = r,
                                 Url = rule.Url
                             };
                             listOfValidations.Add(msixValidationResult);
