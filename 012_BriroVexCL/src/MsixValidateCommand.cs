@@ -56,6 +56,9 @@ namespace BriroVexCL
             if (rules.Error.IsNotEmpty())
             {
                 Logger.Info(rules.Error);
+            }
+            if (rules.Rules == null)
+            {
                 return;
             }
 
