@@ -59,6 +59,14 @@ namespace BriroVex.Config
             set { Set(value); }
         }
 
+        /// <summary>
+        /// The telemetry server (its api/IsTelemetryEnabled).
+        /// </summary>
+        public string TelemetryServiceUrl
+        {
+            get { return Get<string>(); }
+        }
+
         public string FileSystemExclusions
         {
             get { return Get<string>(); }

@@ -6,6 +6,7 @@
  * activate a license that is neither. SendLaunchEvent swallows any exception in its body, so
  * telemetry problems never surface to the caller.
  */
+using BriroVex.Config;
 using MahApps.Metro.Controls.Dialogs;
 using SelraTix.Commons;
 using SelraTix.Presentation;
@@ -75,7 +76,7 @@ namespace SelraTix.Shared
         /// and "Activate license" runs the callback and then re-reads the license. Any other
         /// edition skips the dialog entirely.
         /// </summary>
-        private static async void ShowInternetRequiredDialog(string appName, Action activateLicenseCallback = null)
+        private static async Task ShowInternetRequiredDialog(string appName, Action activateLicenseCallback = null)
         {
             License license = DependencyManager.Find<LicenseManager>().GetLicense();
             string message = $"{appName} requires an active internet connection. To use {appName} without an active internet connection, please purchase PRO version.";
@@ -122,7 +123,7 @@ namespace SelraTix.Shared
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 try
                 {
-                    HttpResponseMessage response = await client.GetAsync("https://functions-host.example/api/IsTelemetryEnabled?code=<function-key>");
+                    HttpResponseMessage response = await client.GetAsync(DependencyManager.Find<MrpAppSettingsConfig>().TelemetryServiceUrl + "/api/IsTelemetryEnabled?code=<function-key>");
 
                     // A non-success status returns null, which disables telemetry but, unlike a
                     // thrown exception, shows no dialog.
