@@ -57,6 +57,13 @@ namespace SelraTix.Commons.Config
                 value = null;
             }
 
+            // A list read for the user becomes the user's own (a copy of the application's), so
+            // that what is added to it is saved.
+            if (!fromApp && value is IList && !value.GetType().IsArray && !_userSettings.ContainsKey(key))
+            {
+                value = _userSettings[key] = Activator.CreateInstance(value.GetType(), value);
+            }
+
             if (value == null && typeof(IList).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract && !typeof(T).IsArray)
             {
                 return Activator.CreateInstance<T>();
