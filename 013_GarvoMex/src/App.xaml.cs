@@ -205,7 +205,7 @@ public partial class App : Application
         }
         else
         {
-            licenseManager.ValidateFromFile(MpFilesAndDirectories.BaseLicenseFilePath);
+            licenseManager.ValidateFromFile(Ioc.Default.GetService<MwFilesAndDirectories>().BaseLicenseFilePath);
         }
 
         var signtoolbase = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignTool");

@@ -61,7 +61,7 @@ internal partial class QuickActionsPageViewModel : ObservableRecipient, ISearcha
 
     private void Receive(SettingsUpdatedMessage message)
     {
-        if (message.IsUpdated(nameof(GarvoMex.UI.Settings.MwAppSettings.EnablePSES)))
+        if (message.IsUpdated(nameof(MwAppSettings.EnablePSES)))
         {
             foreach (IQuickActionViewModel viewModel in QuickActions)
             {
