@@ -1,6 +1,4 @@
 using SelraTix.Logging;
-using SelraTix.Package.Model;
-using SelraTix.Package.Services;
 
 namespace GarvoMex.Services;
 
