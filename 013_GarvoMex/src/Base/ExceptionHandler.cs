@@ -2,7 +2,6 @@ using Azure;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using SelraTix.Commons;
 using SelraTix.Logging;
-using SelraTix.WinUI.Commons.Dialogs;
 using GarvoMex.Resources;
 using System;
 using System.Linq;
@@ -57,7 +56,7 @@ namespace GarvoMex.Base
 
             Logger.Error($"Internal system error: {e.Message}", e);
 
-            await Ioc.Default.GetService<IDialogManager>()!.ShowErrorAsync(message);
+            await Ioc.Default.GetService<IDialogService>()!.ShowErrorAsync(message);
         }
     }
 }

@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using SelraTix.Commons;
-using SelraTix.WinUI.Commons.Dialogs;
+using GarvoMex.Base;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
@@ -14,9 +14,9 @@ namespace GarvoMex.Services
     {
         private static readonly List<string> SupportedExtensions = [".msi", ".mst", ".msp"];
 
-        private readonly IDialogManager _dialogManager;
+        private readonly IDialogService _dialogManager;
 
-        public OpenDatabaseService(IDialogManager dialogManager)
+        public OpenDatabaseService(IDialogService dialogManager)
         {
             _dialogManager = dialogManager;
         }
@@ -135,8 +135,7 @@ namespace GarvoMex.Services
 
             if (msiPath.IsEmpty())
             {
-                var pickerResult = await _dialogManager.PickFile([".msi"]);
-                msiPath = pickerResult?.Path;
+                msiPath = await _dialogManager.PickFile([".msi"]);
             }
             return msiPath;
         }
