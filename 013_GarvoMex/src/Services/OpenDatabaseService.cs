@@ -106,7 +106,7 @@ namespace GarvoMex.Services
             }
 
             var multipleExtensionsCount = filePaths
-                .GroupBy((path) => Path.GetExtension(path))
+                .GroupBy((path) => Path.GetExtension(path).ToLower())
                 .Where((x) => x.Count() > 1)
                 .Count();
             if (multipleExtensionsCount > 0)
