@@ -77,6 +77,7 @@ public partial class App : Application
             .AddSingleton<IOpenDatabaseAction, OpenMsiAction>()
             .AddSingleton<IOpenDatabaseAction, OpenMstAction>()
             .AddSingleton<OpenDatabaseService>()
+            .AddSingleton<IDialogService, DialogService>()
             .AddSingleton<ExecuteInstallerCommandBuilderLocator>()
             .AddSingleton<IExecuteInstallerCommandBuilder, MsiExecuteInstallerCommandBuilder>()
             .AddSingleton<IExecuteInstallerCommandBuilder, MstExecuteInstallerCommandBuilder>()
