@@ -4,8 +4,8 @@ namespace GarvoMex.Services;
 
 /// <inheritdoc cref="IExecuteInstallerCommandBuilder" />
 /// <summary>
-///     Applies a patch from the Files folder: the same line for each action (the app offers patches
-///     on the install page only).
+///     Applies a patch from the Files folder, to install or repair; uninstalling the product removes
+///     its patches, so there is no uninstall line.
 /// </summary>
 internal class MspExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuilder
 {
@@ -16,7 +16,7 @@ internal class MspExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
 
     public string BuildUninstallCommand(string filePath, AdtVersion version)
     {
-        return DoBuildCommand(filePath, version);
+        return string.Empty;
     }
 
     public string BuildRepairCommand(string filePath, AdtVersion version)

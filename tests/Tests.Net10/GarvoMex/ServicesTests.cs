@@ -140,7 +140,8 @@ namespace Tests.GarvoMex
             var builder = Locator().FindBuilder(path);
             Assert.False(builder.RequiresDatabase());
             Assert.Equal(install, builder.BuildInstallCommand(path, version));
-            Assert.Equal(packageName == null ? install : $"Get-AppxPackage -Name {packageName} | Remove-AppxPackage", builder.BuildUninstallCommand(path, version));
+            Assert.Equal(packageName != null ? $"Get-AppxPackage -Name {packageName} | Remove-AppxPackage" : fileName.EndsWith(".msp") ? "" : install,
+                builder.BuildUninstallCommand(path, version));
             Assert.Equal(install, builder.BuildRepairCommand(path, version));
             if (packageName != null)
                 Assert.Equal(["Tool"], fileName.Contains("bundle") ? ExecutablesSearch.SearchAppxBundle(path) : ExecutablesSearch.SearchAppx(path));
