@@ -77,6 +77,7 @@ public partial class App : Application
             .AddSingleton<IOpenDatabaseAction, OpenMsiAction>()
             .AddSingleton<IOpenDatabaseAction, OpenMstAction>()
             .AddSingleton<OpenDatabaseService>()
+            .AddSingleton<IDialogService, DialogService>()
             .AddSingleton<ExecuteInstallerCommandBuilderLocator>()
             .AddSingleton<IExecuteInstallerCommandBuilder, MsiExecuteInstallerCommandBuilder>()
             .AddSingleton<IExecuteInstallerCommandBuilder, MstExecuteInstallerCommandBuilder>()
@@ -205,7 +206,7 @@ public partial class App : Application
         }
         else
         {
-            licenseManager.ValidateFromFile(MpFilesAndDirectories.BaseLicenseFilePath);
+            licenseManager.ValidateFromFile(Ioc.Default.GetService<MwFilesAndDirectories>().BaseLicenseFilePath);
         }
 
         var signtoolbase = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignTool");
