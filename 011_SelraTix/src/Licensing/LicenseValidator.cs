@@ -72,7 +72,8 @@ namespace SelraTix.Licensing
             var thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             using (var result = new MemoryStream())
             {
-                var file = thisExe.GetManifestResourceStream(resource);
+                // The app may embed the certificate itself (GarvoMex: "GarvoMex.Resources.SelraTix.cer").
+                var file = thisExe.GetManifestResourceStream(resource) ?? System.Reflection.Assembly.GetEntryAssembly()?.GetManifestResourceStream(resource);
                 file.CopyTo(result);
 
                 return result.ToArray();

@@ -98,7 +98,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     public async Task Save()
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         if (_project!.IsDraft)
         {
             await SaveAs();
@@ -111,7 +111,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     public async Task SaveAs()
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         var directory = await _dialogManager.PickFolder();
         if (directory == null) return;
 
@@ -140,7 +140,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     public async Task<bool> SaveAsTemplate(string location)
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         if (!await CheckIfDirectoryAllowed(location)) return false;
         var deployAppFile = Path.Combine(location, _project!.FilesAndFolders.ADTScriptRelativePath);
         if (!await OverwriteProject(deployAppFile)) return false;
@@ -152,7 +152,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     public async Task Close()
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         await CheckIfSaveNeeded(() =>
         {
             _project = null;
@@ -164,14 +164,14 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     public void OpenScript(string script)
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         _project!.DeployApplicationPs1File.Text = script;
         Process(ProjectAction.ReadScript);
     }
 
     public string SaveScript()
     {
-        ArgumentNullException.ThrowIfNull(nameof(_project));
+        ArgumentNullException.ThrowIfNull(_project);
         Process(ProjectAction.WriteScript);
         //write file to save to disk
         _project!.DeployApplicationPs1File.Write();

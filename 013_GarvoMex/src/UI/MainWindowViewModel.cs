@@ -11,6 +11,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Commons;
+using SelraTix.Logging;
 using SelraTix.WinUI.Commons.Automation;
 using SelraTix.WinUI.Commons.Dialogs;
 using SelraTix.WinUI.Commons.Messages;
@@ -123,7 +124,7 @@ internal partial class MainWindowViewModel : ObservableRecipient
             {
                 if (!File.Exists(filePath))
                 {
-                    Logging.Logger.Error($"File \"{filePath}\" does not exist.");
+                    Logger.Error($"File \"{filePath}\" does not exist.");
                     return;
                 }
 
@@ -138,7 +139,7 @@ internal partial class MainWindowViewModel : ObservableRecipient
                 }
                 else
                 {
-                    Logging.Logger.Error($"""
+                    Logger.Error($"""
                                           Unable to load "{filePath}". 
                                           "{extension}" extension is not supported.
                                           """);
@@ -146,7 +147,7 @@ internal partial class MainWindowViewModel : ObservableRecipient
             }
             else
             {
-                Logging.Logger.Error("Invalid command line arguments.");
+                Logger.Error("Invalid command line arguments.");
             }
         }
         else if (argsList.Contains(OpenCommand))
@@ -157,7 +158,7 @@ internal partial class MainWindowViewModel : ObservableRecipient
             {
                 if (!File.Exists(filePath))
                 {
-                    Logging.Logger.Error($"File \"{filePath}\" does not exist.");
+                    Logger.Error($"File \"{filePath}\" does not exist.");
                     return;
                 }
 
@@ -168,7 +169,7 @@ internal partial class MainWindowViewModel : ObservableRecipient
         }
         else if (argsList.Count > 0 && !argsList.Contains(ClearCacheCommand))
         {
-            Logging.Logger.Error("Invalid command line arguments.");
+            Logger.Error("Invalid command line arguments.");
         }
     }
 

@@ -3,7 +3,7 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.Xaml.Interactivity;
 
-using SelraTix.WinUI.Commons;
+using GarvoMex.UI.Helpers;
 
 using Windows.System;
 

@@ -19,7 +19,7 @@ using SelraTix.Package.Helpers;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using Microsoft.UI.Xaml.Controls;
 
 namespace GarvoMex.UI.DigitalSignature;

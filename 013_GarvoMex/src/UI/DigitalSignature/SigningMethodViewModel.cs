@@ -10,7 +10,7 @@ using SelraTix.Commons;
 using SelraTix.Logging;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 
 namespace GarvoMex.UI.DigitalSignature;
 

@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using System.ComponentModel.DataAnnotations;
 
 namespace GarvoMex.UI.General

@@ -13,21 +13,21 @@ public class MainMenuPageHelpers
             name: "SelectedPage",
             propertyType: typeof(MainMenuPageItem),
             ownerType: typeof(MainMenuPageHelpers),
-            typeMetadata: null);
+            defaultMetadata: null);
 
     public static readonly DependencyProperty AuxControlsDataContextProperty =
         DependencyProperty.RegisterAttached(
             name: "AuxControlsDataContext",
             propertyType: typeof(object),
             ownerType: typeof(MainMenuPageHelpers),
-            typeMetadata: null);
+            defaultMetadata: null);
 
     public static readonly DependencyProperty AuxControlsTemplateProperty =
         DependencyProperty.RegisterAttached(
             name: "AuxControlsTemplate",
             propertyType: typeof(DataTemplate),
             ownerType: typeof(MainMenuPageHelpers),
-            typeMetadata: null);
+            defaultMetadata: null);
 
     public static MainMenuPageItem? GetSelectedPage(DependencyObject d) => (MainMenuPageItem?)d.GetValue(SelectedPageProperty);
     public static void SetSelectedPage(DependencyObject d, MainMenuPageItem? value) => d.SetValue(SelectedPageProperty, value);

@@ -39,7 +39,7 @@ namespace GarvoMex.UI.MainMenu {
             };
             _secondaryPages = [];
             if (licenseManager.GetLicense() == null) {
-                _secondaryPages.Add(new(MainMenuPageItemId.GetPro, "Get Pro", "/Assets/NavMenu_GetPro.png", isVisible: false, subPages: null));
+                _secondaryPages.Add(new(MainMenuPageItemId.GetPro, "Get Pro", "/Assets/NavMenu_GetPro.png", subPages: null));
             }
             _secondaryPages.Add(new(MainMenuPageItemId.DigitalSignature, "Digital signature", "/Assets/NavMenu_DigitalSignature.png", subPages: [
                 new(MainMenuPageItemId.Template, null, null, subPages: null),

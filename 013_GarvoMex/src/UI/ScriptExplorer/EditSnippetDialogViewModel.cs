@@ -6,7 +6,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using SelraTix.Commons;
 using GarvoMex.Settings;
 using System.IO;

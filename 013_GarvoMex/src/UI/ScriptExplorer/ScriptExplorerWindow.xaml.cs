@@ -25,7 +25,7 @@ public sealed partial class ScriptExplorerWindow : Window
         SetTitleBar(TitleBar);
 
         var appWindow = AppWindow;
-        var mainWindow = Ioc.Default.GetService<SelraTix.WinUI.Commons.WindowProvider<MainWindow>>().Provide().AppWindow;
+        var mainWindow = Ioc.Default.GetService<WindowProvider<MainWindow>>().Provide().AppWindow;
         var widthPercentage = (int)(mainWindow.Size.Width * 0.7);
         var heightPercentage = (int)(mainWindow.Size.Height * 0.8);
         var newWidth = widthPercentage < DefaultWindowSize.Width ? DefaultWindowSize.Width : widthPercentage;
@@ -33,13 +33,13 @@ public sealed partial class ScriptExplorerWindow : Window
         var xOffset = mainWindow.Position.X + (Math.Abs(mainWindow.Size.Width - newWidth) / 2);
         var yOffset = mainWindow.Position.Y + (Math.Abs(mainWindow.Size.Height - newHeight) / 2);
         appWindow.MoveAndResize(new Windows.Graphics.RectInt32(xOffset, yOffset, newWidth, newHeight));
-        SelraTix.WinUI.Commons.WindowHelpers.SetWidowTitleAndIcon(this, WindowTitle, WindowIcon);
-        SelraTix.WinUI.Commons.WindowHelpers.ConfigureClickableTitleBarElements(
+        Helpers.WindowHelpers.SetWidowTitleAndIcon(appWindow, WindowTitle, WindowIcon);
+        Helpers.WindowHelpers.ConfigureClickableTitleBarElements(
             AppWindow.Id,
             TitleBar,
             SearchTextBox);
 
-        SelraTix.WinUI.Commons.WindowHelpers.ApplyTitleBarActionButtonBackgroundCorrection(appWindow);
+        Helpers.WindowHelpers.ApplyTitleBarActionButtonBackgroundCorrection(appWindow);
 
         ContentFrame.Navigated += ContentFrame_Navigated;
         SearchTextBox.TextChanged += SearchTextBox_TextChanged;

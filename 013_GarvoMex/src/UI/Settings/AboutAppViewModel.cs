@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Licensing;
-using AppInfo = GarvoMex.Base.AppInfo;
 using GarvoMex.Base;
 using GarvoMex.UI.Commands;
 using SelraTix.WinUI.Commons.Dialogs;

@@ -4,7 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Commons;
 using SelraTix.Licensing;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 
 namespace GarvoMex.UI.Settings;
 

@@ -9,7 +9,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.UI.Xaml.Controls;
 using System.ComponentModel.DataAnnotations;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 
 namespace GarvoMex.UI.Settings;
 

@@ -310,3 +310,22 @@ namespace GarvoMex.UI.Settings
         private readonly RegistryKeyDetectionMethodViewModel _registryKeyDetectionMethod;
     }
 }
+
+namespace GarvoMex.UI.Settings
+{
+    /// <summary>
+    /// The settings page: every setting of MwAppSettings, clearing the script editor cache, and the
+    /// about section (licence activation).
+    /// </summary>
+    public sealed partial class SettingsPage : Page
+    {
+        public SettingsPage()
+        {
+            InitializeComponent();
+        }
+
+        internal SettingsPageViewModel ViewModel => ViewModelLocator.Settings;
+
+        internal AboutAppViewModel AboutApp => ViewModelLocator.AboutApp;
+    }
+}

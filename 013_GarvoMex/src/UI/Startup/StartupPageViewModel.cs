@@ -13,16 +13,12 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Licensing;
 using GarvoMex.UI.Messages;
-using GarvoMex.Commands;
-using GarvoMex.Package.Actions;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using GarvoMex.AppDeployToolkit;
 using GarvoMex.Base;
-using GarvoMex.Services.ProjectManager;
 using GarvoMex.UI.Settings;
 using SelraTix.Logging;
-using SelraTix.Tpw;
 using GarvoMex.UI.Templates;
 
 namespace GarvoMex.UI.Startup;

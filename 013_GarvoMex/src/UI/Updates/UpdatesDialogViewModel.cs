@@ -23,6 +23,6 @@ internal partial class UpdatesDialogViewModel : ObservableObject
         await _updatesService.CheckForUpdatesAndNotify(
             _mwAppInfo.ProductName,
             _mwAppInfo.Version,
-            false);
+            isManualCheck);
     }
 }

@@ -5,7 +5,7 @@
  * nothing.
  */
 using SelraTix.Updates;
-using GarvoMex.UI.Dialogs;
+using SelraTix.WinUI.Commons.Dialogs;
 
 namespace GarvoMex.UI.Updates
 {

@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using GarvoMex.AppDeployToolkit;
 using GarvoMex.UI.Helpers;
 using System.ComponentModel.DataAnnotations;

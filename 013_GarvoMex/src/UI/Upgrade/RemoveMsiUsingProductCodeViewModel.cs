@@ -11,7 +11,7 @@ using CommunityToolkit.Mvvm.Input;
 using SelraTix.Database;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 
 using GarvoMex.AppDeployToolkit;
 using GarvoMex.UI.DragAndDrop;

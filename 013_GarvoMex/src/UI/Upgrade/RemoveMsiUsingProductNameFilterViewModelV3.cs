@@ -9,7 +9,7 @@ using System.Collections.Immutable;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Commons;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using static GarvoMex.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
 using System.ComponentModel.DataAnnotations;
 

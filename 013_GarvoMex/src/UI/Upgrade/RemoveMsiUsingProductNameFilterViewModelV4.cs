@@ -12,7 +12,7 @@ using System.ComponentModel.DataAnnotations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Commons;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 
 using GarvoMex.AppDeployToolkit.V4;
 

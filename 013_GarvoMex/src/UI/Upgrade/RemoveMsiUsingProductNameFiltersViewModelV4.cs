@@ -13,7 +13,7 @@ using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using GarvoMex.AppDeployToolkit.V4;
 using GarvoMex.UI.PowerShell;
 

@@ -14,7 +14,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using static GarvoMex.AppDeployToolkit.V4.RemoveMsiUsingProductNameScript;
 using GarvoMex.UI.Helpers;
 using Microsoft.UI.Xaml.Controls;

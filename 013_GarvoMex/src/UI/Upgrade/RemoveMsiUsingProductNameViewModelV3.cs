@@ -8,7 +8,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Database;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Validation;
+using GarvoMex.UI.Validation;
 using GarvoMex.AppDeployToolkit.V3;
 using GarvoMex.UI.DragAndDrop;
 using RemoveMsiUsingProductNameFilterScript = GarvoMex.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
