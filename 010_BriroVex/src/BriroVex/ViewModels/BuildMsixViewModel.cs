@@ -14,7 +14,7 @@ namespace BriroVex.ViewModels
     {
         public BuildMsixViewModel()
         {
-            ValidateCommand = new AsyncCommandDelegate(Validate);
+            ValidateCommand = new AsyncCommandDelegate(ValidateMsix);
         }
 
         public ICommand ValidateCommand { get; }
@@ -28,7 +28,7 @@ namespace BriroVex.ViewModels
             await Task.CompletedTask;
         }
 
-        private async Task Validate()
+        private async Task ValidateMsix()
         {
             MsixValidationViewModel validation = null;
 

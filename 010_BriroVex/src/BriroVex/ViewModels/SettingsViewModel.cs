@@ -14,6 +14,7 @@ using System.Linq;
 using System.IO;
 using System.Collections.Specialized;
 using System.Windows.Input;
+using CompressionLevel = SelraTix.Database.CompressionLevel;
 
 namespace BriroVex.ViewModels
 {

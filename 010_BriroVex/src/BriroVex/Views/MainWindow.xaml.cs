@@ -10,10 +10,7 @@ namespace BriroVex.Views {
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
-    using MahApps.Metro;
     using MahApps.Metro.Controls;
-    using SelraTix.AppLibrary.Commons;
-    using SelraTix.AppLibrary.Commons.Presentation;
     using SelraTix.Commons;
     using SelraTix.Presentation;
     using SelraTix.Shared;

@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace SelraTix.Commons
 {
-    public static class IconExtractor
+    public static partial class IconExtractor
     {
         private const int ResourceTypeIcon = 3;
         private const int ResourceTypeGroupIcon = 14;
