@@ -55,11 +55,11 @@ namespace SelraTix.Support
         /// <summary>
         /// Answers with the address where the licence is renewed.
         /// </summary>
-        public string UpdateUrlApi => Get<string>() ?? "http://localhost:7071/api/GetUpdateURL";
+        public string UpdateUrlApi => Get<string>() ?? "http://127.0.0.1:7073/api/GetUpdateURL";
 
         /// <summary>
         /// Answers with the knowledge articles, a JSON list of AppLibraryKnowledgeArticle.
         /// </summary>
-        public string AppLibraryApi => Get<string>() ?? "http://localhost:7071/api/GetAppLibrary";
+        public string AppLibraryApi => Get<string>() ?? "http://127.0.0.1:7073/api/GetAppLibrary";
     }
 }
