@@ -3,7 +3,9 @@ using SelraTix.Commons;
 using SelraTix.Database;
 using SelraTix.Licensing;
 using SelraTix.Logging;
+using SelraTix.Templates;
 using BriroVex;
+using BriroVex.Config;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.IO;
@@ -23,11 +25,13 @@ namespace BriroVexCL
         {
             CultureInfoExtensions.ConfigureAsInvariant();
             AssemblyInitializer.Initialize(true);
+            DependencyManager.Register(() => new TemplateManager(DependencyManager.Find<MrpAppSettingsConfig>().AppTemplatePath, DependencyManager.Find<MrpAppSettingsConfig>().UserTemplatePath));
             Logger.Configure(Properties.Resources.log4net);
 
             var serviceProvider = new ServiceCollection()
                 .AddSingleton<CommandLineExecutor>()
                 .AddSingleton<ICLCommand, ActivateLicenseCommand>()
+                .AddSingleton<ICLCommand, ApplyTemplateCommand>()
                 .AddSingleton<ICLCommand, CaptureSnapshotsCommand>()
                 .AddSingleton<ICLCommand, DisableUpdatesCommand>()
                 .AddSingleton<ICLCommand, HelpCommand>()

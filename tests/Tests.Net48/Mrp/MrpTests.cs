@@ -19,6 +19,12 @@ namespace Tests.Mrp
     [Collection("BriroVex")]
     public class MrpTests : Program
     {
+        public MrpTests()
+        {
+            // %AppData% in a temp folder, WindowState loadable
+            Assert.True(Directory.Exists(BriroVexEnv.Dir));
+        }
+
         private static string Run(Action run)
         {
             var output = new StringWriter();
@@ -37,7 +43,6 @@ namespace Tests.Mrp
 
         private string Mrp(string commandLine)
         {
-            Assert.NotNull(BriroVexEnv.Dir);
             return Run(() => Execute(commandLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)));
         }
 
@@ -46,10 +51,9 @@ namespace Tests.Mrp
         /// </summary>
         private static string Licensed(params string[] args)
         {
-            Assert.NotNull(BriroVexEnv.Dir);
             AssemblyInitializer.Initialize(true);
             Logger.Configure((byte[])new ResourceManager("BriroVexCL.Properties.Resources", typeof(Program).Assembly).GetObject("log4net"));
-            var executor = new CommandLineExecutor(new ICLCommand[] { new ActivateLicenseCommand(), new CaptureSnapshotsCommand(), new DisableUpdatesCommand(), new HelpCommand() });
+            var executor = new CommandLineExecutor(new ICLCommand[] { new ActivateLicenseCommand(), new ApplyTemplateCommand(), new CaptureSnapshotsCommand(), new DisableUpdatesCommand(), new HelpCommand() });
             return Run(() => executor.Execute(args));
         }
 

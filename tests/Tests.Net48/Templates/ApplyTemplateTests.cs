@@ -1,5 +1,5 @@
+using BriroVexCL;
 using Microsoft.Deployment.WindowsInstaller;
-using SelraTix.CLBase;
 using SelraTix.Commons;
 using SelraTix.Database;
 using SelraTix.Templates;
@@ -11,8 +11,6 @@ using Xunit;
 namespace Tests.Templates
 {
     // mrp applyTemplate behind the licence check: templates from the template folders applied to an MSI or into an MST.
-    // ApplyTemplate does what ApplyTemplateCommand.Execute does; it stands in for the command until mrp compiles it
-    // (it needs SelraTix.Shared), then becomes new ApplyTemplateCommand().Execute(args).
     public class ApplyTemplateTests : IDisposable
     {
         private const string Changed = "ARPNOREPAIR=1|ProductName=Selra Pro|a=1|b=5";
@@ -76,27 +74,7 @@ namespace Tests.Templates
 
         private static void ApplyTemplate(params string[] args)
         {
-            var names = args.Skip(1).TakeWhile(arg => !arg.StartsWith("-"));
-            var templates = names.Select(name => DependencyManager.Find<TemplateManager>().Templates.FirstOrDefault(t => t.TemplateName == name)
-                ?? throw new UnsupportedCLArgException("Failed to locate template with name \"" + name + "\"")).ToList();
-            string msi = args[Array.IndexOf(args, "-MsiPath") + 1], mst = args.Contains("-MstPath") ? args[Array.IndexOf(args, "-MstPath") + 1] : null;
-            MsiDatabaseManager.OpenDatabase(msi);
-            bool newTransform = mst != null && !File.Exists(mst);
-            if (mst != null && newTransform)
-            {
-                MsiDatabaseManager.GetDatabase().CreateNewTransform(mst, true);
-            }
-            else if (mst != null)
-            {
-                MsiDatabaseManager.GetDatabase().ApplyTransform(mst, true);
-            }
-            templates.ForEach(DependencyManager.Find<TemplateService>().ApplyTemplate);
-            if (!MsiDatabaseManager.GetDatabase().HasPendingChanges && newTransform)
-            {
-                throw new Exception("Failed to generate transform. No changes identified after applying templates");
-            }
-            MsiDatabaseManager.GetDatabase().Save();
-            MsiDatabaseManager.CloseDatabase();
+            new ApplyTemplateCommand().Execute(args);
         }
 
         [Theory]
