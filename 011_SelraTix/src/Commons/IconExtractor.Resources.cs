@@ -174,7 +174,7 @@ namespace SelraTix.Commons
                 foreach (var resource in Children(typeDirectory.Value))
                 {
                     var language = Children(resource.Offset).First();
-                    var data = _root + language.Offset;
+                    var data = language.Offset;
                     var bytes = new byte[BitConverter.ToUInt32(_pe, data + 4)];
                     Array.Copy(_pe, Offset(BitConverter.ToUInt32(_pe, data)), bytes, 0, bytes.Length);
                     entries.Add(new ResourceEntry { Id = resource.Id, Data = bytes });

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
 using System.Reflection;
@@ -71,6 +72,26 @@ namespace Tests.BriroVexGui
             var cabName = typeof(BuildMsiViewModel).GetMethod("CreateCabName", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { method });
 
             Assert.Equal(expected, cabName);
+        }
+
+        /// <summary>
+        /// Change icon reads the icon groups of a program (here one that the test SDK brings) as
+        /// .ico files: the first holds the 256-pixel image; there is no hundredth.
+        /// </summary>
+        [Fact]
+        public void IconGroupsOfAProgramComeOutAsIcoFiles()
+        {
+            var packages = Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
+            var exe = Path.Combine(packages, "microsoft.codecoverage", "18.0.1", "build", "netstandard2.0", "CodeCoverage", "CodeCoverage.exe");
+
+            using (var ico = IconExtractor.ExtractIconAsStream(exe, 0))
+            using (var png = IconExtractor.ExtractIconAsStream(ico))
+            {
+                var header = new byte[24];
+                png.Read(header, 0, 24);
+                Assert.Equal(256, header[18] << 8 | header[19]);
+            }
+            Assert.Null(IconExtractor.ExtractIconAsStream(exe, 99));
         }
     }
 }
