@@ -32,9 +32,11 @@ namespace BriroVexCL
                 .AddSingleton<CommandLineExecutor>()
                 .AddSingleton<ICLCommand, ActivateLicenseCommand>()
                 .AddSingleton<ICLCommand, ApplyTemplateCommand>()
+                .AddSingleton<ICLCommand, BuildMsiCommand>()
                 .AddSingleton<ICLCommand, CaptureSnapshotsCommand>()
                 .AddSingleton<ICLCommand, DisableUpdatesCommand>()
                 .AddSingleton<ICLCommand, HelpCommand>()
+                .AddSingleton<ICLCommand, MsixValidateCommand>()
                 .BuildServiceProvider();
 
             try

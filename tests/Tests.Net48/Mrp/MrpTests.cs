@@ -1,14 +1,19 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Resources;
 using BriroVex;
 using BriroVex.Config;
 using BriroVexCL;
+using Database = Microsoft.Deployment.WindowsInstaller.Database;
+using Microsoft.Win32;
+using ProtoBuf;
 using SelraTix.CLBase;
 using SelraTix.Commons;
 using SelraTix.Logging;
 using Tests.BriroVex;
 using Xunit;
+using S = Tests.BriroVex.SnapshotDiffTests;
 
 namespace Tests.Mrp
 {
@@ -53,7 +58,7 @@ namespace Tests.Mrp
         {
             AssemblyInitializer.Initialize(true);
             Logger.Configure((byte[])new ResourceManager("BriroVexCL.Properties.Resources", typeof(Program).Assembly).GetObject("log4net"));
-            var executor = new CommandLineExecutor(new ICLCommand[] { new ActivateLicenseCommand(), new ApplyTemplateCommand(), new CaptureSnapshotsCommand(), new DisableUpdatesCommand(), new HelpCommand() });
+            var executor = new CommandLineExecutor(new ICLCommand[] { new ActivateLicenseCommand(), new ApplyTemplateCommand(), new BuildMsiCommand(), new CaptureSnapshotsCommand(), new DisableUpdatesCommand(), new HelpCommand(), new MsixValidateCommand() });
             return Run(() => executor.Execute(args));
         }
 
@@ -98,11 +103,54 @@ namespace Tests.Mrp
             Assert.True(Directory.Exists(Path.GetDirectoryName(path)));
         }
 
+        /// <summary>
+        /// Two snapshots (plain protobuf, as mrp reads first), before and after App\a.txt and a key, and an MSI path.
+        /// </summary>
+        private static object[] Snapshots()
+        {
+            Directory.CreateDirectory(Path.Combine(BriroVexEnv.Dir, "App"));
+            File.WriteAllText(Path.Combine(BriroVexEnv.Dir, "App", "a.txt"), "a");
+            var snapshots = new[] { S.Snap(), S.Snap(S.File(BriroVexEnv.Win("App"), 1, true), S.File(BriroVexEnv.Win("App", "a.txt"), 1), S.Reg(@"HKEY_LOCAL_MACHINE\SOFTWARE\Vendor\App", ("v", RegistryValueKind.String, "1"))) };
+            return snapshots.Select((snapshot, i) =>
+            {
+                var path = Path.Combine(BriroVexEnv.Dir, i + ".mrps");
+                using (var file = File.Create(path)) Serializer.Serialize(file, snapshot);
+                return (object)path;
+            }).Concat(new[] { Path.Combine(BriroVexEnv.Dir, "out", "App.msi") }).ToArray();
+        }
+
+        [Fact]
+        public void BuildMakesAnMsiOfWhatTheSecondSnapshotAdds()
+        {
+            var paths = Snapshots();
+            Assert.Contains("Build completed successfully", Licensed(string.Format("build -FirstSnapshot {0} -SecondSnapshot {1} -outside -x64 -Compression max -CabSize 1 -MsiPath {2}", paths).Split(' ')));
+
+            using (var db = new Database((string)paths[2]))
+            {
+                Assert.Equal(new[] { "a.txt" }, db.ExecuteStringQuery("SELECT `FileName` FROM `File`"));
+                Assert.Equal(new[] { @"SOFTWARE\Vendor\App", "v", "1" }, db.ExecuteStringQuery("SELECT `Key`, `Name`, `Value` FROM `Registry`"));
+                Assert.Equal(new[] { "Disk.cab" }, db.ExecuteStringQuery("SELECT `Cabinet` FROM `Media`"));
+            }
+            Assert.True(File.Exists(Path.Combine(BriroVexEnv.Dir, "out", "Disk.cab")));
+        }
+
+        [Fact]
+        public void MsixValidateStopsAtTheRulesThatCannotBeLoadedHere()
+        {
+            var paths = Snapshots();
+            var csv = Path.Combine(BriroVexEnv.Dir, "out", "results.csv");
+
+            Assert.Contains("Validation will not be executed.", Licensed("msixValidate", "-FirstSnapshot", (string)paths[0], "-SecondSnapshot", (string)paths[1], "-OutputPath", csv));
+            Assert.False(File.Exists(csv));
+        }
+
         [Theory]
         [InlineData("bogus", "Unsupported command \"bogus\".")]
+        [InlineData("build -FirstSnapshot {0} -inside -x86", "-SecondSnapshot argument is missing")]
+        [InlineData("build -FirstSnapshot {0} -SecondSnapshot {1} -inside -x86 -Compression huge", "Unsupported compression level specified. Allowed values are none, min, normal, max.")]
         public void RefusesWrongCommandLines(string commandLine, string message)
         {
-            Assert.Equal(message, Assert.Throws<UnsupportedCLArgException>(() => Licensed(commandLine.Split(' '))).Message);
+            Assert.Equal(message, Assert.Throws<UnsupportedCLArgException>(() => Licensed(string.Format(commandLine, Snapshots()).Split(' '))).Message);
         }
     }
 }
