@@ -150,23 +150,23 @@ public class RepairScript : MainPhaseScript
     }
 }
 
-public class PostInstallScript : PhaseScript
+public class PostInstallScript : PostPhaseScript
 {
-    public PostInstallScript(RootFragment psFile) : base(psFile, "POST-INSTALLATION", "Post-Install")
+    public PostInstallScript(RootFragment psFile, AdtVersion version) : base(psFile, version, "POST-INSTALLATION", "Post-Install")
     {
     }
 }
 
-public class PostUninstallScript : PhaseScript
+public class PostUninstallScript : PostPhaseScript
 {
-    public PostUninstallScript(RootFragment psFile) : base(psFile, "POST-UNINSTALLATION", "Post-Uninstall")
+    public PostUninstallScript(RootFragment psFile, AdtVersion version) : base(psFile, version, "POST-UNINSTALLATION", "Post-Uninstall")
     {
     }
 }
 
-public class PostRepairScript : PhaseScript
+public class PostRepairScript : PostPhaseScript
 {
-    public PostRepairScript(RootFragment psFile) : base(psFile, "POST-REPAIR", "Post-Repair")
+    public PostRepairScript(RootFragment psFile, AdtVersion version) : base(psFile, version, "POST-REPAIR", "Post-Repair")
     {
     }
 }

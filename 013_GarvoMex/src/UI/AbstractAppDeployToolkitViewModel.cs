@@ -150,11 +150,10 @@ public abstract class AbstractAppDeployToolkitViewModel : ObservableRecipient, I
                 IsV4Project = args.Project.MajorVersion == AdtVersion.V4;
 
                 // Determine if the project is v4.1 of greater
-                IsV41Project = args.Project.Version.Major >= 4 && args.Project.Version.Minor >= 1;
+                IsV41Project = args.Project.Version >= new Version(4, 1);
 
                 // Determine if the project is v4.1.4 beta of greater
-                IsV414Project =
-                    args.Project.Version.Major >= 4 && args.Project.Version.Minor >= 1 && args.Project.Version.Build >= 4;
+                IsV414Project = args.Project.Version >= new Version(4, 1, 4);
 
                 // Do we have to load?
                 if (IsEditable)

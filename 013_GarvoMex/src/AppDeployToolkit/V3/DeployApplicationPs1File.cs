@@ -15,15 +15,15 @@ namespace GarvoMex.AppDeployToolkit.V3
 
             this.PreInstall = new PreInstallScript(psFile);
             this.Install = new InstallScript(psFile, ps1FileFragmentBuilder);
-            this.PostInstall = new PostInstallScript(psFile);
+            this.PostInstall = new PostInstallScript(psFile, AdtVersion.V3);
 
             this.PreUninstall = new PreUninstallScript(psFile);
             this.Uninstall = new UninstallScript(psFile, ps1FileFragmentBuilder);
-            this.PostUninstall = new PostUninstallScript(psFile);
+            this.PostUninstall = new PostUninstallScript(psFile, AdtVersion.V3);
 
             this.PreRepair = new PreRepairScript(psFile);
             this.Repair = new RepairScript(psFile, ps1FileFragmentBuilder);
-            this.PostRepair = new PostRepairScript(psFile);
+            this.PostRepair = new PostRepairScript(psFile, AdtVersion.V3);
         }
     }
 }

@@ -8,6 +8,12 @@
  * option also has an Enabled flag read from the config, file and colour pickers use the injected
  * dialog manager, and script read and write actions skip the page.
  */
+using System.Collections.Immutable;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using SelraTix.WinUI.Commons.Dialogs;
+using GarvoMex.AppDeployToolkit;
+
 namespace GarvoMex.UI.Config
 {
     internal partial class ConfigPageViewModel(IDialogManager dialogManager) : AbstractAppDeployToolkitViewModel

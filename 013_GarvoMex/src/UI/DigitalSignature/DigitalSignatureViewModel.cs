@@ -15,7 +15,6 @@ using SelraTix.Commons.Config;
 using SelraTix.Licensing;
 using SelraTix.Logging;
 using SelraTix.Package;
-using SelraTix.Package.Helpers;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;

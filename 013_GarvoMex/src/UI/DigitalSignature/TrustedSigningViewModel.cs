@@ -12,8 +12,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using SelraTix.Commons;
 using SelraTix.Logging;
 using SelraTix.Package;
-using SelraTix.Package.Helpers;
-using SelraTix.Package.Serialization;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
 

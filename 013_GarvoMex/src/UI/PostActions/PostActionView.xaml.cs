@@ -4,7 +4,6 @@
  * DataContext, and ActionVerb is inserted into the description text.
  */
 using CommunityToolkit.WinUI.Controls;
-using GarvoMex.UI.ViewModels.PostActions;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;

@@ -13,9 +13,9 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Commons;
 using GarvoMex.AppDeployToolkit;
+using SelraTix.Package;
 using IAdtSessionVariables = GarvoMex.AppDeployToolkit.V41.IAdtSessionVariables;
 using GarvoMex.UI.Messages;
-using GarvoMex.UI.PackageProject;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace GarvoMex.UI.PreActions;

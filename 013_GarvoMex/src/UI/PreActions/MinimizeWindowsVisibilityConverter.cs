@@ -9,8 +9,6 @@ using GarvoMex.AppDeployToolkit;
 
 namespace GarvoMex.UI.PreActions
 {
-    [global::WinRT.WinRTRuntimeClassName("Microsoft.UI.Xaml.Data.IValueConverter")]
-    [global::WinRT.WinRTExposedType(typeof(global::WinRT.GarvoMexVtableClasses.GarvoMex_UI_PreActions_MinimizeWindowsVisibilityConverterWinRTTypeDetails))]
     internal class MinimizeWindowsVisibilityConverter : Microsoft.UI.Xaml.Data.IValueConverter
     {
         private static readonly BoolToVisibilityConverter BoolToVisibilityConverter = new();

@@ -7,7 +7,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.UI.Xaml.Controls;
-using GarvoMex.Settings;
 using GarvoMex.Snippets;
 using GarvoMex.UI.Settings;
 using SelraTix.Commons;

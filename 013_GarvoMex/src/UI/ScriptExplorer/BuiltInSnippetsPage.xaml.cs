@@ -2,7 +2,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
-using GarvoMex.Settings;
 using SelraTix.WinUI.Commons.Dialogs;
 
 namespace GarvoMex.UI.ScriptExplorer;

@@ -1,11 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using GarvoMex.Settings;
 using GarvoMex.Snippets;
-using GarvoMex.Datatypes;
 using System.Linq.Expressions;
-using GarvoMex.Scripting;
 using Microsoft.UI.Xaml.Controls;
 using GarvoMex.UI.Settings;
 using System.Runtime.CompilerServices;

@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using GarvoMex.UI.Validation;
 using SelraTix.Commons;
-using GarvoMex.Settings;
 using System.IO;
 
 namespace GarvoMex.UI.ScriptExplorer;

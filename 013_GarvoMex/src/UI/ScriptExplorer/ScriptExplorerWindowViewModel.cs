@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using GarvoMex.Contracts;
 using System.Collections.Generic;
 
 namespace GarvoMex.UI.ScriptExplorer;
@@ -32,6 +31,6 @@ internal partial class ScriptExplorerWindowViewModel : ObservableObject
 
     public void SelectQuickActionTab()
     {
-        SelectedTab = 2;
+        SelectedTab = 0;
     }
 }

@@ -41,7 +41,7 @@ internal partial class UISnippet : ObservableObject
 
         set
         {
-            _snippet.Prefix = value?.Split(Environment.NewLine);
+            _snippet.Prefix = value?.Split(PrefixSeparator);
 
             OnPropertyChanged(nameof(Prefix));
             OnPropertyChanged(nameof(Display));

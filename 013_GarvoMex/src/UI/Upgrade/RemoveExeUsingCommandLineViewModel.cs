@@ -37,7 +37,13 @@ internal partial class RemoveExeUsingCommandLineViewModel
     }
 
     private RemoveExeUsingCommandLineViewModel(RemoveExeUsingCommandLineViewModel self) : base(self)
-    { }
+    {
+        ProductName = self.ProductName;
+        ProductVersion = self.ProductVersion;
+        FullPathToUninstallExe = self.FullPathToUninstallExe;
+        Arguments = self.Arguments;
+        ContinueOnError = self.ContinueOnError;
+    }
 
     public override string Name => $"{ProductName} | {ProductVersion}";
 

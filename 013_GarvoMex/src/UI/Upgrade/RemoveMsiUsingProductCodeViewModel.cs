@@ -50,7 +50,13 @@ internal partial class RemoveMsiUsingProductCodeViewModel
     }
 
     private RemoveMsiUsingProductCodeViewModel(RemoveMsiUsingProductCodeViewModel self) : base(self)
-    { }
+    {
+        ProductName = self.ProductName;
+        ProductVersion = self.ProductVersion;
+        ProductCode = self.ProductCode;
+        UninstallParameters = self.UninstallParameters;
+        ContinueOnError = self.ContinueOnError;
+    }
 
     public override string Name => $"{ProductName} | {ProductVersion}";
 

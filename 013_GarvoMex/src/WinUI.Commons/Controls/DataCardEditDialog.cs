@@ -37,13 +37,18 @@ public sealed class DataCardEditDialog : UserControl
                 new Binding { Source = viewModel, Path = new PropertyPath(nameof(errors.HasErrors)) });
         }
 
+        if (viewModel.GetType().GetCustomAttribute<DataCardMetadataAttribute>() is { } classMetadata && !double.IsNaN(classMetadata.EditDialogWidth))
+        {
+            DialogHelper.SetWidth(this, classMetadata.EditDialogWidth);
+        }
+
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
         {
             var metadata = property.GetCustomAttribute<DataCardMetadataAttribute>()
                 ?? viewModel.GetType().GetField("_" + char.ToLowerInvariant(property.Name[0]) + property.Name[1..], flags)
                     ?.GetCustomAttribute<DataCardMetadataAttribute>();
-            if (metadata == null || !metadata.IsEditable || !property.CanWrite)
+            if (metadata == null || (!metadata.IsEditable && metadata.ItemSource == null) || !property.CanWrite)
             {
                 continue;
             }
@@ -63,7 +68,7 @@ public sealed class DataCardEditDialog : UserControl
             }
             else if (metadata.ItemSource != null)
             {
-                var comboBox = new ComboBox { Header = metadata.Name, DisplayMemberPath = metadata.DisplayMemberPath, HorizontalAlignment = HorizontalAlignment.Stretch };
+                var comboBox = new ComboBox { Header = metadata.Name, DisplayMemberPath = metadata.DisplayMemberPath, HorizontalAlignment = HorizontalAlignment.Stretch, IsEditable = metadata.IsEditable };
                 comboBox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding { Source = viewModel, Path = new PropertyPath(metadata.ItemSource) });
                 comboBox.SetBinding(Microsoft.UI.Xaml.Controls.Primitives.Selector.SelectedItemProperty, binding);
                 editor = comboBox;
@@ -89,6 +94,14 @@ public sealed class DataCardEditDialog : UserControl
 
             ToolTipService.SetToolTip(editor, metadata.Description);
             _panel.Children.Add(editor);
+
+            if (metadata.Unwrap)
+            {
+                // The chosen value's own fields follow it (a signing method's settings).
+                var inner = new DataCardEditDialog();
+                inner.SetBinding(DataContextProperty, new Binding { Source = viewModel, Path = new PropertyPath(property.Name) });
+                _panel.Children.Add(inner);
+            }
         }
     }
 }

@@ -2,9 +2,9 @@ namespace SelraTix.WinUI.Commons.Controls;
 
 /// <summary>
 /// How a view model's value shows on a data card and in its edit dialog (DataCardEditDialog).
-/// On the property or on the field behind an [ObservableProperty].
+/// On the property or on the field behind an [ObservableProperty] (on the class: the dialog's width).
 /// </summary>
-[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field)]
 public class DataCardMetadataAttribute : Attribute
 {
     public string Name { get; set; }

@@ -1,9 +1,6 @@
 using GarvoMex.UI.Behaviors;
 using GarvoMex.UI.Commands;
 using SelraTix.WinUI.Commons.Dialogs;
-using GarvoMex.UI.Extensions;
-using GarvoMex.UI.PowerShell.Models;
-using GarvoMex.UI.Sections;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
