@@ -7,6 +7,9 @@ internal class WindowProvider<[DynamicallyAccessedMembers(DynamicallyAccessedMem
 {
     private T? _window;
 
+    /// <summary>The window if it is open, without making one.</summary>
+    public T? Current => _window;
+
     public virtual T Provide()
     {
         if (_window is null)

@@ -13,6 +13,9 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.WinUI.Commons.Dialogs;
 using GarvoMex.AppDeployToolkit;
+using Microsoft.UI.Xaml.Controls;
+using SelraTix.Commons;
+using Windows.Storage;
 
 namespace GarvoMex.UI.Config
 {

@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.Licensing;
 using SelraTix.Signature;
+using SelraTix.WinTrust;
 using SelraTix.WinUI.Commons.Dialogs;
 using GarvoMex.UI.Help;
 using GarvoMex.UI.MainMenu;

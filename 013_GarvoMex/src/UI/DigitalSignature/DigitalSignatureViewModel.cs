@@ -15,6 +15,7 @@ using SelraTix.Commons.Config;
 using SelraTix.Licensing;
 using SelraTix.Logging;
 using SelraTix.Package;
+using SelraTix.Package.Helpers;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Dialogs;

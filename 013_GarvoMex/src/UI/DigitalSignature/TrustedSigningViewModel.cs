@@ -12,6 +12,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using SelraTix.Commons;
 using SelraTix.Logging;
 using SelraTix.Package;
+using SelraTix.Package.Helpers;
+using SelraTix.Package.Serialization;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
 

@@ -587,11 +587,11 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
             {
                 if (!_configPageViewModel.Toolkit_RequireAdmin && DetectionKey.StartsWith("HKLM"))
                 {
-                    DetectionKey = "HKCU" + DetectionKey.AsSpan(4);
+                    DetectionKey = string.Concat("HKCU", DetectionKey.AsSpan(4));
                 }
                 else if (_configPageViewModel.Toolkit_RequireAdmin && DetectionKey.StartsWith("HKCU"))
                 {
-                    DetectionKey = "HKLM" + DetectionKey.AsSpan(4);
+                    DetectionKey = string.Concat("HKLM", DetectionKey.AsSpan(4));
                 }
             }
         }

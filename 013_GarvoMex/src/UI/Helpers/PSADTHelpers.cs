@@ -62,7 +62,7 @@ internal static class PSADTHelpers
                 var g = Convert.ToByte(hex[2..4], 16);
                 var b = Convert.ToByte(hex[4..6], 16);
 
-                return Windows.UI.Color.FromArgb(alpha: 0xff, r, g, b);
+                return Windows.UI.Color.FromArgb(0xff, r, g, b);
             }
 
             if (hex.Length == 8)

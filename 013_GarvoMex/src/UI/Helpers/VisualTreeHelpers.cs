@@ -91,4 +91,17 @@ internal class VisualTreeHelpers
 			}
 		}
 	}
+
+	/// <summary>
+	/// The app's window (the main window or the script explorer) that shows the element, or null.
+	/// </summary>
+	public static Window? FindHostWindow(UIElement element)
+	{
+		Window?[] windows =
+		[
+			App.Window,
+			CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetService<WindowProvider<ScriptExplorer.ScriptExplorerWindow>>()?.Current,
+		];
+		return windows.FirstOrDefault(window => window?.Content?.XamlRoot is { } root && root == element.XamlRoot);
+	}
 }

@@ -5,6 +5,7 @@ using SelraTix.Commons;
 using SelraTix.Logging;
 using SelraTix.WinUI.Commons.Dialogs;
 using GarvoMex.UI.ScriptEditor;
+using GarvoMex.UI.Helpers;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.WinUI;
 using SelraTix.WinUI.Commons;
