@@ -86,6 +86,8 @@ namespace Tests.GarvoMex
             prompt.CustomMessageText = "first";
             prompt.CustomMessageText = "It's $0 `n";
             script.PreUninstall.ShowInstallProgressCommand.ShowInstallationProgress = false;
+            script.PostInstall.ShowInstallPromptCommand.ShowCustomMessage = true;
+            script.PostInstall.ShowInstallPromptCommand.CustomMessageText = "Installed";
 
             // One upgrade action of each kind
             var upgrade = script.PreInstall.Upgrade;
@@ -159,6 +161,8 @@ namespace Tests.GarvoMex
             Assert.Equal("It's $0 `n", script.PreInstall.ShowInstallPromptCommand.CustomMessageText);
             Assert.True(script.PreInstall.ShowInstallProgressCommand.ShowInstallationProgress);
             Assert.False(script.PreUninstall.ShowInstallProgressCommand.ShowInstallationProgress);
+            Assert.Equal((true, "Installed"), (script.PostInstall.ShowInstallPromptCommand.ShowCustomMessage, script.PostInstall.ShowInstallPromptCommand.CustomMessageText));
+            Assert.False(script.PostUninstall.ShowInstallPromptCommand.ShowCustomMessage);
 
             var actions = script.PreInstall.Upgrade.Actions;
             Assert.Equal(3, actions.Count);
