@@ -15,7 +15,7 @@ public class DropFilesHelper
         "AllowDrop",
         typeof(bool),
         typeof(DropFilesHelper),
-        new PropertyMetadata(null, OnCommandChanged));
+        new PropertyMetadata(false, OnCommandChanged));
 
     public static bool GetAllowDrop(DependencyObject d)
     {

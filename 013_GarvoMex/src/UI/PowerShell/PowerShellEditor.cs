@@ -29,7 +29,7 @@ namespace GarvoMex.UI.PowerShell
         public static readonly DependencyProperty SnippetsProperty = DependencyProperty.Register("Snippets", typeof(string), typeof(PowerShellEditor), new PropertyMetadata(null, OnSnippetsChanged));
         public static readonly DependencyProperty SettingsProperty = DependencyProperty.Register("Settings", typeof(string), typeof(PowerShellEditor), null);
         public static readonly DependencyProperty StorageIdProperty = DependencyProperty.Register("StorageId", typeof(string), typeof(PowerShellEditor), new PropertyMetadata(null, OnStorageIdChanged));
-        public static readonly DependencyProperty UsePSESProperty = DependencyProperty.Register("UsePSES", typeof(bool), typeof(PowerShellEditor), new PropertyMetadata(null, OnUsePSESChanged));
+        public static readonly DependencyProperty UsePSESProperty = DependencyProperty.Register("UsePSES", typeof(bool), typeof(PowerShellEditor), new PropertyMetadata(false, OnUsePSESChanged));
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(PowerShellEditor), new PropertyMetadata(null, OnTextChanged));
         public static readonly DependencyProperty EnableMinimapProperty = DependencyProperty.Register("EnableMinimap", typeof(bool), typeof(PowerShellEditor), new PropertyMetadata(false));
 
