@@ -37,6 +37,8 @@ using GarvoMex.UI.PreActions;
 using GarvoMex.UI.Progress;
 using GarvoMex.UI.TitleBar;
 using GarvoMex.UI.Upgrade;
+using GarvoMex.UI.Updates;
+using SelraTix.Updates;
 using SelraTix.Logging;
 
 namespace GarvoMex;
@@ -173,6 +175,9 @@ public partial class App : Application
             .AddSingleton<IProjectActionProcessor>(p => p.GetService<PowerShellEditorWorkspaceViewModel>())
             .AddSingleton<SettingsPageViewModel>()
             .AddSingleton<AboutAppViewModel>()
+            .AddSingleton<IUpdatesNotificationManager, UpdatesNotificationManager>()
+            .AddSingleton<UpdatesService>(p => new UpdatesService(p.GetService<IUpdatesNotificationManager>(), MwResources.UpdatesServerUrl))
+            .AddSingleton<UpdatesDialogViewModel>()
             .AddSingleton<ScriptExplorerWindowViewModel>()
             .AddSingleton<BuiltInSnippetsPageViewModel>()
             .AddSingleton<ISearchableScriptExplorerViewModel>(p => p.GetService<BuiltInSnippetsPageViewModel>())
@@ -237,6 +242,8 @@ public partial class App : Application
         WindowStartupPositionManager.Setup(Window, settings);
 
         Ioc.Default.GetService<ITelemetryProvider>().SendEvent(new MwLaunchEvent(appInfo, licenseManager.GetLicense()));
+
+        await Ioc.Default.GetService<UpdatesDialogViewModel>().CheckForUpdatesCommand.ExecuteAsync(false);
     }
 
     private void App_UnhandledException(object sender, Microsoft.UI.Xaml.UnhandledExceptionEventArgs e)

@@ -76,5 +76,14 @@ namespace GarvoMex.Resources {
                 return ResourceManager.GetString("TelementryControlUrl", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the update server URL.
+        /// </summary>
+        internal static string UpdatesServerUrl {
+            get {
+                return ResourceManager.GetString("UpdatesServerUrl", resourceCulture);
+            }
+        }
     }
 }

@@ -14,6 +14,7 @@ using GarvoMex.UI.Startup;
 using GarvoMex.UI.Templates;
 using GarvoMex.UI.TitleBar;
 using GarvoMex.UI.Upgrade;
+using GarvoMex.UI.Updates;
 
 namespace GarvoMex.UI;
 
@@ -31,6 +32,8 @@ internal static class ViewModelLocator
     public static SettingsPageViewModel Settings => Ioc.Default.GetRequiredService<SettingsPageViewModel>();
 
     public static AboutAppViewModel AboutApp => Ioc.Default.GetRequiredService<AboutAppViewModel>();
+
+    public static UpdatesDialogViewModel Updates => Ioc.Default.GetRequiredService<UpdatesDialogViewModel>();
 
     public static GeneralPageViewModel General => Ioc.Default.GetRequiredService<GeneralPageViewModel>();
 

@@ -327,5 +327,7 @@ namespace GarvoMex.UI.Settings
         internal SettingsPageViewModel ViewModel => ViewModelLocator.Settings;
 
         internal AboutAppViewModel AboutApp => ViewModelLocator.AboutApp;
+
+        internal GarvoMex.UI.Updates.UpdatesDialogViewModel Updates => ViewModelLocator.Updates;
     }
 }
