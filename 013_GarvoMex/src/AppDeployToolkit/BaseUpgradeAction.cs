@@ -64,7 +64,7 @@ public abstract class BaseUpgradeAction : IUpgradeAction
         _readBody = BuildBody();
     }
 
-    protected static string Quote(string value) => "'" + ScriptUtils.EscapeString(value ?? string.Empty, "'") + "'";
+    protected static string Quote(string value) => ScriptUtils.Quote(value);
 
     protected static string DoubleQuote(string value) => "\"" + ScriptUtils.EscapeString(value ?? string.Empty, "\"") + "\"";
 

@@ -157,6 +157,11 @@ internal static class ScriptUtils
         return text;
     }
 
+    /// <summary>
+    /// The value as a single-quoted PowerShell string.
+    /// </summary>
+    public static string Quote(string value) => "'" + EscapeString(value ?? string.Empty, "'") + "'";
+
     public static string EncloseString(string str, string quotes)
     {
         return str.IsEmpty() ? str : quotes + str + quotes;

@@ -17,7 +17,7 @@ internal class MsiExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
 
     public string BuildUninstallCommand(string filePath, AdtVersion version)
     {
-        string productCode = Quote(MsiDatabaseManager.GetDatabase().FindTable("Property")?.FindRows()
+        string productCode = ScriptUtils.Quote(MsiDatabaseManager.GetDatabase().FindTable("Property")?.FindRows()
             .Where("Property", "ProductCode").GetSingleResult()?["Value"].ValueAsString());
         return version == AdtVersion.V4
             ? $"Start-ADTMsiProcess -Action Uninstall -ProductCode {productCode}"
@@ -44,14 +44,9 @@ internal class MsiExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
     /// </summary>
     internal static string BuildFileCommand(string action, string msiPath, string mstPath, AdtVersion version)
     {
-        string msi = Quote(Path.GetFileName(msiPath));
+        string msi = ScriptUtils.Quote(Path.GetFileName(msiPath));
         return version == AdtVersion.V4
-            ? $"Start-ADTMsiProcess -Action {action} -FilePath {msi}" + (mstPath == null ? "" : $" -Transforms {Quote(Path.GetFileName(mstPath))}")
-            : $"Execute-MSI -Action '{action}' -Path {msi}" + (mstPath == null ? "" : $" -Transform {Quote(Path.GetFileName(mstPath))}");
-    }
-
-    private static string Quote(string value)
-    {
-        return "'" + value?.Replace("'", "''") + "'";
+            ? $"Start-ADTMsiProcess -Action {action} -FilePath {msi}" + (mstPath == null ? "" : $" -Transforms {ScriptUtils.Quote(Path.GetFileName(mstPath))}")
+            : $"Execute-MSI -Action '{action}' -Path {msi}" + (mstPath == null ? "" : $" -Transform {ScriptUtils.Quote(Path.GetFileName(mstPath))}");
     }
 }

@@ -42,7 +42,7 @@ internal class MsixExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuil
     internal static string BuildAddCommand(string filePath, AdtVersion version)
     {
         string filesDirectory = version == AdtVersion.V4 ? "$adtSession.DirFiles" : "$dirFiles";
-        return $"Add-AppxPackage -Path (Join-Path -Path {filesDirectory} -ChildPath {Quote(Path.GetFileName(filePath))})";
+        return $"Add-AppxPackage -Path (Join-Path -Path {filesDirectory} -ChildPath {ScriptUtils.Quote(Path.GetFileName(filePath))})";
     }
 
     /// <summary>
@@ -54,11 +54,6 @@ internal class MsixExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuil
         using Stream manifest = archive.GetEntryIgnoreCase(manifestEntryName)?.Open()
             ?? throw new InvalidDataException($"{Path.GetFileName(filePath)} has no {manifestEntryName}.");
         string name = XDocument.Load(manifest).Root?.Elements().FirstOrDefault(element => element.Name.LocalName == "Identity")?.Attribute("Name")?.Value;
-        return $"Get-AppxPackage -Name {Quote(name)} | Remove-AppxPackage";
-    }
-
-    private static string Quote(string value)
-    {
-        return "'" + value?.Replace("'", "''") + "'";
+        return $"Get-AppxPackage -Name {ScriptUtils.Quote(name)} | Remove-AppxPackage";
     }
 }

@@ -4,6 +4,7 @@
  * and remove it at uninstall (Remove-NetFirewallRule), ready to copy into a script.
  */
 using CommunityToolkit.Mvvm.ComponentModel;
+using GarvoMex.AppDeployToolkit;
 using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Dialogs;
 
@@ -59,10 +60,10 @@ internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogMan
                 return string.Empty;
             }
 
-            string script = $"New-NetFirewallRule -DisplayName {SetADTRegistryKeyQuickActionViewModel.Quote(RuleName)} -Direction {Direction} -Action {Action} -Protocol {Protocol}";
+            string script = $"New-NetFirewallRule -DisplayName {ScriptUtils.Quote(RuleName)} -Direction {Direction} -Action {Action} -Protocol {Protocol}";
             if (Program.IsNotEmpty())
             {
-                script += $" -Program {SetADTRegistryKeyQuickActionViewModel.Quote(Program)}";
+                script += $" -Program {ScriptUtils.Quote(Program)}";
             }
             // Ports need a protocol that has them.
             if (LocalPort.IsNotEmpty() && Protocol != "Any")
@@ -75,7 +76,7 @@ internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogMan
 
     public string UninstallScript => RuleName.IsEmpty()
         ? string.Empty
-        : $"Remove-NetFirewallRule -DisplayName {SetADTRegistryKeyQuickActionViewModel.Quote(RuleName)} -ErrorAction SilentlyContinue";
+        : $"Remove-NetFirewallRule -DisplayName {ScriptUtils.Quote(RuleName)} -ErrorAction SilentlyContinue";
 
     public void Cleanup()
     {

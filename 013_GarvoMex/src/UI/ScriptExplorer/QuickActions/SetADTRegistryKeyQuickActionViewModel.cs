@@ -4,6 +4,7 @@
  * (Remove-ADTRegistryKey), ready to copy into a script.
  */
 using CommunityToolkit.Mvvm.ComponentModel;
+using GarvoMex.AppDeployToolkit;
 using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Dialogs;
 
@@ -42,12 +43,12 @@ internal partial class SetADTRegistryKeyQuickActionViewModel(IDialogManager dial
 
     public string InstallScript => Key.IsEmpty()
         ? string.Empty
-        : $"Set-ADTRegistryKey -Key {Quote(Key)}" +
-          (Name.IsEmpty() ? string.Empty : $" -Name {Quote(Name)} -Value {Quote(Value ?? string.Empty)} -Type {Type}");
+        : $"Set-ADTRegistryKey -Key {ScriptUtils.Quote(Key)}" +
+          (Name.IsEmpty() ? string.Empty : $" -Name {ScriptUtils.Quote(Name)} -Value {ScriptUtils.Quote(Value ?? string.Empty)} -Type {Type}");
 
     public string UninstallScript => Key.IsEmpty()
         ? string.Empty
-        : $"Remove-ADTRegistryKey -Key {Quote(Key)}" + (Name.IsEmpty() ? string.Empty : $" -Name {Quote(Name)}");
+        : $"Remove-ADTRegistryKey -Key {ScriptUtils.Quote(Key)}" + (Name.IsEmpty() ? string.Empty : $" -Name {ScriptUtils.Quote(Name)}");
 
     public void Cleanup()
     {
@@ -57,5 +58,4 @@ internal partial class SetADTRegistryKeyQuickActionViewModel(IDialogManager dial
         Type = "String";
     }
 
-    internal static string Quote(string text) => $"'{text.Replace("'", "''")}'";
 }
