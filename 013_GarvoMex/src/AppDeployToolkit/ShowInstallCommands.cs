@@ -51,7 +51,7 @@ public class ShowInstallWelcomeCommand
             if (value.IsEmpty())
                 _command.RemoveCommandArgument(_closeApps);
             else
-                _command.UpdateCommandArgument(_closeApps, _v3 ? WriteString(value) : value);
+                _command.UpdateCommandArgument(_closeApps, _v3 ? ScriptUtils.Quote(value) : value);
         }
     }
 
@@ -139,8 +139,6 @@ public class ShowInstallWelcomeCommand
         string quote = value[0] is '\'' or '"' ? value[0].ToString() : null;
         return ScriptUtils.UnEscapeString(ScriptUtils.UnEncloseString(value), quote);
     }
-
-    internal static string WriteString(string value) => "'" + ScriptUtils.EscapeString(value, "'") + "'";
 }
 
 /// <summary>
@@ -180,7 +178,7 @@ public class ShowInstallPromptCommand
             if (value.IsEmpty())
                 _command.RemoveCommandArgument("-Message");
             else
-                _command.UpdateCommandArgument("-Message", ShowInstallWelcomeCommand.WriteString(value));
+                _command.UpdateCommandArgument("-Message", ScriptUtils.Quote(value));
         }
     }
 }
