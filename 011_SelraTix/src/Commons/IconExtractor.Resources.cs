@@ -1,5 +1,5 @@
 /*
- * Reads the icons of .ico and .png files and of programs and libraries (.exe, .dll and the .mun
+ * Reads the icons of icon (.ico) and PNG files, known by their first bytes, and of programs and libraries (.exe, .dll and the .mun
  * files that hold the system libraries' resources): the icon groups (RT_GROUP_ICON) of a PE file's
  * resources are put back together as .ico files with their images (RT_ICON), in the order of the
  * resource directory, which is the order of Windows' icon indexes.
@@ -19,23 +19,22 @@ namespace SelraTix.Commons
 
         /// <summary>
         /// The icon at the index as an .ico stream: the index-th icon group of a program or
-        /// library (a negative index is the group's resource ID, as in "file,-101"), or the .ico
-        /// or .png file itself for index 0. Null when there is no such icon.
+        /// library (a negative index is the group's resource ID, as in "file,-101"), or the icon
+        /// or PNG file itself for index 0. Null when there is no such icon.
         /// </summary>
         public static Stream ExtractIconAsStream(string path, int index)
         {
-            var extension = Path.GetExtension(path).ToLowerInvariant();
-            if (extension == ".ico" || extension == ".png")
+            var bytes = File.ReadAllBytes(path);
+            if (IsIconOrPng(bytes))
             {
                 if (index != 0)
                 {
                     return null;
                 }
-                var bytes = File.ReadAllBytes(path);
-                return new MemoryStream(extension == ".png" ? PngToIco(bytes) : bytes);
+                return new MemoryStream(IsPng(bytes) ? PngToIco(bytes) : bytes);
             }
 
-            var resources = new PeResources(File.ReadAllBytes(path));
+            var resources = new PeResources(bytes);
             var groups = resources.Entries(ResourceTypeGroupIcon);
             var group = index < 0 ? groups.FirstOrDefault(g => g.Id == -index) : groups.Skip(index).FirstOrDefault();
             if (group == null)
@@ -52,8 +51,8 @@ namespace SelraTix.Commons
         /// </summary>
         public static IEnumerable<Icon> ExtractIcons(string path)
         {
-            var extension = Path.GetExtension(path).ToLowerInvariant();
-            var count = extension == ".ico" || extension == ".png" ? 1 : new PeResources(File.ReadAllBytes(path)).Entries(ResourceTypeGroupIcon).Count;
+            var bytes = File.ReadAllBytes(path);
+            var count = IsIconOrPng(bytes) ? 1 : new PeResources(bytes).Entries(ResourceTypeGroupIcon).Count;
             var icons = new List<Icon>();
             for (var i = 0; i < count; i++)
             {
@@ -74,6 +73,11 @@ namespace SelraTix.Commons
             var mun = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "SystemResources", Path.GetFileName(path) + ".mun");
             return File.Exists(mun) ? mun : path;
         }
+
+        // An icon and a PNG are known by their first bytes, whatever the file is called.
+        private static bool IsIconOrPng(byte[] bytes) => IsPng(bytes) || bytes.Take(4).SequenceEqual(new byte[] { 0, 0, 1, 0 });
+
+        private static bool IsPng(byte[] bytes) => bytes.Take(PngSignature.Length).SequenceEqual(PngSignature);
 
         private static byte[] GroupToIco(byte[] group, Func<int, byte[]> image)
         {

@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Reflection;
 using BriroVex.Config;
@@ -92,6 +94,26 @@ namespace Tests.BriroVexGui
                 Assert.Equal(256, header[18] << 8 | header[19]);
             }
             Assert.Null(IconExtractor.ExtractIconAsStream(exe, 99));
+        }
+
+        [Fact]
+        public void AnIconOrAPngSavedUnderATmpNameGivesItsImage()
+        {
+            // Change icon hands the chosen file over as a copy named *.tmp.
+            var ico = Convert.FromBase64String("AAABAAEAAQEAAAEAIAAwAAAAFgAAACgAAAABAAAAAgAAAAEAIAAAAAAACAAAAAAAAAAAAAAAAAAAAAAAAAAAAP//AAAAAA==");
+            string icoPath = Path.GetTempFileName(), pngPath = Path.GetTempFileName();
+            File.WriteAllBytes(icoPath, ico);
+            var png = IconExtractor.ExtractIconAsStream(new MemoryStream(ico)).ToArray();
+            File.WriteAllBytes(pngPath, png);
+
+            Assert.Equal(Color.Red.ToArgb(), IconExtractor.ExtractIcons(icoPath).Single().ToBitmap().GetPixel(0, 0).ToArgb());
+            // Mono's Icon reads no PNG images, so the PNG is taken back out of the icon it is put in.
+            using (var icon = IconExtractor.ExtractIconAsStream(pngPath, 0))
+            {
+                Assert.Equal(png, IconExtractor.ExtractIconAsStream(icon).ToArray());
+            }
+            File.Delete(icoPath);
+            File.Delete(pngPath);
         }
     }
 }

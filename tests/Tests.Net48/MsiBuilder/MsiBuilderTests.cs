@@ -114,6 +114,20 @@ namespace Tests.MsiBuild
             Assert.Equal(3, AssertExtracted(msi));
         }
     
+        [Fact]
+        public void AFolderEntryWithoutASourceIsAnEmptyFolderToCreate()
+        {
+            var package = Package("#Disk.cab", 0);
+            package.FileSystemEntries.Add(new FileSystemEntry { TargetPath = @"C:\Program Files\Vendor\App\New Folder" });
+
+            Assert.Equal(BuildResult.Successful, new MsiBuilder().Build(package, new MsiBuildSettings { HandleFileImportErrorsCallback = e => false }));
+
+            using (var db = new Database(Path.Combine(dir, "out", "App.msi")))
+            {
+                Assert.Equal(new[] { "NEWFOL~1|New Folder" }, Rows(db, "SELECT `DefaultDir` FROM `Directory`, `CreateFolder` WHERE `Directory` = `Directory_`"));
+            }
+        }
+
         [Theory]
         [InlineData("Disk.cab", 150, false, true, BuildResult.Successful, "1;1;Disk.cab|2;2;Disk2.cab|3;3;Disk3.cab", "Disk.cab|Disk2.cab|Disk3.cab", 3)]
         [InlineData("#Disk.cab", 0, true, true, BuildResult.Successful, "1;2;#Disk.cab", "", 2)]

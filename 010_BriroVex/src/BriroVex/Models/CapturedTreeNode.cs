@@ -34,6 +34,11 @@ namespace BriroVex.Models
             set => SetProperty(ref _isExcluded, value);
         }
 
+        /// <summary>
+        /// True when this node or anything below it is excluded: what "Only excluded" shows.
+        /// </summary>
+        public bool HasExcludedContent => IsExcluded || Items.Any(item => item.IsExcluded) || Children.Any(child => child.HasExcludedContent);
+
         public bool IsExpanded
         {
             get => _isExpanded;
@@ -124,6 +129,7 @@ namespace BriroVex.Models
                 {
                     node.IsExcluded = node.Children.All(child => child.IsExcluded) && node.Items.All(item => item.IsExcluded);
                 }
+                node.OnPropertyChanged(nameof(HasExcludedContent));
             });
         }
 

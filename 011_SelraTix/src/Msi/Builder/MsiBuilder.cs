@@ -95,7 +95,8 @@ namespace SelraTix.Msi.Builder
             {
                 try
                 {
-                    if (Directory.Exists(entry.SourcePath))
+                    // An entry without a source is a new, empty folder.
+                    if (entry.SourcePath == null || Directory.Exists(entry.SourcePath))
                     {
                         folders.Add(entry);
                         continue;
