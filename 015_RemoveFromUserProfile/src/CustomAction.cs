@@ -2,6 +2,7 @@ using Microsoft.Deployment.WindowsInstaller;
 using System;
 using System.IO;
 using System.Linq;
+using FileAttributes = System.IO.FileAttributes;
 
 namespace RemoveFromUserProfile
 {

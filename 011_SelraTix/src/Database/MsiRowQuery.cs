@@ -54,11 +54,12 @@ namespace SelraTix.Database
                 using (Record parameters = conditions.Count == 0 ? null : new Record(conditions.Select(c => c.Value).ToArray()))
                 {
                     view.Execute(parameters);
+                    List<ColumnInfo> columns = view.Columns.ToList();
                     foreach (Record record in view)
                     {
                         using (record)
                         {
-                            rows.Add(new MsiDataRow(table.Name, view.Columns, Enumerable.Range(1, view.Columns.Count).Select(i => Value(record[i])).ToArray()));
+                            rows.Add(new MsiDataRow(table.Name, columns, Enumerable.Range(1, columns.Count).Select(i => Value(record[i])).ToArray()));
                         }
                     }
                 }
