@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Deployment.WindowsInstaller;
@@ -38,11 +39,12 @@ namespace Tests.Net48.CustomActions
     [Collection("Environment")]
     public abstract class EnvCaTest : CaTest
     {
+        private static readonly DirectoryInfo Root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+
         static EnvCaTest()
         {
-            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "stubs", "WindowsTools"))) root = root.Parent;
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(root.FullName, "stubs", "WindowsTools") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            while (!Directory.Exists(Path.Combine(Root.FullName, "stubs", "WindowsTools"))) Root = Root.Parent;
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Root.FullName, "stubs", "WindowsTools") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         }
 
         protected EnvCaTest()
@@ -50,6 +52,28 @@ namespace Tests.Net48.CustomActions
             Environment.SetEnvironmentVariable("SYSTEMDRIVE", Dir);
             Environment.SetEnvironmentVariable("STANDIN_LOG", F("standin.log"));
             Environment.SetEnvironmentVariable("STANDIN_EXIT", null);
+        }
+
+        // Runs a custom action through the example host in a Mono of its own, with the WMI stand-in on MONO_PATH
+        // answering the accounts in the file "accounts" (as the README's runs do): returns what the host printed.
+        protected string RunHost(Type customActions, string method, string data)
+        {
+            var bin = Path.Combine("bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
+            var host = Path.Combine(Root.FullName, "stubs", "CustomActionHost", bin, "CustomActionHost.exe");
+            var start = new ProcessStartInfo("mono", $"\"{host}\" \"{customActions.Assembly.Location}\" {method} \"{data}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["MONO_PATH"] = Path.Combine(Root.FullName, "stubs", "System.Management", bin);
+            start.EnvironmentVariables["STANDIN_WMI_ACCOUNTS"] = F("accounts");
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var process = Process.Start(start))
+            {
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         // The command lines the stand-ins got, one a line.

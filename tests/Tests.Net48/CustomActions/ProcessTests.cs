@@ -4,6 +4,7 @@ using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
 using Firewall = FirewallException.CustomActions;
 using Dlls = SelraTix.CustomActions.CustomAction;
+using ApplyHkcu = ApplyHKCUForAllUsers.CustomActions;
 using RemoveHkcu = RemoveHKCUForAllUsers.CustomActions;
 
 namespace Tests.Net48.CustomActions
@@ -61,15 +62,21 @@ namespace Tests.Net48.CustomActions
             Assert.Equal(calls, Calls.Length);
         }
 
-        // It goes on to WMI, which this machine lacks (see README): only the pass over the profile hives is checked.
-        [Fact]
-        public void RemoveHkcuForAllUsersLoadsEachProfileHive()
+        // 002 starts reg.exe at C:\Windows\system32, where .ci/run links the stand-in (see README); each SID
+        // from the WMI stand-in's accounts gets an import of its own.
+        [Theory]
+        [InlineData(typeof(ApplyHkcu), nameof(ApplyHkcu.ApplyHKCUForAllUsers), "")]
+        [InlineData(typeof(RemoveHkcu), nameof(RemoveHkcu.RemoveHKCUForAllUsers), "-")]
+        public void HkcuForAllUsersImportsIntoEachProfileAndAccount(Type customActions, string method, string delete)
         {
             MakeProfiles();
+            Write("accounts", "alice S-1-5-21-1-2-3-1001\nbob S-1-5-21-1-2-3-1002\n");
 
-            Run(RemoveHkcu.RemoveHKCUForAllUsers, "[HKEY_CURRENT_USER\\Software\\Selra]");
-            Assert.Equal(new[] { "load", "import", "unload", "load", "import", "unload" }, Calls.Select(c => c.Split('[', ']')[1]));
+            Assert.Contains("ActionResult: Success", RunHost(customActions, method, @"[HKEY_CURRENT_USER\Software\Selra]"));
+            Assert.Equal(new[] { "load", "import", "unload", "load", "import", "unload" }, Calls.Where(c => c.StartsWith("reg.exe")).Take(6).Select(c => c.Split('[', ']')[1]));
             Assert.Equal(2, Calls.Count(c => c.EndsWith("NTUSER.DAT]")));
+            Assert.Contains($@"[{delete}HKEY_USERS\S-1-5-21-1-2-3-1001\Software\Selra]", Calls);
+            Assert.Contains($@"[{delete}HKEY_USERS\S-1-5-21-1-2-3-1002\Software\Selra]", Calls);
         }
     }
 }
