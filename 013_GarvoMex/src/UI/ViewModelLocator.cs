@@ -59,7 +59,7 @@ internal static class ViewModelLocator
 
     public static ScriptEditorViewModel ScriptEditor => Ioc.Default.GetRequiredService<ScriptEditorViewModel>();
 
-    public static ConfigPageViewModel Config => Ioc.Default.GetRequiredService<ConfigPageViewModel>();
+    public static ConfigPageViewModel ConfigPage => Ioc.Default.GetRequiredService<ConfigPageViewModel>();
 
     public static TemplatesViewModel Templates => Ioc.Default.GetRequiredService<TemplatesViewModel>();
 
