@@ -2,6 +2,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using SelraTix.Commons;
 using System.Text.RegularExpressions;
+using System.Management.Automation.Language;
 
 namespace GarvoMex.AppDeployToolkit;
 
@@ -273,5 +274,17 @@ internal static class ScriptUtils
         }
         
         return arguments;
+    }
+
+    /// <summary>
+    /// The PowerShell syntax errors of a script, one a line ("Line 3: ..."); null when it parses or is empty.
+    /// </summary>
+    public static string FindSyntaxErrors(string script)
+    {
+        if (script.IsEmpty())
+            return null;
+
+        Parser.ParseInput(script, out _, out ParseError[] errors);
+        return errors.Length == 0 ? null : string.Join(Environment.NewLine, errors.Select(e => $"Line {e.Extent.StartLineNumber}: {e.Message}"));
     }
 }

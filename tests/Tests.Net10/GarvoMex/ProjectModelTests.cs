@@ -245,5 +245,24 @@ namespace Tests.GarvoMex
             Assert.Throws<InvalidADTProjectException>(() => AppDeployToolkitProject.Open(_dir));
             Assert.Throws<InvalidADTProjectException>(() => AppDeployToolkitProject.New(_dir));
         }
+    
+
+        [Fact]
+        public void AnIconLogoShowsEachImageAsPngTheLargestFirst()
+        {
+            // A 2x2 bitmap image, then the same as PNG entered as 16x16, in one .ico, kept in the saved project.
+            byte[] single = Convert.FromBase64String("AAABAAEAAgIAAAEAGABAAAAAFgAAACgAAAACAAAABAAAAAEAGAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAD/AAAA/wAAAAAA/////wAAAAAAAEAAAAA=");
+            byte[] bitmap = single[22..], png = new LogoSource(single).Images.Single();
+            byte[] ico = [0, 0, 1, 0, 2, 0, 2, 2, 0, 0, 1, 0, 24, 0, 64, 0, 0, 0, 38, 0, 0, 0, 16, 16, 0, 0, 1, 0, 32, 0, (byte)png.Length, 0, 0, 0, 102, 0, 0, 0, .. bitmap, .. png];
+            var project = New("v4");
+            project.AppLogo = new LogoSource(ico);
+            project.Save(null, false);
+
+            var images = AppDeployToolkitProject.Open(project.Path).AppLogo.Images;
+            Assert.Equal(2, images.Count);
+            Assert.Equal(png, images[0]);
+            Assert.Equal(png, images[1]);
+            Assert.Equal([png], new LogoSource(png).Images);
+        }
     }
 }

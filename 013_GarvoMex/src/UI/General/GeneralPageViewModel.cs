@@ -166,7 +166,12 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
     [ObservableProperty]
     private string? _detectionKey;
     [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(DetectionScriptError))]
     private string? _detectionScript;
+    /// <summary>
+    /// The detection script's PowerShell syntax errors, shown under it; null when it parses.
+    /// </summary>
+    public string DetectionScriptError => ScriptUtils.FindSyntaxErrors(DetectionScript);
     [ObservableProperty]
     private string? _notes;
     [ObservableProperty]
