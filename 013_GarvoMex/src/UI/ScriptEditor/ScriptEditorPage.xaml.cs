@@ -9,6 +9,8 @@ public sealed partial class ScriptEditorPage : Page
     public ScriptEditorPage()
     {
         InitializeComponent();
+        // Here, not by x:Bind (set when the page loads): navigation reads it before.
+        DataContext = ViewModelLocator.ScriptEditor;
     }
     protected override void OnNavigatedTo(NavigationEventArgs e)
     {

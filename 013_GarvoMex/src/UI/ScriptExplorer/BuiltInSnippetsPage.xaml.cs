@@ -11,5 +11,7 @@ public sealed partial class BuiltInSnippetsPage : Page
     public BuiltInSnippetsPage()
     {
         InitializeComponent();
+        // Here, not by x:Bind (set when the page loads): navigation reads it before.
+        DataContext = ViewModelLocator.BuiltInSnippets;
     }
 }

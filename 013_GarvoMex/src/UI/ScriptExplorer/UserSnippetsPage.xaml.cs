@@ -13,5 +13,7 @@ public sealed partial class UserSnippetsPage : Page
     public UserSnippetsPage()
     {
         InitializeComponent();
+        // Here, not by x:Bind (set when the page loads): navigation reads it before.
+        DataContext = ViewModelLocator.UserSnippets;
     }
 }
