@@ -17,6 +17,8 @@ public sealed partial class ScriptExplorerWindow : Window
     public ScriptExplorerWindow()
     {
         InitializeComponent();
+        // The search box binds its SearchText.
+        ((FrameworkElement)Content).DataContext = Ioc.Default.GetRequiredService<ScriptExplorerWindowViewModel>();
 
         _searchTextBoxTimer = Microsoft.UI.Dispatching.DispatcherQueue.GetForCurrentThread().CreateTimer();
         _previousSelectedIndex = 0;
