@@ -25,6 +25,11 @@ internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogMan
 
     public string Workspace { get; } = workspace;
 
+    // The install and uninstall editors' files (PowerShellEditor creates its editor only for a file).
+    public string InstallEditedFile => Path.Combine(Workspace, "__mw", "firewall-rule-install.ps1");
+
+    public string UninstallEditedFile => Path.Combine(Workspace, "__mw", "firewall-rule-uninstall.ps1");
+
     public IDialogManager DialogManager { get; } = dialogManager;
 
     [ObservableProperty]

@@ -21,6 +21,11 @@ internal partial class SetADTRegistryKeyQuickActionViewModel(IDialogManager dial
 
     public string Workspace { get; } = workspace;
 
+    // The install and uninstall editors' files (PowerShellEditor creates its editor only for a file).
+    public string InstallEditedFile => Path.Combine(Workspace, "__mw", "registry-key-install.ps1");
+
+    public string UninstallEditedFile => Path.Combine(Workspace, "__mw", "registry-key-uninstall.ps1");
+
     public IDialogManager DialogManager { get; } = dialogManager;
 
     [ObservableProperty]
