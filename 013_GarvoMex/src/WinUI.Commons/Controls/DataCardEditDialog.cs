@@ -8,8 +8,9 @@ namespace SelraTix.WinUI.Commons.Controls;
 
 /// <summary>
 /// Edits the values of a view model that carry [DataCardMetadata]: a text box per value (a check
-/// box for a bool, a password box, a combo box for ItemSource), bound two-way, in a dialog with
-/// Save and Cancel that stays open while the view model has errors. Built in code: it has no XAML.
+/// box for a bool, a password box, a combo box for ItemSource; a Browse button for a Browsable
+/// one), bound two-way, in a dialog with Save and Cancel that stays open while the view model has
+/// errors. Built in code: it has no XAML.
 /// </summary>
 public sealed class DataCardEditDialog : UserControl
 {
@@ -93,6 +94,20 @@ public sealed class DataCardEditDialog : UserControl
             }
 
             ToolTipService.SetToolTip(editor, metadata.Description);
+            if (metadata.Browsable && metadata.BrowsableCommand != null)
+            {
+                // A Browse button beside the value runs the view model's command that picks it.
+                var browse = new Button { Content = "Browse...", VerticalAlignment = VerticalAlignment.Bottom };
+                browse.SetBinding(Microsoft.UI.Xaml.Controls.Primitives.ButtonBase.CommandProperty, new Binding { Source = viewModel, Path = new PropertyPath(metadata.BrowsableCommand) });
+                var row = new Grid { ColumnSpacing = 8 };
+                row.ColumnDefinitions.Add(new ColumnDefinition());
+                row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                Grid.SetColumn(browse, 1);
+                row.Children.Add(editor);
+                row.Children.Add(browse);
+                editor = row;
+            }
+
             _panel.Children.Add(editor);
 
             if (metadata.Unwrap)
