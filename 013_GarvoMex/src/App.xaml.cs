@@ -243,6 +243,9 @@ public partial class App : Application
 
         Ioc.Default.GetService<ITelemetryProvider>().SendEvent(new MwLaunchEvent(appInfo, licenseManager.GetLicense()));
 
+        // Without the WebView2 runtime the editors can't load: the dialog offers it and ends the app.
+        await PowerShellEditor.TestForRuntime();
+
         await Ioc.Default.GetService<UpdatesDialogViewModel>().CheckForUpdatesCommand.ExecuteAsync(false);
     }
 
