@@ -245,7 +245,6 @@ namespace Tests.GarvoMex
             Assert.Throws<InvalidADTProjectException>(() => AppDeployToolkitProject.Open(_dir));
             Assert.Throws<InvalidADTProjectException>(() => AppDeployToolkitProject.New(_dir));
         }
-    
 
         [Fact]
         public void AnIconLogoShowsEachImageAsPngTheLargestFirst()
