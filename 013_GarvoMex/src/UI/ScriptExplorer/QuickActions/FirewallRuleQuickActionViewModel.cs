@@ -11,7 +11,7 @@ using SelraTix.WinUI.Commons.Dialogs;
 namespace GarvoMex.UI.ScriptExplorer.QuickActions;
 
 internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogManager, string workspace, bool usePSES)
-    : ObservableObject, IQuickActionViewModel
+    : QuickActionViewModel(dialogManager, workspace, usePSES, "firewall-rule")
 {
     public static IReadOnlyList<string> Directions { get; } = ["Inbound", "Outbound"];
 
@@ -19,24 +19,9 @@ internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogMan
 
     public static IReadOnlyList<string> Protocols { get; } = ["Any", "TCP", "UDP"];
 
-    public string Header => "Firewall rule";
+    public override string Header => "Firewall rule";
 
     public string Description => "Adds a Windows firewall rule at install and removes it at uninstall.";
-
-    public string Workspace { get; } = workspace;
-
-    // The install and uninstall editors' files (PowerShellEditor creates its editor only for a file).
-    public string InstallEditedFile => Path.Combine(Workspace, "__mw", "firewall-rule-install.ps1");
-
-    public string UninstallEditedFile => Path.Combine(Workspace, "__mw", "firewall-rule-uninstall.ps1");
-
-    public IDialogManager DialogManager { get; } = dialogManager;
-
-    [ObservableProperty]
-    private bool _isVisible = true;
-
-    [ObservableProperty]
-    private bool _usePSES = usePSES;
 
     [ObservableProperty, NotifyPropertyChangedFor(nameof(InstallScript), nameof(UninstallScript))]
     private string? _ruleName;
@@ -83,7 +68,7 @@ internal partial class FirewallRuleQuickActionViewModel(IDialogManager dialogMan
         ? string.Empty
         : $"Remove-NetFirewallRule -DisplayName {ScriptUtils.Quote(RuleName)} -ErrorAction SilentlyContinue";
 
-    public void Cleanup()
+    public override void Cleanup()
     {
         RuleName = null;
         Program = null;

@@ -11,28 +11,13 @@ using SelraTix.WinUI.Commons.Dialogs;
 namespace GarvoMex.UI.ScriptExplorer.QuickActions;
 
 internal partial class SetADTRegistryKeyQuickActionViewModel(IDialogManager dialogManager, string workspace, bool usePSES)
-    : ObservableObject, IQuickActionViewModel
+    : QuickActionViewModel(dialogManager, workspace, usePSES, "registry-key")
 {
     public static IReadOnlyList<string> ValueTypes { get; } = ["String", "ExpandString", "MultiString", "DWord", "QWord", "Binary"];
 
-    public string Header => "Set registry key";
+    public override string Header => "Set registry key";
 
     public string Description => "Sets a registry value at install and removes it at uninstall.";
-
-    public string Workspace { get; } = workspace;
-
-    // The install and uninstall editors' files (PowerShellEditor creates its editor only for a file).
-    public string InstallEditedFile => Path.Combine(Workspace, "__mw", "registry-key-install.ps1");
-
-    public string UninstallEditedFile => Path.Combine(Workspace, "__mw", "registry-key-uninstall.ps1");
-
-    public IDialogManager DialogManager { get; } = dialogManager;
-
-    [ObservableProperty]
-    private bool _isVisible = true;
-
-    [ObservableProperty]
-    private bool _usePSES = usePSES;
 
     [ObservableProperty, NotifyPropertyChangedFor(nameof(InstallScript), nameof(UninstallScript))]
     private string? _key;
@@ -55,12 +40,11 @@ internal partial class SetADTRegistryKeyQuickActionViewModel(IDialogManager dial
         ? string.Empty
         : $"Remove-ADTRegistryKey -Key {ScriptUtils.Quote(Key)}" + (Name.IsEmpty() ? string.Empty : $" -Name {ScriptUtils.Quote(Name)}");
 
-    public void Cleanup()
+    public override void Cleanup()
     {
         Key = null;
         Name = null;
         Value = null;
         Type = "String";
     }
-
 }
