@@ -70,5 +70,20 @@ namespace Tests.BriroVexGui
             Assert.All(new[] { _root, _programFiles, _app, _temp }, n => Assert.Equal(CapturedTreeVisibility.VisibleIfExcluded, n.Visibility));
             Assert.All(_app.Items, f => Assert.Equal(CapturedTreeVisibility.VisibleIfExcluded, f.Visibility));
         }
+
+        [Fact]
+        public void ExcludingAFileAnnouncesExcludedContentOnItsFolderAndTheRoot()
+        {
+            var announced = new List<CapturedDirectory>();
+            foreach (var node in new[] { _root, _temp })
+            {
+                node.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(CapturedDirectory.HasExcludedContent)) announced.Add(node); };
+            }
+
+            _temp.Items.Single().IsExcluded = true;
+
+            Assert.Equal(new[] { _temp, _root }, announced);
+            Assert.True(_temp.HasExcludedContent && _root.HasExcludedContent);
+        }
     }
 }

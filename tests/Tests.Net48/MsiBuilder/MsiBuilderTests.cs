@@ -7,6 +7,7 @@ using System.Linq;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;
 using SelraTix.Commons;
+using SelraTix.Database.Exceptions;
 using SelraTix.Msi.Builder;
 using SelraTix.Package;
 using Xunit;
@@ -126,6 +127,17 @@ namespace Tests.MsiBuild
             {
                 Assert.Equal(new[] { "NEWFOL~1|New Folder" }, Rows(db, "SELECT `DefaultDir` FROM `Directory`, `CreateFolder` WHERE `Directory` = `Directory_`"));
             }
+        }
+
+        [Fact]
+        public void AFileGoneBeforeItsCabinetIsPackedIsReportedMissing()
+        {
+            var package = Package("Disk.cab", 0);
+            File.Delete(package.FileSystemEntries[1].SourcePath);
+            string gone = package.FileSystemEntries[2].SourcePath;
+            var settings = new MsiBuildSettings { HandleFileImportErrorsCallback = e => { File.Delete(gone); return true; } };
+
+            Assert.Equal(new[] { gone }, Assert.Throws<CabBuildFilesNotFoundException>(() => new MsiBuilder().Build(package, settings)).MissingFiles);
         }
 
         [Theory]

@@ -31,7 +31,11 @@ namespace BriroVex.Models
         public bool IsExcluded
         {
             get => _isExcluded;
-            set => SetProperty(ref _isExcluded, value);
+            set
+            {
+                SetProperty(ref _isExcluded, value);
+                AnnounceExcludedContentUpTheTree();
+            }
         }
 
         /// <summary>
@@ -77,6 +81,13 @@ namespace BriroVex.Models
         public void AddItem(TI item)
         {
             Items.Add(item);
+            item.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(IsExcluded))
+                {
+                    AnnounceExcludedContentUpTheTree();
+                }
+            };
         }
 
         public void Sort()
@@ -129,8 +140,15 @@ namespace BriroVex.Models
                 {
                     node.IsExcluded = node.Children.All(child => child.IsExcluded) && node.Items.All(item => item.IsExcluded);
                 }
-                node.OnPropertyChanged(nameof(HasExcludedContent));
             });
+        }
+
+        /// <summary>
+        /// Announces HasExcludedContent on this node and each ancestor, so the tree's bindings hold its current value.
+        /// </summary>
+        private void AnnounceExcludedContentUpTheTree()
+        {
+            WalkTreeUpWithAction(node => node.OnPropertyChanged(nameof(HasExcludedContent)));
         }
 
         public void SetVisibilityDownTheTree(CapturedTreeVisibility visibility)

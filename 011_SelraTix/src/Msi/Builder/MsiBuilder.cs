@@ -8,6 +8,7 @@ using Microsoft.Deployment.Compression.Cab;
 using Microsoft.Deployment.WindowsInstaller;
 using SelraTix.Commons;
 using SelraTix.Database;
+using SelraTix.Database.Exceptions;
 using SelraTix.Package;
 using CabCompressionLevel = Microsoft.Deployment.Compression.CompressionLevel;
 using MsiDatabase = Microsoft.Deployment.WindowsInstaller.Database;
@@ -155,6 +156,12 @@ namespace SelraTix.Msi.Builder
                     if (aborted || settings.SkipCabBuild)
                     {
                         continue;
+                    }
+
+                    var missingFiles = cabs[i].Select(f => f.Entry.SourcePath).Where(path => !File.Exists(path)).ToList();
+                    if (missingFiles.Count > 0)
+                    {
+                        throw new CabBuildFilesNotFoundException(missingFiles);
                     }
 
                     progress.SetMessage("Building CAB " + name + "...");
