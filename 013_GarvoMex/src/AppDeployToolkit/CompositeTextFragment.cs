@@ -35,7 +35,7 @@ public abstract class CompositeTextFragment : ITextFragment
 }
 
 /// <summary>
-/// A command call: the command name and its arguments up to the end of the line, a pipe, a semicolon or a closing brace.
+/// A command call: the command name and its arguments up to the end of the line, a pipe, a semicolon, a closing brace or the parenthesis that encloses it.
 /// </summary>
 public class CommandFragment : CompositeTextFragment
 {

@@ -154,6 +154,7 @@ internal class Ps1FileFragmentBuilder : ITextFragmentBuilder<RootFragment>
                    || currentToken.Kind == TokenKind.Pipe //Pipe separator
                    || currentToken.Kind == TokenKind.Semi //Command ended
                    || currentToken.Kind == TokenKind.RCurly //Enclosing block ended
+                   || currentToken.Kind == TokenKind.RParen && currentComposite.Text.Count(c => c == '(') <= currentComposite.Text.Count(c => c == ')') //Enclosing parenthesis ended
                 );
     }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using GarvoMex.AppDeployToolkit;
 using Xunit;
 
@@ -45,6 +46,14 @@ namespace Tests.GarvoMex
             Assert.True(welcome.AllowDeferCloseApps);
             file.Write();
             Assert.Contains("{ Show-InstallationWelcome -AllowDeferCloseApps -DeferTimes 3 }", file.Text);
+        }
+
+        [Fact]
+        public void ACommandInsideAnArrayEndsAtItsClosingParenthesis()
+        {
+            var root = new Ps1FileFragmentBuilder().Build("$a = @(Get-Item ($b) -Force)\nWrite-Output $a\n");
+            Assert.Equal("Get-Item ($b) -Force", Assert.Single(root.Children.OfType<ArrayFragment>().Single().Children.OfType<CommandFragment>()).Text.Trim());
+            Assert.Equal("Write-Output $a", root.Children.OfType<CommandFragment>().Single().Text);
         }
 
         [Theory]
