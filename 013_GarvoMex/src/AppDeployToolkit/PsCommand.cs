@@ -58,7 +58,7 @@ public class PsCommand
         {
             if (!noEmptyLineBeforeCommand)
             {
-                var emptyLines = OwnerFragment.Children.TakeWhile(fragment => fragment is TextFragment && string.IsNullOrWhiteSpace(fragment.Text)).Count();
+                var emptyLines = Enumerable.Reverse(OwnerFragment.Children).TakeWhile(fragment => fragment is TextFragment && string.IsNullOrWhiteSpace(fragment.Text)).Count();
                 if (emptyLines < 2)
                 {
                     OwnerFragment.Children.Add(TextFragment.NewLine);
@@ -82,7 +82,7 @@ public class PsCommand
 
         composite.Children.RemoveAt(idx);
         CommandLine = null;
-        CleanupEmptyLinesAboveRemovedCommand(idx);
+        CleanupEmptyLinesAboveRemovedCommand(composite, idx);
     }
 
 
@@ -150,15 +150,15 @@ public class PsCommand
         return ScriptUtils.FindArgValue(CommandLine.Text, argName);
     }
 
-    internal void CleanupEmptyLinesAboveRemovedCommand(int fromIndex)
+    internal void CleanupEmptyLinesAboveRemovedCommand(CompositeTextFragment composite, int fromIndex)
     {
-        if (fromIndex < OwnerFragment.Children.Count)
+        if (fromIndex < composite.Children.Count)
         {
             int startIdx = 0;
             int endIdx = 0;
             for (int i = fromIndex; i >= 0; i--)
             {
-                var fragment = OwnerFragment.Children[i];
+                var fragment = composite.Children[i];
                 if (fragment is not TextFragment || !string.IsNullOrWhiteSpace(fragment.Text))
                 {
                     break;
@@ -167,9 +167,9 @@ public class PsCommand
                 startIdx = i;
             }
 
-            for (int i = fromIndex; i < OwnerFragment.Children.Count; i++)
+            for (int i = fromIndex; i < composite.Children.Count; i++)
             {
-                var fragment = OwnerFragment.Children[i];
+                var fragment = composite.Children[i];
                 if (fragment is not TextFragment || !string.IsNullOrWhiteSpace(fragment.Text))
                 {
                     break;
@@ -181,7 +181,7 @@ public class PsCommand
             var rangeToRemove = endIdx - startIdx - 1;
             if (rangeToRemove > 0)
             {
-                OwnerFragment.Children.RemoveRange(startIdx, rangeToRemove);
+                composite.Children.RemoveRange(startIdx, rangeToRemove);
             }
         }
     }
