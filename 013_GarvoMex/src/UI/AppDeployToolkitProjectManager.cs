@@ -191,7 +191,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
             if (result == ContentDialogResult.Primary)
             {
                 await Save();
-                nextAction();
+                if (!_modified) nextAction();
             }
             else if (result == ContentDialogResult.Secondary)
             {
@@ -287,7 +287,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
             if (result == ContentDialogResult.Primary)
             {
                 await Save();
-                await nextAction();
+                if (!_modified) await nextAction();
             }
             else if (result == ContentDialogResult.Secondary)
             {

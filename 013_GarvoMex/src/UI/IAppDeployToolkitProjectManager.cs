@@ -31,7 +31,7 @@ internal interface IAppDeployToolkitProjectManager
     bool IsModified();
 
     /// <summary>
-    /// Runs nextAction unless the user cancels the "unsaved changes" question.
+    /// Runs nextAction unless the user cancels the "unsaved changes" question or chooses Save and the project is not saved.
     /// </summary>
     Task CheckIfSaveNeeded(Action nextAction);
 }
