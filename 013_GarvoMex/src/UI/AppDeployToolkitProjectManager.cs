@@ -216,9 +216,9 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
         }
         else
         {
-            //allow subdirectories, but do not allow filenames
-            //escaped '\' + zero or more characters until the end of line
-            pattern += @"\\.*";
+            //the folder itself and its subdirectories
+            //optionally escaped '\' + zero or more characters, until the end of line
+            pattern += @"(\\.*)?$";
         }
         return new Regex(pattern, RegexOptions.IgnoreCase);
     }
@@ -314,10 +314,10 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
             {
                 var message = string.Empty;
                 var regexPattern = regex.ToString();
-                if (regexPattern.EndsWith(".*"))
+                if (regexPattern.EndsWith(@"(\\.*)?$"))
                 {
                     //generate a more readable message for protected directories - remove regex part and unecape all the backslashes
-                    var strippedDir = Regex.Unescape(regexPattern[..^".*".Length]);
+                    var strippedDir = Regex.Unescape(regexPattern[..^@"(\\.*)?$".Length]);
                     message = $"It is not allowed to save the project under \"{strippedDir}\" or any of its subfolders.";
                 }
                 else
