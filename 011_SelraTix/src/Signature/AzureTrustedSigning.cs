@@ -30,6 +30,8 @@ namespace SelraTix.Signature
 
         public string CertificateProfileName { get; set; }
 
+        public string CorrelationId { get; set; }
+
         public List<AzureTrustedSigningCredentials> Credentials { get; set; } = new List<AzureTrustedSigningCredentials>();
 
         public string ManifestFile { get; set; }

@@ -23,6 +23,7 @@ namespace SelraTix.Package.Serialization
                 .AppendLine($"  \"Endpoint\": {Quote(signature.Endpoint)},")
                 .AppendLine($"  \"CodeSigningAccountName\": {Quote(signature.CodeSigningAccountName)},")
                 .AppendLine($"  \"CertificateProfileName\": {Quote(signature.CertificateProfileName)},")
+                .AppendLine($"  \"CorrelationId\": {Quote(signature.CorrelationId)},")
                 .AppendLine($"  \"ExcludeCredentials\": [{string.Join(", ", excluded)}]")
                 .AppendLine("}");
 

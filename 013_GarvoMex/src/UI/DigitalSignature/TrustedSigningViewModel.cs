@@ -98,6 +98,7 @@ internal partial class TrustedSigningViewModel : SigningMethodViewModel
             Endpoint = Endpoint,
             CodeSigningAccountName = AccountName,
             CertificateProfileName = CertProfileName,
+            CorrelationId = CorrelationId,
             Credentials =
             [
                 AzureTrustedSigningCredentials.SharedTokenCacheCredential,
