@@ -76,8 +76,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
     public static readonly ImmutableHashSet<string> AllowedLogoExtensions = ImmutableHashSet.ToImmutableHashSet(new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".ico", ".png" });
     /// <summary>
     /// Maps an MSI summary Platform string to an architecture; only "x64" maps to x64, so Intel64
-    /// and Arm platforms are read as x86. DoRead also uses its values, x86 and x64, as the set of
-    /// architectures it keeps from a script.
+    /// and Arm platforms are read as x86.
     /// </summary>
     private static readonly ImmutableDictionary<string, string> ArchitectureMapping = ImmutableDictionary.ToImmutableDictionary(new Dictionary<string, string>{
             { "Arm", "x86" },
@@ -207,9 +206,9 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         GeneralInfo.Name = project.DeployApplicationPs1File.SessionVariables.AppName;
         GeneralInfo.Version = project.DeployApplicationPs1File.SessionVariables.AppVersion;
         GeneralInfo.Vendor = project.DeployApplicationPs1File.SessionVariables.AppVendor;
-        // Keeps the script's architecture only when it is exactly "x86" or "x64"; any other value
-        // falls back to x86.
-        if (!ArchitectureMapping.ContainsValue(project.DeployApplicationPs1File.SessionVariables.AppArchitecture))
+        // Keeps the script's architecture only when it is one the project's version offers
+        // (x86 or x64, and arm64 for v4); any other value falls back to x86.
+        if (!Architectures.Contains(project.DeployApplicationPs1File.SessionVariables.AppArchitecture))
         {
             GeneralInfo.Architecture = DefaultArchitecture;
         }
@@ -577,7 +576,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         {
             if (DetectionMethod == MwAppSettings.DetectionMethodRegistry)
             {
-                if (DetectionKey.IsEmpty() || DetectionKey.AsSpan(4).StartsWith(_mwAppSettings.DetectionRegistryKeyPath.AsSpan(4).ToString().TrimEnd('\\')))
+                if (DetectionKey.IsEmpty() || DetectionKey.Length >= 4 && DetectionKey.AsSpan(4).StartsWith(_mwAppSettings.DetectionRegistryKeyPath.AsSpan(4).ToString().TrimEnd('\\')))
                 {
                     DetectionKey = GenerateAppDetectionKey();
                 }
@@ -772,14 +771,14 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
 
     /// <summary>
     /// Resolves an "ms-resource:" value through the PRI document by its name after removing the
-    /// prefix, so "ms-resource:AppName" looks up "AppName"; plain, null or empty values come back
-    /// unchanged.
+    /// prefix, so "ms-resource:AppName" looks up "AppName"; plain, null or empty values, and any
+    /// value when there is no PRI document, come back unchanged.
     /// </summary>
     private static string GetAppxValueResourceOrDefault(string value, XDocument resourceDoc)
     {
         if (value.IsNotEmpty())
         {
-            if (value.StartsWith(ResourceIdentifier))
+            if (value.StartsWith(ResourceIdentifier) && resourceDoc != null)
             {
                 return GetNamedResource(resourceDoc, value.Replace(ResourceIdentifier, string.Empty));
             }
