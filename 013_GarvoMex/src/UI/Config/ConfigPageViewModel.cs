@@ -174,7 +174,7 @@ namespace GarvoMex.UI.Config
 
         /// <summary>
         /// Log size and history count are plain ints copied to and from the config; no range is
-        /// checked here, and DoReset sets Toolkit_LogMaxSize to 0.
+        /// checked here, and DoReset sets both to 0.
         /// </summary>
         [ObservableProperty]
         public partial int Toolkit_LogMaxSize { get; set; }
@@ -541,7 +541,7 @@ namespace GarvoMex.UI.Config
                 {
                     IEnumerable<string> deployed = Directory.EnumerateDirectories(deployedRoot).Select(Path.GetFileName);
                     // A folder present under both roots yields the same code twice; Distinct below
-                    // keeps one copy.
+                    // keeps one copy, the first, whatever the case of its letters.
                     codes = codes.Concat(deployed);
                 }
 
@@ -550,7 +550,7 @@ namespace GarvoMex.UI.Config
                 // Sorting puts "None" first and then orders by label. For example, the codes "",
                 // "EN", "de" and "fr" give None, English, French, German.
                 Languages = [.. codes
-                    .Distinct()
+                    .Distinct(StringComparer.OrdinalIgnoreCase)
                     .Select(code => new KeyValuePair<string, string>(code, V4LanguageDisplayNames.TryGetValue(code, out string? name) ? name : code))
                     .OrderBy(kvp => kvp.Value == "None" ? 0 : 1)
                     .ThenBy(kvp => kvp.Value)];
@@ -826,6 +826,9 @@ namespace GarvoMex.UI.Config
             Toolkit_RegPath = null;
             Toolkit_LogPath = null;
             Toolkit_TempPathNoAdminRights = null;
+            Toolkit_RegPathNoAdminRights = null;
+            Toolkit_UseRobocopy = false;
+            Toolkit_CachePath = null;
             Toolkit_LogPathNoAdminRights = null;
             Toolkit_CompanyName = null;
             Toolkit_CompressLogs = false;
@@ -833,6 +836,8 @@ namespace GarvoMex.UI.Config
             Toolkit_LogDebugMessage = false;
             Toolkit_LogMaxSize = 0;
             Toolkit_LogWriteToHost = false;
+            Toolkit_LogAppend = false;
+            Toolkit_LogMaxHistory = 0;
             Toolkit_OobeDetection = false;
             Toolkit_SessionDetection = false;
             Msi_LoggingOptions = null;
