@@ -46,6 +46,7 @@ class SelectorBarSelectedIndexBehavior : Behavior<SelectorBar>
 
         AssociatedObject.SelectedItem = AssociatedObject.Items.ElementAtOrDefault(_indexFromBinding);
 
+        AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
         AssociatedObject.SelectionChanged += AssociatedObject_SelectionChanged;
     }
 
