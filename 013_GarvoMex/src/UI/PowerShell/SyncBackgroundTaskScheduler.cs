@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using SelraTix.Logging;
 
 namespace GarvoMex.UI.PowerShell;
 
@@ -19,7 +20,7 @@ public class SyncBackgroundTaskScheduler
         _tasks = [];
 
         _cts = new CancellationTokenSource();
-        _worker = Task.Factory.StartNew(Worker, _cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+        _worker = Task.Factory.StartNew(Worker, _cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
     }
 
     /// <summary>
@@ -48,6 +49,15 @@ public class SyncBackgroundTaskScheduler
     private async Task Worker()
     {
         foreach (var task in _tasks.GetConsumingEnumerable())
-            await task();
+        {
+            try
+            {
+                await task();
+            }
+            catch (Exception e)
+            {
+                Logger.Error($"Scheduled task failed: {e.Message}", e);
+            }
+        }
     }
 }
