@@ -119,7 +119,9 @@ namespace GarvoMex.UI.PowerShell
         {
             try
             {
-                await DoEnsureCoreWebView2Async(new WebView2());
+                var webView = new WebView2();
+                await DoEnsureCoreWebView2Async(webView);
+                webView.Close();
             }
             catch
             {
@@ -129,6 +131,10 @@ namespace GarvoMex.UI.PowerShell
 
         public new void Close()
         {
+            if (Source == null)
+            {
+                return;
+            }
             StopPSES();
             _ = GetPSES().Result;
 
