@@ -5,7 +5,7 @@ internal class ValidPathAttribute : ValidationAttribute
 {
     protected override ValidationResult? IsValid(object? value, ValidationContext validationContext)
     {
-        if (value is not string path)
+        if (value is not string path || string.IsNullOrWhiteSpace(path))
         {
             return ValidationResult.Success;
         }
