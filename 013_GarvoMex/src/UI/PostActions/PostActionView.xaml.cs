@@ -46,6 +46,8 @@ public sealed partial class PostActionView : UserControl
   private void PostActionViewExpander_Loaded(object sender, RoutedEventArgs e)
   {
     var expander = (SettingsExpander)sender;
+    if (ViewModel == null)
+      return;
     // Losing editability collapses the expander and gaining it expands it; if the enabled state
     // already matches, IsExpanded stays as it was.
     if (expander.IsEnabled && !ViewModel.IsEditable)

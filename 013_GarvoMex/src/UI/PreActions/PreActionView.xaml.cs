@@ -54,6 +54,8 @@ namespace GarvoMex.UI.PreActions
         void PreActionViewExpander_Loaded(object sender, RoutedEventArgs e)
         {
             var currentExpander = (SettingsExpander)sender;
+            if (ViewModel == null) return;
+
             // Collapses an expander that is switching from enabled to read-only and expands one
             // switching from disabled to editable. Otherwise its expansion is left unchanged.
             if (currentExpander.IsEnabled == true && ViewModel.IsEditable == false)
