@@ -1,6 +1,7 @@
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Runtime.CompilerServices;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 
@@ -16,6 +17,8 @@ public class ValidatedControl : ContentControl
 
     public static readonly DependencyProperty ErrorsProperty =
         DependencyProperty.RegisterAttached("Errors", typeof(string), typeof(ValidatedControl), null);
+
+    private static readonly ConditionalWeakTable<DependencyObject, EventHandler<DataErrorsChangedEventArgs>> ErrorsChangedHandlers = new();
 
     public object ValidationContext
     {
@@ -38,6 +41,11 @@ public class ValidatedControl : ContentControl
     private static void OnValidationContextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
     {
         sender.SetValue(ErrorsProperty, null);
+        if (args.OldValue is INotifyDataErrorInfo oldValidationInfo && ErrorsChangedHandlers.TryGetValue(sender, out var oldHandler))
+        {
+            oldValidationInfo.ErrorsChanged -= oldHandler;
+            ErrorsChangedHandlers.Remove(sender);
+        }
         var validationContext = args.NewValue;
 
         if (validationContext is not INotifyDataErrorInfo validationInfo)
@@ -52,13 +60,15 @@ public class ValidatedControl : ContentControl
             return;
         }
 
-        validationInfo.ErrorsChanged += (source, eventArgs) =>
+        EventHandler<DataErrorsChangedEventArgs> handler = (source, eventArgs) =>
         {
             if (eventArgs.PropertyName == propName)
             {
                 sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
             }
         };
+        validationInfo.ErrorsChanged += handler;
+        ErrorsChangedHandlers.AddOrUpdate(sender, handler);
 
         sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
     }
