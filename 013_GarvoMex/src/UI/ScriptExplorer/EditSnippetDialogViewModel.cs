@@ -88,7 +88,7 @@ internal partial class EditSnippetDialogViewModel : ObservableValidatorExt
         _snippet.Body = Body;
     }
 
-    private bool CanSave() => !HasErrors && Name.IsNotEmpty() && Body.IsNotEmpty();
+    private bool CanSave() => !HasErrors && Name.IsNotEmpty() && Prefix.IsNotEmpty() && Body.IsNotEmpty();
 
     private class NameMustBeUniqueAttribute : ValidationAttribute
     {
