@@ -472,10 +472,8 @@ namespace GarvoMex.UI.Templates
             {
                 // Sort app templates above user templates
 
-                return "Standard V4 PSADT Template".Equals(t1.Name) ? -1 :
-                       "Standard V4 PSADT Template".Equals(t2.Name) ? 1 :
-                       t1.Path.StartsWith(_settings.BaseDirectory) ? -1 :
-                       t2.Path.StartsWith(_settings.BaseDirectory) ? 1 :
+                return "Standard V4 PSADT Template".Equals(t1.Name) != "Standard V4 PSADT Template".Equals(t2.Name) ? ("Standard V4 PSADT Template".Equals(t1.Name) ? -1 : 1) :
+                       t1.Path.StartsWith(_settings.BaseDirectory) != t2.Path.StartsWith(_settings.BaseDirectory) ? (t1.Path.StartsWith(_settings.BaseDirectory) ? -1 : 1) :
                        AlphanumericComparer.Compare(t1.Name, t2.Name);
             });
         }
