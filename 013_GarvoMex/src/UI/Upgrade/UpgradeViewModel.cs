@@ -214,8 +214,6 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
     [RelayCommand(CanExecute = nameof(CanDelete))]
     private async Task Delete()
     {
-        SelectedAction!.HasUnsavedChanged = false;
-
         await DeleteUpgradeAction(SelectedActionIndex!.Value);
     }
 
@@ -237,6 +235,11 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
 
         if (result == ContentDialogResult.Primary)
         {
+            if (SelectedAction is not null)
+            {
+                SelectedAction.HasUnsavedChanged = false;
+            }
+
             UpgradeActions.RemoveAt(upgradeActionIndex);
 
             Messenger.Send(new RequestMainMenuNavigationMessage(MainMenuPageItemId.Upgrade));
