@@ -90,8 +90,8 @@ internal static class WindowStartupPositionManager
             var workAreaWidth = displayArea.WorkArea.Width;
             var workAreaHeight = displayArea.WorkArea.Height;
 
-            int x = (workAreaWidth - settings.WindowWidth.Value) / 2;
-            int y = (workAreaHeight - settings.WindowHeight.Value) / 2;
+            int x = displayArea.WorkArea.X + (workAreaWidth - settings.WindowWidth.Value) / 2;
+            int y = displayArea.WorkArea.Y + (workAreaHeight - settings.WindowHeight.Value) / 2;
 
             appWindow.MoveAndResize(
                 new Windows.Graphics.RectInt32(
@@ -139,7 +139,7 @@ internal static class WindowStartupPositionManager
 
             settings.WindowTop = top;
             settings.WindowLeft = left;
-            settings.DisplayId = displayArea.DisplayId.Value;
+            settings.DisplayId = DisplayArea.GetFromWindowId(appWindow.Id, DisplayAreaFallback.Nearest).DisplayId.Value;
 
             settings.Save();
         };

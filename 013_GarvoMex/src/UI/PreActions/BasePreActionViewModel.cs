@@ -233,15 +233,15 @@ internal partial class BasePreActionViewModel : AbstractAppDeployToolkitViewMode
             // ProcessesToClose for v3 projects
             if(IsV3Project)
             {
-                // v3 lists are comma-separated names. Contains is a substring test, so with
-                // "notepad" present "note" is skipped. Appending ["b","a"] to "a" gives "a,b".
+                // v3 lists are comma-separated names, each optionally "name=description"; a name
+                // already listed is skipped. Appending ["b","a"] to "a" gives "a,b".
                 foreach(var process in processes)
                 {
                     if (ProcessesToClose.IsEmpty())
                     {
                         ProcessesToClose = process;
                     }
-                    else if (!ProcessesToClose.Contains(process))
+                    else if (!ProcessesToClose.Split(',').Any(p => p.Split('=')[0].Trim() == process))
                     {
                         ProcessesToClose = ProcessesToClose + "," + process;
                     }

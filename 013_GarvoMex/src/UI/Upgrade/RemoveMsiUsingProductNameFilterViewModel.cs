@@ -60,6 +60,7 @@ internal partial class RemoveMsiUsingProductNameFilterViewModel : ObservableVali
         _property = self.Property;
         _matchType = self.MatchType.GetValueOrDefault();
         _value = self.Value;
+        _isMatchTypeComboBoxEnabled = !Is64BitApplication;
         _matchTypeDescription = MatchTypeDescriptionsList[_matchType.Value];
         _valueDescription = ValueDescriptionsList[_matchType.Value];
     }
