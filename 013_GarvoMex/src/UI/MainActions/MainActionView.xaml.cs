@@ -42,6 +42,11 @@ public sealed partial class MainActionView : UserControl
     {
         var expander = (Expander)sender;
 
+        if (ViewModel == null)
+        {
+            return;
+        }
+
         if (expander.IsEnabled && !ViewModel.IsEditable)
         {
             expander.IsExpanded = false;
