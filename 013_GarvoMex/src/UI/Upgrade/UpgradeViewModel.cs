@@ -235,10 +235,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
 
         if (result == ContentDialogResult.Primary)
         {
-            if (SelectedAction is not null)
-            {
-                SelectedAction.HasUnsavedChanged = false;
-            }
+            UpgradeActions[upgradeActionIndex].HasUnsavedChanged = false;
 
             UpgradeActions.RemoveAt(upgradeActionIndex);
 
