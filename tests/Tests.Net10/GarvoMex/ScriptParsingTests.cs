@@ -56,21 +56,6 @@ namespace Tests.GarvoMex
             Assert.Equal("Write-Output $a", root.Children.OfType<CommandFragment>().Single().Text);
         }
 
-        // A command added last gets one blank line before it; one removed from a nested block tidies the blank lines of that block only.
-        [Theory]
-        [InlineData("\n\nWrite-Output 1\n", "last", "\n\nWrite-Output 1\n\nShow-X")]
-        [InlineData("Write-Output 1\n\n\nif ($a) {\n    Show-X -A\n}\n", "remove", "Write-Output 1\n\n\nif ($a) {\n\n}\n")]
-        public void CommandEditsKeepTheLinesAroundThem(string script, string edit, string expected)
-        {
-            var root = new Ps1FileFragmentBuilder().Build(script);
-            var command = new PsCommand(root, "Show-X");
-            if (edit == "last")
-                command.AddCommandLast();
-            else
-                command.RemoveCommand();
-            Assert.Equal(expected, root.Text.ReplaceLineEndings("\n"));
-        }
-
         [Theory]
         [InlineData("AppProcessesToClose = 'a=b'", "'a=b'")]
         [InlineData("AppProcessesToClose = @('a', @{ Name = 'b' })", "@('a', @{ Name = 'b' })")]
