@@ -151,5 +151,25 @@ namespace Tests.BriroVex
             Assert.Equal(new[] { "Path", "Version" }, app.Items.Select(i => i.Name));
             Assert.True(app.Children.Single().IsExcluded);
         }
+
+        /// <summary>
+        /// A key below one that a rule excludes is excluded with its values; a value named N under K and
+        /// the default value of the key KN are two values.
+        /// </summary>
+        [Fact]
+        public void RegistryTreeExcludesTheKeysBelowAnExcludedKeyAndKeepsValuesWhoseKeyAndNameJoinAlike()
+        {
+            var diff = new RegistryDiffCollector().GetDiff(
+                Snap(),
+                Snap(Reg(UserApp + @"\MuiCache\Sub", ("s", RegistryValueKind.String, "t")),
+                    Reg(Vendor, ("App", RegistryValueKind.String, "named")),
+                    Reg(Vendor + "App", ("", RegistryValueKind.String, "default"))));
+            var exclusions = RegistryExclusions(new RegistryExclusion { Path = @"\\MuiCache$", IsRegex = true });
+
+            var tree = new CapturedRegistryTreeBuilder().Build(diff, exclusions);
+
+            Assert.Equal(new[] { Vendor + "App||default", Vendor + "|App|named" },
+                tree.IncludedRegistries.Select(r => r.Key + "|" + r.Name + "|" + r.Value).OrderBy(k => k, StringComparer.Ordinal));
+        }
     }
 }

@@ -81,12 +81,12 @@ namespace BriroVex.Services {
                         CapturedRegistry node;
                         if (!tree.NodeMap.TryGetValue(rootLocation, out node)) {
                             node = new CapturedRegistry(rootLocation, part.Value);
+                            parentNode.AddChildNode(node);
 
                             // Evaluate exclusions rules
                             EvaluateNodeExclusionRules(node, exclusions);
 
                             tree.NodeMap[rootLocation] = node;
-                            parentNode.AddChildNode(node);
                         }
 
                         // prepare for next iteration
@@ -140,7 +140,7 @@ namespace BriroVex.Services {
         }
 
         private string CreateItemKey(RegistryImportItem value) {
-            return value.Key + value.Name;
+            return value.Key + "\0" + value.Name;
         }
 
         private void EvaluateNodeExclusionRules(CapturedRegistry capturedRegistry, RegistryExclusionConfig exclusions) {
@@ -164,9 +164,11 @@ namespace BriroVex.Services {
 
             if (exclusions != null) {
 
-                // Evaluate exclusion rules. The key's rules match its values too; the key's own flag
-                // also follows the content met so far (in no set order), so it is not inherited.
-                capturedRegistryValue.IsExcluded = exclusions.IsExcluded(capturedRegistryValue.Item.Key, capturedRegistryValue.Item.Name, true);
+                // Evaluate exclusion rules. The rules of the key and of the keys above it match its values too; the
+                // key's own flag also follows the content met so far (in no set order), so it is not inherited.
+                var keyExcluded = false;
+                capturedRegistryValue.Parent.WalkTreeUpWithAction(node => keyExcluded |= exclusions.IsExcluded(node.Key, null, false));
+                capturedRegistryValue.IsExcluded = keyExcluded || exclusions.IsExcluded(capturedRegistryValue.Item.Key, capturedRegistryValue.Item.Name, true);
 
             } else {
 
