@@ -85,6 +85,20 @@ namespace Tests.BriroVex
             Assert.Equal((excluded, atCapture), (config.IsExcluded(key, name, matchName), config.IsExcludedAtCapture(key, name, matchName)));
         }
 
+        [Fact]
+        public void AnAddedExclusionMatchesAtOnce()
+        {
+            var files = FileExclusions();
+            files.Save(Path.Combine(BriroVexEnv.Dir, "added-files.xml"));
+            files.Add(new FileSystemExclusion { Path = @"C:\App\cache" });
+            var registry = RegistryExclusions();
+            registry.Save(Path.Combine(BriroVexEnv.Dir, "added-registry.xml"));
+            registry.Add(new RegistryExclusion { Path = Vendor });
+
+            Assert.Equal((true, false), (files.IsExcluded(@"C:\App\cache\c.tmp", false), files.IsExcluded(@"C:\App\a.exe", false)));
+            Assert.Equal((true, false), (registry.IsExcluded(Vendor + @"\App", "v", true), registry.IsExcluded(UserApp, "v", true)));
+        }
+
         [Theory]
         [InlineData(false, @"App\bin\app.exe|App\data\d.txt")]
         [InlineData(true, "")]

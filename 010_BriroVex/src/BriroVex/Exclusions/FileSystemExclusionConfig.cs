@@ -39,6 +39,7 @@ namespace BriroVex.Exclusions
         public void Add(FileSystemExclusion exclusion)
         {
             Config.Exclusions.Add(exclusion);
+            Init();
             Save();
         }
 

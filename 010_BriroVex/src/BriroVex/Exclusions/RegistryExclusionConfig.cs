@@ -51,6 +51,7 @@ namespace BriroVex.Exclusions
         public void Add(RegistryExclusion exclusion)
         {
             Config.Exclusions.Add(exclusion);
+            Init();
             Save();
         }
 
