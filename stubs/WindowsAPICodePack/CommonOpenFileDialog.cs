@@ -15,7 +15,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         Cancel
     }
 
-    public class CommonOpenFileDialog
+    public class CommonOpenFileDialog : System.IDisposable
     {
         public string Title { get; set; }
 
@@ -55,6 +55,11 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
             }
 
             return CommonFileDialogResult.Ok;
+        }
+
+        // Each dialog above is disposed when it closes; the real one is disposed here.
+        public void Dispose()
+        {
         }
     }
 }

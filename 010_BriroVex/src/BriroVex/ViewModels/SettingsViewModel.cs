@@ -236,6 +236,11 @@ namespace BriroVex.ViewModels
 
                 SaveExclusions();
             }
+            else
+            {
+                _fileSystemExclusionConfig.ReloadFromSource(_mrpAppSettingsConfig.FileSystemExclusions.ExpandEnvVars());
+                _registryExclusionConfig.ReloadFromSource(_mrpAppSettingsConfig.RegistryExclusions.ExpandEnvVars());
+            }
         }
 
         private void Save()
@@ -297,16 +302,17 @@ namespace BriroVex.ViewModels
 
         private void ChangeDir(Action<string> updateAction, string initialDirectory)
         {
-            var dialog = new CommonOpenFileDialog
+            using (var dialog = new CommonOpenFileDialog
             {
                 InitialDirectory = initialDirectory,
                 IsFolderPicker = true,
                 Title = "Select Folder"
-            };
-
-            if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
+            })
             {
-                updateAction(dialog.FileName);
+                if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
+                {
+                    updateAction(dialog.FileName);
+                }
             }
         }
 
@@ -387,6 +393,7 @@ namespace BriroVex.ViewModels
             {
                 _fileSystemExclusionConfig.ReloadFromSource(fsExclPath);
                 _fileSystemExclusions.Reset(ConvertFileSystemExclusionsConfigToModel());
+                _fileSystemExclusions.ForEach(excl => excl.PropertyChanged += (o, e) => _fileSystemExclusionsModified = true);
                 _fileSystemExclusionsModified = false;
             }
 
@@ -395,6 +402,7 @@ namespace BriroVex.ViewModels
             {
                 _registryExclusionConfig.ReloadFromSource(regExclPath);
                 _registryExclusions.Reset(ConvertRegistryExclusionsConfigToModel());
+                _registryExclusions.ForEach(excl => excl.PropertyChanged += (o, e) => _registryExclusionsModified = true);
                 _registryExclusionsModified = false;
             }
         }
