@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BriroVex.Models;
 using BriroVex.Services;
 using BriroVex.ViewModels;
@@ -53,6 +54,16 @@ namespace Tests.BriroVexGui
             Assert.False(_app.IsExcluded);
             Assert.False(_programFiles.IsExcluded);
             Assert.Equal(new[] { @"C:\Program Files\App\readme.txt", @"C:\Temp\x.tmp" }, Included);
+        }
+
+        [Fact]
+        public void AddingAFolderNamedAsACapturedOneReadsTheChosenFolder()
+        {
+            var app = typeof(CapturedFileManagerViewModel).GetMethod("CreateDirOrUseExisting", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_manager, new object[] { _programFiles, @"D:\New\App" });
+
+            Assert.Same(_app, app);
+            Assert.Equal((@"D:\New\App", @"C:\Program Files\App"), (_app.SourcePath, _app.TargetPath));
         }
 
         [Fact]

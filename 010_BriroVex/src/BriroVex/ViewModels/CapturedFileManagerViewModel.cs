@@ -144,7 +144,7 @@ namespace BriroVex.ViewModels
                 target.AddChildNode(dir);
             }
 
-            if (dir.SourcePath == null)
+            if (dir.SourcePath != dirPath)
             {
                 dir.SourcePath = dirPath;
             }
