@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using BriroVex.Models;
 using BriroVex.Services;
 using BriroVex.ViewModels;
+using SelraTix.Presentation;
 using Tests.BriroVex;
 using Xunit;
 
@@ -95,6 +97,39 @@ namespace Tests.BriroVexGui
 
             Assert.Equal(new[] { _temp, _root }, announced);
             Assert.True(_temp.HasExcludedContent && _root.HasExcludedContent);
+        }
+
+        [Fact]
+        public void AManagerShownModallyAndThenAsAWindowIsNoLongerModal()
+        {
+            var announced = new List<bool>();
+            _manager.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(_manager.IsModal)) announced.Add(_manager.IsModal); };
+
+            _manager.ShowModalWindow();
+            _manager.ShowWindow();
+
+            Assert.Equal(new[] { true, false }, announced);
+        }
+
+        /// <summary>
+        /// A bound view reads the list under the lock it registered; a bulk change from a worker waits for it.
+        /// </summary>
+        [Fact]
+        public void ABulkChangeWaitsWhileAViewReadsUnderTheListsLock()
+        {
+            var list = new ObservableList<int>(new[] { 1 });
+            var viewLock = typeof(ObservableList<int>).GetField("_syncLock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+            Task reset;
+
+            lock (viewLock)
+            {
+                reset = Task.Run(() => list.Reset(new[] { 2, 3 }));
+                Assert.False(reset.Wait(300));
+                Assert.Equal(new[] { 1 }, list);
+            }
+
+            reset.Wait();
+            Assert.Equal(new[] { 2, 3 }, list);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace SelraTix.Presentation
         private const string IndexerName = "Item[]";
 
         /// <summary>
-        /// Used only when the caller passes no lock of its own.
+        /// Used only when the caller passes no lock of its own; the bulk changes hold it.
         /// </summary>
         private readonly object _syncLock = new object();
 
@@ -60,42 +60,51 @@ namespace SelraTix.Presentation
 
         public void AddRange(IEnumerable<T> range)
         {
-            foreach (var item in range)
+            lock (_syncLock)
             {
-                Items.Add(item);
-            }
+                foreach (var item in range)
+                {
+                    Items.Add(item);
+                }
 
-            OnPropertyChanged(new PropertyChangedEventArgs(CountString));
-            OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                OnPropertyChanged(new PropertyChangedEventArgs(CountString));
+                OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
         }
 
         public void RemoveRange(IEnumerable<T> range)
         {
-            // Items.Remove drops only the first equal entry and skips items not present; the
-            // notifications are raised even if nothing was removed.
-            foreach (var time in range)
+            lock (_syncLock)
             {
-                Items.Remove(time);
-            }
+                // Items.Remove drops only the first equal entry and skips items not present; the
+                // notifications are raised even if nothing was removed.
+                foreach (var time in range)
+                {
+                    Items.Remove(time);
+                }
 
-            OnPropertyChanged(new PropertyChangedEventArgs(CountString));
-            OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                OnPropertyChanged(new PropertyChangedEventArgs(CountString));
+                OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
         }
 
         public void Reset(IEnumerable<T> range)
         {
-            Items.Clear();
-
-            foreach (var time in range)
+            lock (_syncLock)
             {
-                Items.Add(time);
-            }
+                Items.Clear();
 
-            OnPropertyChanged(new PropertyChangedEventArgs(CountString));
-            OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                foreach (var time in range)
+                {
+                    Items.Add(time);
+                }
+
+                OnPropertyChanged(new PropertyChangedEventArgs(CountString));
+                OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
         }
 
         /// <summary>
@@ -111,22 +120,25 @@ namespace SelraTix.Presentation
 
         public void Sort(Comparison<T> comparison)
         {
-            // List.Sort is unstable, so equal items may swap; the sorted copy replaces the
-            // contents, with no move event per item.
-            var aux = Items.ToList();
-
-            aux.Sort(comparison);
-
-            Items.Clear();
-
-            foreach (var item in aux)
+            lock (_syncLock)
             {
-                Items.Add(item);
-            }
+                // List.Sort is unstable, so equal items may swap; the sorted copy replaces the
+                // contents, with no move event per item.
+                var aux = Items.ToList();
 
-            OnPropertyChanged(new PropertyChangedEventArgs(CountString));
-            OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                aux.Sort(comparison);
+
+                Items.Clear();
+
+                foreach (var item in aux)
+                {
+                    Items.Add(item);
+                }
+
+                OnPropertyChanged(new PropertyChangedEventArgs(CountString));
+                OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
         }
     }
 }

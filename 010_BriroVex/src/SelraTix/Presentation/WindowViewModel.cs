@@ -44,13 +44,14 @@ namespace SelraTix.Presentation
 
         public virtual void ShowWindow()
         {
+            SetProperty(ref _isModal, false, nameof(IsModal));
             ShowWindowRequest?.Invoke(this, EventArgs.Empty);
         }
 
 
         public virtual void ShowModalWindow()
         {
-            _isModal = true;
+            SetProperty(ref _isModal, true, nameof(IsModal));
             ShowModalWindowRequest?.Invoke(this, EventArgs.Empty);
         }
 
