@@ -124,7 +124,7 @@ namespace BriroVexCL
             // In case of V2.1 - we will try to handle it with zip access
             try
             {
-                using (FileStream fs = File.Open(path, FileMode.Open))
+                using (FileStream fs = File.OpenRead(path))
                 {
                     return Serializer.Deserialize<Snapshot>(fs);
                 }

@@ -236,7 +236,7 @@ namespace BriroVex.ViewModels
             {
                 try
                 {
-                    using (var file = File.Open(path, FileMode.Open))
+                    using (var file = File.OpenRead(path))
                     {
                         snapshot = Serializer.Deserialize<Snapshot>(file);
                     }
