@@ -50,40 +50,46 @@ namespace BriroVexCL
             Logger.Info("Opening database: " + msiPath);
             MsiDatabaseManager.OpenDatabase(msiPath);
 
-            string mstPath = this.GetMstPath(args);
-            bool createTransformIfMissing = false;
-            if (StringExtensions.IsNotEmpty(mstPath))
+            try
             {
-                if (File.Exists(mstPath))
+                string mstPath = this.GetMstPath(args);
+                bool createTransformIfMissing = false;
+                if (StringExtensions.IsNotEmpty(mstPath))
                 {
-                    Logger.Info("Applying transform: " + mstPath);
-                    MsiDatabaseManager.GetDatabase().ApplyTransform(mstPath, true);
+                    if (File.Exists(mstPath))
+                    {
+                        Logger.Info("Applying transform: " + mstPath);
+                        MsiDatabaseManager.GetDatabase().ApplyTransform(mstPath, true);
+                    }
+                    else
+                    {
+                        createTransformIfMissing = true;
+                        Logger.Info("Creating new transform: " + mstPath);
+                        MsiDatabaseManager.GetDatabase().CreateNewTransform(mstPath, true);
+                    }
                 }
-                else
+
+                // Apply templates
+                foreach (Template templateConfig in templates)
                 {
-                    createTransformIfMissing = true;
-                    Logger.Info("Creating new transform: " + mstPath);
-                    MsiDatabaseManager.GetDatabase().CreateNewTransform(mstPath, true);
+                    Logger.Info("Applying template: " + templateConfig.TemplateName);
+                    templateService.ApplyTemplate(templateConfig);
+                    Logger.Info("Template applied successfuly: " + templateConfig.TemplateName);
                 }
-            }
 
-            // Apply templates
-            foreach (Template templateConfig in templates)
+                if (!MsiDatabaseManager.GetDatabase().HasPendingChanges && createTransformIfMissing)
+                {
+                    throw new Exception("Failed to generate transform. No changes identified after applying templates");
+                }
+
+                // Save and close transaction
+                Logger.Info("Closing database: " + msiPath);
+                MsiDatabaseManager.GetDatabase().Save();
+            }
+            finally
             {
-                Logger.Info("Applying template: " + templateConfig.TemplateName);
-                templateService.ApplyTemplate(templateConfig);
-                Logger.Info("Template applied successfuly: " + templateConfig.TemplateName);
+                MsiDatabaseManager.CloseDatabase();
             }
-
-            if (!MsiDatabaseManager.GetDatabase().HasPendingChanges && createTransformIfMissing)
-            {
-                throw new Exception("Failed to generate transform. No changes identified after applying templates");
-            }
-
-            // Save and close transaction
-            Logger.Info("Closing database: " + msiPath);
-            MsiDatabaseManager.GetDatabase().Save();
-            MsiDatabaseManager.CloseDatabase();
         }
 
         private string GetMsiPath(string[] args)

@@ -115,6 +115,7 @@ namespace Tests.Templates
 
             Assert.Equal(error, e.Message);
             Assert.False(File.Exists(mst));
+            Assert.False(MsiDatabaseManager.IsDatabaseOpened());
         }
     }
 }
