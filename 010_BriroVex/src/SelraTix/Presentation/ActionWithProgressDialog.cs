@@ -150,38 +150,44 @@ namespace SelraTix.Presentation
 
         private async Task ShowProgressDialog(Task delayTask, Task actionTask, CancellationTokenSource cancellationTokenSource = null)
         {
-            Task.WaitAny(delayTask, actionTask);
+            await Task.WhenAny(delayTask, actionTask);
             await _locker.WaitAsync();
-            if (!actionTask.IsCompleted)
+            try
             {
-                if (ComponentDispatcher.IsThreadModal && WindowManager.GetActiveWindow() is MetroWindow)
+                if (!actionTask.IsCompleted)
                 {
-                    _visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).Except(WindowManager.GetActiveWindow()).ToList();
-                }
-                else
-                {
-                    _visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).ToList();
-                }
-                _visibleWindows.ForEach(x => x.Hide());
-
-                _progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetMainWindow(), string.Empty, _message, cancellationTokenSource != null, _metroDialogSettings);
-                _progressDialogController.SetMessage(_message);
-                _progressDialogController.SetProgress(_progress);
-
-                if (_progress == 0)
-                {
-                    _progressDialogController.SetIndeterminate();
-                }
-
-                if (cancellationTokenSource != null)
-                {
-                    _progressDialogController.Canceled += (o, e) =>
+                    if (ComponentDispatcher.IsThreadModal && WindowManager.GetActiveWindow() is MetroWindow)
                     {
-                        cancellationTokenSource.Cancel();
-                    };
+                        _visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).Except(WindowManager.GetActiveWindow()).ToList();
+                    }
+                    else
+                    {
+                        _visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).ToList();
+                    }
+                    _visibleWindows.ForEach(x => x.Hide());
+
+                    _progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetMainWindow(), string.Empty, _message, cancellationTokenSource != null, _metroDialogSettings);
+                    _progressDialogController.SetMessage(_message);
+                    _progressDialogController.SetProgress(_progress);
+
+                    if (_progress == 0)
+                    {
+                        _progressDialogController.SetIndeterminate();
+                    }
+
+                    if (cancellationTokenSource != null)
+                    {
+                        _progressDialogController.Canceled += (o, e) =>
+                        {
+                            cancellationTokenSource.Cancel();
+                        };
+                    }
                 }
             }
-            _locker.Release();
+            finally
+            {
+                _locker.Release();
+            }
         }
 
         private async Task CloseProgressDialog()

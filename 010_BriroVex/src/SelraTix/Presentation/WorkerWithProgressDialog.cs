@@ -102,33 +102,43 @@ namespace SelraTix.Presentation
         {
             await delayTask;
             await locker.WaitAsync();
-            if (!actionTask.IsCompleted)
+            try
             {
-                if (ComponentDispatcher.IsThreadModal && WindowManager.GetActiveWindow() is MetroWindow)
+                if (!actionTask.IsCompleted)
                 {
-                    visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).Except(WindowManager.GetActiveWindow()).ToList();
-                    visibleWindows.ForEach(x => x.Hide());
-                    progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetActiveWindow(), string.Empty, message, cancellationTokenSource != null);
-                }
-                else
-                {
-                    visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).ToList();
-                    visibleWindows.ForEach(x => x.Hide());
-                    progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetMainWindow(), string.Empty, message, cancellationTokenSource != null);
-                }
-                progressDialogController.SetMessage(message);
-                progressDialogController.SetProgress(progress);
-                progressDialogController.SetIndeterminate();
-
-                if (cancellationTokenSource != null)
-                {
-                    progressDialogController.Canceled += (o, e) =>
+                    if (ComponentDispatcher.IsThreadModal && WindowManager.GetActiveWindow() is MetroWindow)
                     {
-                        cancellationTokenSource.Cancel();
-                    };
+                        visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).Except(WindowManager.GetActiveWindow()).ToList();
+                        visibleWindows.ForEach(x => x.Hide());
+                        progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetActiveWindow(), string.Empty, message, cancellationTokenSource != null);
+                    }
+                    else
+                    {
+                        visibleWindows = WindowManager.GetVisibleWindows().OfType<MetroWindow>().Except(WindowManager.GetMainWindow()).ToList();
+                        visibleWindows.ForEach(x => x.Hide());
+                        progressDialogController = await WindowManager.ShowProgressAsync((MetroWindow)WindowManager.GetMainWindow(), string.Empty, message, cancellationTokenSource != null);
+                    }
+                    progressDialogController.SetMessage(message);
+                    progressDialogController.SetProgress(progress);
+
+                    if (progress == 0)
+                    {
+                        progressDialogController.SetIndeterminate();
+                    }
+
+                    if (cancellationTokenSource != null)
+                    {
+                        progressDialogController.Canceled += (o, e) =>
+                        {
+                            cancellationTokenSource.Cancel();
+                        };
+                    }
                 }
             }
-            locker.Release();
+            finally
+            {
+                locker.Release();
+            }
         }
 
         private async Task CloseProgressDialog()
