@@ -76,9 +76,12 @@ namespace SelraTix.Presentation
                 };
             }
 
-            foundWindow.DataContext = viewModel;
+            if (foundWindow.DataContext != viewModel)
+            {
+                foundWindow.DataContext = viewModel;
 
-            LinkWindowWithViewModel(foundWindow, viewModel);
+                LinkWindowWithViewModel(foundWindow, viewModel);
+            }
 
             return foundWindow;
         }
