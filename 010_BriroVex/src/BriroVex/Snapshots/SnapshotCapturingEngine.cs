@@ -201,7 +201,7 @@ namespace BriroVex.Snapshots
                                                         continue;
                                                     }
 
-                                                    RegistryValueKind registryValueKind = registryKey.GetValueKind(valueName);
+                                                    RegistryValueKind registryValueKind = ExecuteSafe(() => registryKey.GetValueKind(valueName));
 
                                                     if (registryValueKind != RegistryValueKind.None && registryValueKind != RegistryValueKind.Unknown)
                                                     {
