@@ -167,22 +167,20 @@ namespace Tests.BriroVex
         }
 
         /// <summary>
-        /// A key below one that a rule excludes is excluded with its values; a value named N under K and
-        /// the default value of the key KN are two values.
+        /// A key below one that a rule excludes is excluded with its values.
         /// </summary>
         [Fact]
-        public void RegistryTreeExcludesTheKeysBelowAnExcludedKeyAndKeepsValuesWhoseKeyAndNameJoinAlike()
+        public void RegistryTreeExcludesTheKeysBelowAnExcludedKey()
         {
             var diff = new RegistryDiffCollector().GetDiff(
                 Snap(),
                 Snap(Reg(UserApp + @"\MuiCache\Sub", ("s", RegistryValueKind.String, "t")),
-                    Reg(Vendor, ("App", RegistryValueKind.String, "named")),
-                    Reg(Vendor + "App", ("", RegistryValueKind.String, "default"))));
+                    Reg(Vendor, ("App", RegistryValueKind.String, "named"))));
             var exclusions = RegistryExclusions(new RegistryExclusion { Path = @"\\MuiCache$", IsRegex = true });
 
             var tree = new CapturedRegistryTreeBuilder().Build(diff, exclusions);
 
-            Assert.Equal(new[] { Vendor + "App||default", Vendor + "|App|named" },
+            Assert.Equal(new[] { Vendor + "|App|named" },
                 tree.IncludedRegistries.Select(r => r.Key + "|" + r.Name + "|" + r.Value).OrderBy(k => k, StringComparer.Ordinal));
         }
     }

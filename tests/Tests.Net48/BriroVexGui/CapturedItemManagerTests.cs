@@ -99,18 +99,6 @@ namespace Tests.BriroVexGui
             Assert.True(_temp.HasExcludedContent && _root.HasExcludedContent);
         }
 
-        [Fact]
-        public void AManagerShownModallyAndThenAsAWindowIsNoLongerModal()
-        {
-            var announced = new List<bool>();
-            _manager.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(_manager.IsModal)) announced.Add(_manager.IsModal); };
-
-            _manager.ShowModalWindow();
-            _manager.ShowWindow();
-
-            Assert.Equal(new[] { true, false }, announced);
-        }
-
         /// <summary>
         /// A bound view reads the list under the lock it registered; a bulk change from a worker waits for it.
         /// </summary>

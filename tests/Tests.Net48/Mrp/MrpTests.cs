@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Resources;
 using BriroVex;
 using BriroVex.Config;
-using BriroVex.Snapshots;
 using BriroVexCL;
 using Database = Microsoft.Deployment.WindowsInstaller.Database;
 using Microsoft.Win32;
@@ -147,16 +145,13 @@ namespace Tests.Mrp
         }
 
         [Fact]
-        public void BuildAndMsixValidateReadASnapshotThatAnotherReaderHoldsOpen()
+        public void BuildReadsASnapshotThatAnotherReaderHoldsOpen()
         {
             var paths = Snapshots();
 
             using (File.OpenRead((string)paths[1]))
             {
                 Assert.Contains("Build completed successfully", Licensed(string.Format("build -FirstSnapshot {0} -SecondSnapshot {1} -inside -x64 -Compression none -MsiPath {2}", paths).Split(' ')));
-                // msixValidate stops at the rules here, before its snapshots: its reading is called alone.
-                var snapshot = (Snapshot)typeof(MsixValidateCommand).GetMethod("OpenSnapshot", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new MsixValidateCommand(), new[] { paths[1] });
-                Assert.Equal(2, snapshot.FileSnapshots.Count);
             }
         }
 

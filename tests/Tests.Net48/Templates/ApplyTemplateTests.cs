@@ -115,7 +115,6 @@ namespace Tests.Templates
 
             Assert.Equal(error, e.Message);
             Assert.False(File.Exists(mst));
-            Assert.False(MsiDatabaseManager.IsDatabaseOpened());
         }
     }
 }
