@@ -85,6 +85,20 @@ namespace Tests.BriroVex
             Assert.Equal((excluded, atCapture), (config.IsExcluded(key, name, matchName), config.IsExcludedAtCapture(key, name, matchName)));
         }
 
+        [Fact]
+        public void AnAddedExclusionMatchesAtOnce()
+        {
+            var files = FileExclusions();
+            files.Save(Path.Combine(BriroVexEnv.Dir, "added-files.xml"));
+            files.Add(new FileSystemExclusion { Path = @"C:\App\cache" });
+            var registry = RegistryExclusions();
+            registry.Save(Path.Combine(BriroVexEnv.Dir, "added-registry.xml"));
+            registry.Add(new RegistryExclusion { Path = Vendor });
+
+            Assert.Equal((true, false), (files.IsExcluded(@"C:\App\cache\c.tmp", false), files.IsExcluded(@"C:\App\a.exe", false)));
+            Assert.Equal((true, false), (registry.IsExcluded(Vendor + @"\App", "v", true), registry.IsExcluded(UserApp, "v", true)));
+        }
+
         [Theory]
         [InlineData(false, @"App\bin\app.exe|App\data\d.txt")]
         [InlineData(true, "")]
@@ -150,6 +164,24 @@ namespace Tests.BriroVex
             Assert.Equal((Vendor + @"\App", "App", false), (app.TargetPath, app.Name, app.IsExcluded));
             Assert.Equal(new[] { "Path", "Version" }, app.Items.Select(i => i.Name));
             Assert.True(app.Children.Single().IsExcluded);
+        }
+
+        /// <summary>
+        /// A key below one that a rule excludes is excluded with its values.
+        /// </summary>
+        [Fact]
+        public void RegistryTreeExcludesTheKeysBelowAnExcludedKey()
+        {
+            var diff = new RegistryDiffCollector().GetDiff(
+                Snap(),
+                Snap(Reg(UserApp + @"\MuiCache\Sub", ("s", RegistryValueKind.String, "t")),
+                    Reg(Vendor, ("App", RegistryValueKind.String, "named"))));
+            var exclusions = RegistryExclusions(new RegistryExclusion { Path = @"\\MuiCache$", IsRegex = true });
+
+            var tree = new CapturedRegistryTreeBuilder().Build(diff, exclusions);
+
+            Assert.Equal(new[] { Vendor + "|App|named" },
+                tree.IncludedRegistries.Select(r => r.Key + "|" + r.Name + "|" + r.Value).OrderBy(k => k, StringComparer.Ordinal));
         }
     }
 }

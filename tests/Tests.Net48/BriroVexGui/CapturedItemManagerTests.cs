@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using BriroVex.Models;
 using BriroVex.Services;
 using BriroVex.ViewModels;
+using SelraTix.Presentation;
 using Tests.BriroVex;
 using Xunit;
 
@@ -56,6 +59,16 @@ namespace Tests.BriroVexGui
         }
 
         [Fact]
+        public void AddingAFolderNamedAsACapturedOneReadsTheChosenFolder()
+        {
+            var app = typeof(CapturedFileManagerViewModel).GetMethod("CreateDirOrUseExisting", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_manager, new object[] { _programFiles, @"D:\New\App" });
+
+            Assert.Same(_app, app);
+            Assert.Equal((@"D:\New\App", @"C:\Program Files\App"), (_app.SourcePath, _app.TargetPath));
+        }
+
+        [Fact]
         public void FilterHidesWhatDoesNotMatchAndShowOnlyExcludedSetsTheMode()
         {
             _manager.FilterText = "readme";
@@ -84,6 +97,27 @@ namespace Tests.BriroVexGui
 
             Assert.Equal(new[] { _temp, _root }, announced);
             Assert.True(_temp.HasExcludedContent && _root.HasExcludedContent);
+        }
+
+        /// <summary>
+        /// A bound view reads the list under the lock it registered; a bulk change from a worker waits for it.
+        /// </summary>
+        [Fact]
+        public void ABulkChangeWaitsWhileAViewReadsUnderTheListsLock()
+        {
+            var list = new ObservableList<int>(new[] { 1 });
+            var viewLock = typeof(ObservableList<int>).GetField("_syncLock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+            Task reset;
+
+            lock (viewLock)
+            {
+                reset = Task.Run(() => list.Reset(new[] { 2, 3 }));
+                Assert.False(reset.Wait(300));
+                Assert.Equal(new[] { 1 }, list);
+            }
+
+            reset.Wait();
+            Assert.Equal(new[] { 2, 3 }, list);
         }
     }
 }

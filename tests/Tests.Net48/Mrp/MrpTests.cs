@@ -144,6 +144,17 @@ namespace Tests.Mrp
             Assert.False(File.Exists(csv));
         }
 
+        [Fact]
+        public void BuildReadsASnapshotThatAnotherReaderHoldsOpen()
+        {
+            var paths = Snapshots();
+
+            using (File.OpenRead((string)paths[1]))
+            {
+                Assert.Contains("Build completed successfully", Licensed(string.Format("build -FirstSnapshot {0} -SecondSnapshot {1} -inside -x64 -Compression none -MsiPath {2}", paths).Split(' ')));
+            }
+        }
+
         [Theory]
         [InlineData("bogus", "Unsupported command \"bogus\".")]
         [InlineData("build -FirstSnapshot {0} -inside -x86", "-SecondSnapshot argument is missing")]
