@@ -21,7 +21,7 @@ namespace RemoveFromUserProfile
             }
             string[] wantedPath = data.Split('|');
             string safePath = wantedPath[0];
-            if (safePath == "\\" ||
+            if (CompareString(safePath, string.Empty) ||
                 CompareString(safePath, "appdata") ||
                 CompareString(safePath, "appdata\\roaming") ||
                 CompareString(safePath, "appdata\\local") ||

@@ -52,6 +52,7 @@ namespace Tests.Net48.CustomActions
         [InlineData("cfg|users|default", ActionResult.Success, new[] { "Public" })]
         [InlineData(@"AppData\Roaming\", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
         [InlineData("", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
+        [InlineData("|users", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
         public void RemoveFromUserProfileRemovesFromTheChosenProfiles(string data, ActionResult expected, string[] left)
         {
             MakeProfiles("cfg");
