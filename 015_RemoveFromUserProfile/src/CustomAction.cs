@@ -118,7 +118,8 @@ namespace RemoveFromUserProfile
             var directory = new DirectoryInfo(path);
             if (directory.Attributes.HasFlag(FileAttributes.ReparsePoint))
             {
-                // Do not search reparse points
+                // Do not search reparse points: remove the link itself
+                directory.Delete();
                 return;
             }
             if (directory.Attributes.HasFlag(FileAttributes.ReadOnly))

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
@@ -60,6 +61,18 @@ namespace Tests.Net48.CustomActions
 
             Assert.Equal(expected, Run(Remove.RemoveFromUserProfile, data));
             Assert.Equal(left, ProfilesWith(data.StartsWith("App") ? "AppData/Roaming" : "cfg"));
+        }
+
+        [Fact]
+        public void RemoveFromUserProfileRemovesALinkedFolderButNotItsTarget()
+        {
+            MakeProfiles("cfg");
+            Directory.CreateDirectory(F("target"));
+            using (var ln = Process.Start("ln", $"-s \"{F("target")}\" \"{Path.Combine(Dir, "Users", "alice", "cfg", "link")}\"")) ln.WaitForExit();
+
+            Assert.Equal(ActionResult.Success, Run(Remove.RemoveFromUserProfile, "cfg"));
+            Assert.Equal(new[] { "Public" }, ProfilesWith("cfg"));
+            Assert.True(Directory.Exists(F("target")));
         }
     }
 }
