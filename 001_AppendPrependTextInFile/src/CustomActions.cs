@@ -198,22 +198,21 @@ namespace AppendPrependTextInFile
 
                             var linesArray = Regex.Split(lines, "@split@", RegexOptions.IgnoreCase);
 
-                            StringComparison comp;
+                            RegexOptions regOptions;
                             if (string.Equals(isCaseSensitive, "true", StringComparison.OrdinalIgnoreCase))
                             {
-                                comp = StringComparison.Ordinal;
+                                regOptions = RegexOptions.Multiline;
                             }
                             else
                             {
-                                comp = StringComparison.OrdinalIgnoreCase;
+                                regOptions = RegexOptions.Multiline | RegexOptions.IgnoreCase;
                             }
 
                             foreach (var line in linesArray)
                             {
                                 if (IsNotEmpty(line))
                                 {
-                                    oldContents = Replace(oldContents, line + Environment.NewLine, string.Empty, comp);
-                                    oldContents = Replace(oldContents, line, string.Empty, comp);
+                                    oldContents = Regex.Replace(oldContents, "^" + Regex.Escape(line) + "(" + Regex.Escape(Environment.NewLine) + "|$)", string.Empty, regOptions);
 
                                     session.Log("Removing line \"" + line + "\"");
                                 }

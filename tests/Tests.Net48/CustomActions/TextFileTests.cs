@@ -69,9 +69,10 @@ namespace Tests.Net48.CustomActions
         [InlineData("false", "uninstall", "keep\n")]
         [InlineData("true", "uninstall", "keep\nB=2")]
         [InlineData("true", "install", "a=1\nkeep\nB=2")]
-        public void RemoveAppendPrependRemovesTheLines(string isCaseSensitive, string action, string expected)
+        [InlineData("false", "uninstall", "xa=1\nb=2=x\nkeep", "xa=1\na=1\nb=2=x\nkeep")]
+        public void RemoveAppendPrependRemovesTheLines(string isCaseSensitive, string action, string expected, string text = "a=1\nkeep\nB=2")
         {
-            var path = Write("app.ini", "a=1\nkeep\nB=2");
+            var path = Write("app.ini", text);
             var data = $"path={path}|lines=a=1@split@b=2|encoding=utf8|isCaseSensitive={isCaseSensitive}|action={action}";
 
             Assert.Equal(ActionResult.Success, Run(AppendPrepend.RemoveAppendPrependTextInFile, data));
