@@ -103,7 +103,7 @@ namespace AppendPrependTextInFile
 
                                                 session.Log("Appending line \"" + line + "\" to \"" + path + "\"");
                                             }
-                                            else if (!isAppendingData)
+                                            else if (string.Equals(isAppend, "false", StringComparison.OrdinalIgnoreCase))
                                             {
                                                 // prepend
                                                 updatedContents.Insert(prependAt++, line);
