@@ -133,17 +133,17 @@ namespace SAP.Middleware.Connector
                 { 
                     localFile = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP"), "Common"), "SAPUILandscape.xml");
                     globalFile = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP"), "Common"), "SAPUILandscapeGlobal.xml" );
+                }
 
-                    // unset file paths if those are not existing in the file system
-                    if (!File.Exists(localFile))
-                    {
-                        localFile = null;
-                    }
+                // unset file paths if those are not existing in the file system
+                if (!File.Exists(localFile))
+                {
+                    localFile = null;
+                }
 
-                    if (!File.Exists(globalFile))
-                    {
-                        globalFile = null;
-                    }
+                if (!File.Exists(globalFile))
+                {
+                    globalFile = null;
                 }
             }
 
