@@ -273,11 +273,11 @@ namespace SAP.Middleware.Connector
             {
                 ++fileCount;
             }
-            if (serverFile != null)
+            if (!String.IsNullOrEmpty(serverFile))
             {
                 ++fileCount;
             }
-            if (coreServerFile != null)
+            if (!String.IsNullOrEmpty(coreServerFile))
             {
                 ++fileCount;
             }
@@ -305,13 +305,13 @@ namespace SAP.Middleware.Connector
                 pos++;
             }
 
-            if (serverFile != null)
+            if (!String.IsNullOrEmpty(serverFile))
             {
                 filesToLoad[pos] = serverFile;
                 pos++;
             }
 
-            if (coreServerFile != null)
+            if (!String.IsNullOrEmpty(coreServerFile))
             {
                 filesToLoad[pos] = coreServerFile;
             }
