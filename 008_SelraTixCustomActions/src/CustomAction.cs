@@ -26,7 +26,7 @@ namespace SelraTix.CustomActions
 
         // notify Windows shell of file association change
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
-        private static extern void SHChangeNotify(long wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
+        private static extern void SHChangeNotify(uint wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
 
         // install MSIX package
         [CustomAction]
