@@ -21,6 +21,10 @@ namespace SelraTix.PowerShellProxy
         // Check if the first argument is "-File" to run a script file
         if ("-File".Equals(args[0], StringComparison.OrdinalIgnoreCase))
         {
+          if (args.Length < 2)
+          {
+            throw new ArgumentException("-File needs the path of a script.", nameof(args));
+          }
           ps.AddScript("param($scriptPath) . $scriptPath").AddParameter("scriptPath", args[1]);
         }
         // Otherwise, run the named command

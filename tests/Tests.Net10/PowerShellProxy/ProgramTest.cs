@@ -31,4 +31,7 @@ public class PowerShellProxyTest
         }
         finally { File.Delete(script); }
     }
+
+    [Fact]
+    public void FileWithoutPathIsAnArgumentError() => Assert.Throws<ArgumentException>(() => Run("-File"));
 }
