@@ -62,20 +62,22 @@ namespace ApplyHKCUForAllUsers
                 }
 
                 string tempRegFileTemp = string.Empty;
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_UserAccount Where AccountType = 512 AND LocalAccount = 1");
-                ManagementObjectCollection collection = searcher.Get();
-                foreach (ManagementObject user in collection)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_UserAccount Where AccountType = 512 AND LocalAccount = 1"))
+                using (ManagementObjectCollection collection = searcher.Get())
                 {
-                    tempRegFileTemp = string.Concat(Path.GetTempPath(), Guid.NewGuid().ToString(), ".reg");
-                    foreach (var item in user.Properties)
+                    foreach (ManagementObject user in collection)
                     {
-                        if (item.Name.Equals("SID", StringComparison.OrdinalIgnoreCase))
+                        tempRegFileTemp = string.Concat(Path.GetTempPath(), Guid.NewGuid().ToString(), ".reg");
+                        foreach (var item in user.Properties)
                         {
-                            session.Log("Importing registry for SID:" + item.Value);
-                            File.WriteAllLines(tempRegFileTemp, new string[] { registrySettings.Replace(@"[HKEY_USERS\ApplyHKCUForAllUsers", @"[HKEY_USERS\" + item.Value) }, Encoding.Unicode);
-                            RunProcess(reg86, @"import """ + tempRegFileTemp + @"""");
-                            // all done
-                            File.Delete(tempRegFileTemp);
+                            if (item.Name.Equals("SID", StringComparison.OrdinalIgnoreCase))
+                            {
+                                session.Log("Importing registry for SID:" + item.Value);
+                                File.WriteAllLines(tempRegFileTemp, new string[] { registrySettings.Replace(@"[HKEY_USERS\ApplyHKCUForAllUsers", @"[HKEY_USERS\" + item.Value) }, Encoding.Unicode);
+                                RunProcess(reg86, @"import """ + tempRegFileTemp + @"""");
+                                // all done
+                                File.Delete(tempRegFileTemp);
+                            }
                         }
                     }
                 }
@@ -110,14 +112,16 @@ namespace ApplyHKCUForAllUsers
 
         public static void RunProcess(string executable, string arguments)
         {
-            Process process_ = new Process();
-            process_.StartInfo.FileName = executable;
-            process_.StartInfo.Arguments = arguments;
-            process_.StartInfo.ErrorDialog = false;
-            process_.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            using (Process process_ = new Process())
+            {
+                process_.StartInfo.FileName = executable;
+                process_.StartInfo.Arguments = arguments;
+                process_.StartInfo.ErrorDialog = false;
+                process_.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-            process_.Start();
-            process_.WaitForExit((int)TimeSpan.FromMinutes(5).TotalMilliseconds);
+                process_.Start();
+                process_.WaitForExit((int)TimeSpan.FromMinutes(5).TotalMilliseconds);
+            }
         }
     }
 }

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string query;
 
@@ -37,9 +37,13 @@ namespace System.Management
             }
             return new ManagementObjectCollection(accounts);
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection
+    public class ManagementObjectCollection : IDisposable
     {
         private readonly List<ManagementBaseObject> objects;
 
@@ -49,6 +53,10 @@ namespace System.Management
         }
 
         public ManagementObjectEnumerator GetEnumerator() => new ManagementObjectEnumerator(objects.GetEnumerator());
+
+        public void Dispose()
+        {
+        }
 
         public class ManagementObjectEnumerator : IDisposable
         {
