@@ -42,17 +42,18 @@ namespace RemoveHKCUForAllUsers {
           }
         }
 
-        var collection = new ManagementObjectSearcher($@"Select * from Win32_UserAccount Where {"AccountType = 512"} AND {"LocalAccount = 1"}")
-          .Get();
         var tempFile2 = string.Empty;
-        foreach(ManagementObject obj in collection) {
-          tempFile2 = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
-          foreach (var prty in obj.Properties) {
-            if (prty.Name.Equals("SID", StringComparison.OrdinalIgnoreCase)) {
-              session.Log("Importing registry for SID:" + prty.Value);
-              File.WriteAllLines(tempFile2, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{ prty.Value }") });
-              RunProcess("reg.exe", $@"import ""{tempFile2}""");
-              File.Delete(tempFile2);
+        using (var searcher = new ManagementObjectSearcher($@"Select * from Win32_UserAccount Where {"AccountType = 512"} AND {"LocalAccount = 1"}"))
+        using (var collection = searcher.Get()) {
+          foreach(ManagementObject obj in collection) {
+            tempFile2 = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
+            foreach (var prty in obj.Properties) {
+              if (prty.Name.Equals("SID", StringComparison.OrdinalIgnoreCase)) {
+                session.Log("Importing registry for SID:" + prty.Value);
+                File.WriteAllLines(tempFile2, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{ prty.Value }") });
+                RunProcess("reg.exe", $@"import ""{tempFile2}""");
+                File.Delete(tempFile2);
+              }
             }
           }
         }
@@ -79,16 +80,17 @@ namespace RemoveHKCUForAllUsers {
     }
 
     public static void RunProcess(String executable, String arguments) {
-      Process importreg = new Process {
+      using (Process importreg = new Process {
         StartInfo = {
           FileName = executable,
           Arguments = arguments,
           ErrorDialog = false,
           WindowStyle = ProcessWindowStyle.Minimized
         }
-      };
-      importreg.Start();
-      importreg.WaitForExit(300000);
+      }) {
+        importreg.Start();
+        importreg.WaitForExit(300000);
+      }
     }
 
   }
