@@ -164,27 +164,29 @@ namespace FirewallException
             psi.Arguments = arguments;
             psi.FileName = executable;
 
-            Process p = new Process();
-            p.StartInfo = psi;
-            p.EnableRaisingEvents = true;
-            p.OutputDataReceived += (sender, e) => { OutputBuilder.Append(e.Data); };
-            p.Start();
-            p.BeginOutputReadLine();
-            p.WaitForExit();
-            p.CancelOutputRead();
-
-            if (OutputBuilder != null)
+            using (Process p = new Process())
             {
-                string processOutput = OutputBuilder.ToString();
-                if (processOutput != null && processOutput != String.Empty)
-                {
-                    session.Log(processOutput);
-                }
-                OutputBuilder.Clear();
-            }
+                p.StartInfo = psi;
+                p.EnableRaisingEvents = true;
+                p.OutputDataReceived += (sender, e) => { OutputBuilder.Append(e.Data); };
+                p.Start();
+                p.BeginOutputReadLine();
+                p.WaitForExit();
+                p.CancelOutputRead();
 
-            session.Log("Finished executing process " + executable + " " + arguments + " with exit code:" + p.ExitCode.ToString());
-            return p.ExitCode;
+                if (OutputBuilder != null)
+                {
+                    string processOutput = OutputBuilder.ToString();
+                    if (processOutput != null && processOutput != String.Empty)
+                    {
+                        session.Log(processOutput);
+                    }
+                    OutputBuilder.Clear();
+                }
+
+                session.Log("Finished executing process " + executable + " " + arguments + " with exit code:" + p.ExitCode.ToString());
+                return p.ExitCode;
+            }
         }
 
     }
