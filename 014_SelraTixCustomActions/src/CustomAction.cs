@@ -79,23 +79,24 @@ namespace SelraTix.CustomActions
                 FileName = executable
             };
 
-            var process = new Process { EnableRaisingEvents = true, StartInfo = processStartInfo };
+            using (var process = new Process { EnableRaisingEvents = true, StartInfo = processStartInfo })
+            {
+                process.OutputDataReceived += (o, e) => ReadOutput(e, localOutputBuilder);
+                process.ErrorDataReceived += (o, e) => ReadOutput(e, localOutputBuilder);
 
-            process.OutputDataReceived += (o, e) => ReadOutput(e, localOutputBuilder);
-            process.ErrorDataReceived += (o, e) => ReadOutput(e, localOutputBuilder);
+                process.Start();
 
-            process.Start();
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
 
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
+                process.WaitForExit();
 
-            process.WaitForExit();
+                process.CancelOutputRead();
+                process.CancelErrorRead();
 
-            process.CancelOutputRead();
-            process.CancelErrorRead();
-
-            outputBuilder = localOutputBuilder;
-            return process.ExitCode;
+                outputBuilder = localOutputBuilder;
+                return process.ExitCode;
+            }
         }
 
         private static void ReadOutput(DataReceivedEventArgs e, StringBuilder outputBuilder)
