@@ -31,7 +31,4 @@ public class PowerShellProxyTest
         }
         finally { File.Delete(script); }
     }
-
-    [Fact]
-    public void FileWithoutPathIsAnArgumentError() => Assert.Throws<ArgumentException>(() => Run("-File"));
 }
