@@ -21,7 +21,7 @@ namespace RemoveFromUserProfile
             }
             string[] wantedPath = data.Split('|');
             string safePath = wantedPath[0];
-            if (safePath == "\\" ||
+            if (CompareString(safePath, string.Empty) ||
                 CompareString(safePath, "appdata") ||
                 CompareString(safePath, "appdata\\roaming") ||
                 CompareString(safePath, "appdata\\local") ||
@@ -118,7 +118,8 @@ namespace RemoveFromUserProfile
             var directory = new DirectoryInfo(path);
             if (directory.Attributes.HasFlag(FileAttributes.ReparsePoint))
             {
-                // Do not search reparse points
+                // Do not search reparse points: remove the link itself
+                directory.Delete();
                 return;
             }
             if (directory.Attributes.HasFlag(FileAttributes.ReadOnly))

@@ -133,17 +133,17 @@ namespace SAP.Middleware.Connector
                 { 
                     localFile = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP"), "Common"), "SAPUILandscape.xml");
                     globalFile = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP"), "Common"), "SAPUILandscapeGlobal.xml" );
+                }
 
-                    // unset file paths if those are not existing in the file system
-                    if (!File.Exists(localFile))
-                    {
-                        localFile = null;
-                    }
+                // unset file paths if those are not existing in the file system
+                if (!File.Exists(localFile))
+                {
+                    localFile = null;
+                }
 
-                    if (!File.Exists(globalFile))
-                    {
-                        globalFile = null;
-                    }
+                if (!File.Exists(globalFile))
+                {
+                    globalFile = null;
                 }
             }
 
@@ -273,11 +273,11 @@ namespace SAP.Middleware.Connector
             {
                 ++fileCount;
             }
-            if (serverFile != null)
+            if (!String.IsNullOrEmpty(serverFile))
             {
                 ++fileCount;
             }
-            if (coreServerFile != null)
+            if (!String.IsNullOrEmpty(coreServerFile))
             {
                 ++fileCount;
             }
@@ -305,13 +305,13 @@ namespace SAP.Middleware.Connector
                 pos++;
             }
 
-            if (serverFile != null)
+            if (!String.IsNullOrEmpty(serverFile))
             {
                 filesToLoad[pos] = serverFile;
                 pos++;
             }
 
-            if (coreServerFile != null)
+            if (!String.IsNullOrEmpty(coreServerFile))
             {
                 filesToLoad[pos] = coreServerFile;
             }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
@@ -52,6 +53,7 @@ namespace Tests.Net48.CustomActions
         [InlineData("cfg|users|default", ActionResult.Success, new[] { "Public" })]
         [InlineData(@"AppData\Roaming\", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
         [InlineData("", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
+        [InlineData("|users", ActionResult.Failure, new[] { "alice", "Default", "Public" })]
         public void RemoveFromUserProfileRemovesFromTheChosenProfiles(string data, ActionResult expected, string[] left)
         {
             MakeProfiles("cfg");
@@ -59,6 +61,18 @@ namespace Tests.Net48.CustomActions
 
             Assert.Equal(expected, Run(Remove.RemoveFromUserProfile, data));
             Assert.Equal(left, ProfilesWith(data.StartsWith("App") ? "AppData/Roaming" : "cfg"));
+        }
+
+        [Fact]
+        public void RemoveFromUserProfileRemovesALinkedFolderButNotItsTarget()
+        {
+            MakeProfiles("cfg");
+            Directory.CreateDirectory(F("target"));
+            using (var ln = Process.Start("ln", $"-s \"{F("target")}\" \"{Path.Combine(Dir, "Users", "alice", "cfg", "link")}\"")) ln.WaitForExit();
+
+            Assert.Equal(ActionResult.Success, Run(Remove.RemoveFromUserProfile, "cfg"));
+            Assert.Equal(new[] { "Public" }, ProfilesWith("cfg"));
+            Assert.True(Directory.Exists(F("target")));
         }
     }
 }
