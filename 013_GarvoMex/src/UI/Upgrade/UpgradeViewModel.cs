@@ -235,7 +235,10 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
 
         if (result == ContentDialogResult.Primary)
         {
-            UpgradeActions[upgradeActionIndex].HasUnsavedChanged = false;
+            if (SelectedAction is not null)
+            {
+                SelectedAction.HasUnsavedChanged = false;
+            }
 
             UpgradeActions.RemoveAt(upgradeActionIndex);
 
