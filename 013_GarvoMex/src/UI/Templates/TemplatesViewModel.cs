@@ -262,6 +262,11 @@ namespace GarvoMex.UI.Templates
 
             if (result == ContentDialogResult.Primary)
             {
+                if (SelectedTemplate != null)
+                {
+                    SelectedTemplate.HasUnsavedChanges = false;
+                }
+
                 _settings.TemplatesSettings.Templates.Remove(template.Template);
                 _settings.TemplatesSettings.Save();
 
