@@ -42,8 +42,7 @@ namespace AppendPrependTextInFile
                                 //backup file
                                 BackupFile(path, session);
 
-                                string oldContents;
-                                oldContents = File.ReadAllText(path);
+                                string oldContents = File.ReadAllText(path);
 
                                 var oldContentsArray = oldContents.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
                                 var linesArray = Regex.Split(lines, "@split@", RegexOptions.IgnoreCase);
@@ -193,8 +192,7 @@ namespace AppendPrependTextInFile
                             //backup file
                             BackupFile(path, session);
 
-                            string oldContents;
-                            oldContents = File.ReadAllText(path);
+                            string oldContents = File.ReadAllText(path);
 
                             var linesArray = Regex.Split(lines, "@split@", RegexOptions.IgnoreCase);
 
