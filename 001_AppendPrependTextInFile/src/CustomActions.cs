@@ -308,11 +308,11 @@ namespace AppendPrependTextInFile
             while ((foundAt = str.IndexOf(oldValue, startSearchFromIndex, comparisonType)) != -1)
             {
                 // Append all characters until the found replacement.
-                int charsUntilReplacment = foundAt - startSearchFromIndex;
-                bool isNothingToAppend = charsUntilReplacment == 0;
+                int charsUntilReplacement = foundAt - startSearchFromIndex;
+                bool isNothingToAppend = charsUntilReplacement == 0;
                 if (!isNothingToAppend)
                 {
-                    result.Append(str, startSearchFromIndex, charsUntilReplacment);
+                    result.Append(str, startSearchFromIndex, charsUntilReplacement);
                 }
 
                 // Process the replacement.
