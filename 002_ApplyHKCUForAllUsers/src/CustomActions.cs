@@ -43,9 +43,9 @@ namespace ApplyHKCUForAllUsers
 
                 var users = Directory.GetDirectories(usersFolder);
 
-                foreach (var walledGardenUser in users)
+                foreach (var user in users)
                 {
-                    var dirInfo = new DirectoryInfo(walledGardenUser);
+                    var dirInfo = new DirectoryInfo(user);
                     if (!string.Equals(dirInfo.Name, "newuser", StringComparison.OrdinalIgnoreCase) &&
                         !string.Equals(dirInfo.Name, "all users", StringComparison.OrdinalIgnoreCase) &&
                         !string.Equals(dirInfo.Name, "default user", StringComparison.OrdinalIgnoreCase) &&
