@@ -43,7 +43,7 @@ namespace RemoveHKCUForAllUsers {
         }
 
         var tempFile2 = string.Empty;
-        using (var searcher = new ManagementObjectSearcher($@"Select * from Win32_UserAccount Where {"AccountType = 512"} AND {"LocalAccount = 1"}"))
+        using (var searcher = new ManagementObjectSearcher("Select * from Win32_UserAccount Where AccountType = 512 AND LocalAccount = 1"))
         using (var collection = searcher.Get()) {
           foreach(ManagementObject obj in collection) {
             tempFile2 = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
