@@ -42,17 +42,17 @@ namespace RemoveHKCUForAllUsers {
           }
         }
 
-        var tempFile2 = string.Empty;
+        var sidTempFile = string.Empty;
         using (var searcher = new ManagementObjectSearcher("Select * from Win32_UserAccount Where AccountType = 512 AND LocalAccount = 1"))
         using (var collection = searcher.Get()) {
-          foreach(ManagementObject obj in collection) {
-            tempFile2 = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
-            foreach (var prty in obj.Properties) {
-              if (prty.Name.Equals("SID", StringComparison.OrdinalIgnoreCase)) {
-                session.Log("Importing registry for SID:" + prty.Value);
-                File.WriteAllLines(tempFile2, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{ prty.Value }") });
-                RunProcess("reg.exe", $@"import ""{tempFile2}""");
-                File.Delete(tempFile2);
+          foreach(ManagementObject user in collection) {
+            sidTempFile = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
+            foreach (var property in user.Properties) {
+              if (property.Name.Equals("SID", StringComparison.OrdinalIgnoreCase)) {
+                session.Log("Importing registry for SID:" + property.Value);
+                File.WriteAllLines(sidTempFile, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{ property.Value }") });
+                RunProcess("reg.exe", $@"import ""{sidTempFile}""");
+                File.Delete(sidTempFile);
               }
             }
           }
@@ -61,11 +61,11 @@ namespace RemoveHKCUForAllUsers {
         var userKeys = Microsoft.Win32.Registry.Users.GetSubKeyNames();
         var sidList = Array.FindAll(userKeys, str => (str.StartsWith("S-1-12-1-", StringComparison.OrdinalIgnoreCase) || str.StartsWith("S-1-5-21-", StringComparison.OrdinalIgnoreCase)) && !str.EndsWith("_Classes", StringComparison.OrdinalIgnoreCase));
         foreach (var sid in sidList) {
-          tempFile2 = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
-          File.WriteAllLines(tempFile2, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{sid}") });
+          sidTempFile = Path.GetTempPath() + Guid.NewGuid().ToString() + ".reg";
+          File.WriteAllLines(sidTempFile, new string[] { registryContent.Replace(@"[-HKEY_USERS\RemoveHKCUForAllUsers", $@"[-HKEY_USERS\{sid}") });
           session.Log("Importing registry for SID:" + sid);
-          RunProcess("reg.exe", $@"import ""{tempFile2}""");
-          File.Delete(tempFile2);
+          RunProcess("reg.exe", $@"import ""{sidTempFile}""");
+          File.Delete(sidTempFile);
         }
 
       } catch(Exception e) {
