@@ -119,7 +119,7 @@ namespace FirewallException
         /// <returns>Returns true if the string is not empty or false if it has no character.</returns>
         public static bool IsNotEmpty(string stringValue)
         {
-            return (stringValue != null && stringValue != String.Empty) ? true : false;
+            return stringValue != null && stringValue != String.Empty;
         }
 
         /// <summary>
