@@ -195,9 +195,8 @@ namespace SelraTix.CustomActions
             {
                 return output;
             }
-            IntPtr ptrToSplitArgs;
             int nbSplitArgs;
-            ptrToSplitArgs = CommandLineToArgvW(text, out nbSplitArgs);
+            IntPtr ptrToSplitArgs = CommandLineToArgvW(text, out nbSplitArgs);
             if (ptrToSplitArgs != IntPtr.Zero)
             {
                 try
