@@ -19,8 +19,8 @@ namespace RemoveFromUserProfile
                 session.Log("Arguments are not set.");
                 return ActionResult.Failure;
             }
-            string[] wantedPath = data.Split('|');
-            string safePath = wantedPath[0];
+            string[] parameters = data.Split('|');
+            string safePath = parameters[0];
             if (CompareString(safePath, string.Empty) ||
                 CompareString(safePath, "appdata") ||
                 CompareString(safePath, "appdata\\roaming") ||
@@ -36,19 +36,19 @@ namespace RemoveFromUserProfile
 
             bool includeUsers;
             bool includeDefaultUser;
-            if (wantedPath.Length == 1)
+            if (parameters.Length == 1)
             {
                 includeUsers = true;
                 includeDefaultUser = true;
             }
             else
             {
-                includeUsers = wantedPath.Contains("users", StringComparer.OrdinalIgnoreCase);
-                includeDefaultUser = wantedPath.Contains("default", StringComparer.OrdinalIgnoreCase);
+                includeUsers = parameters.Contains("users", StringComparer.OrdinalIgnoreCase);
+                includeDefaultUser = parameters.Contains("default", StringComparer.OrdinalIgnoreCase);
             }
 
-            var userDrive = Environment.ExpandEnvironmentVariables(@"%SYSTEMDRIVE%\Users\");
-            string[] dirs = System.IO.Directory.GetDirectories(userDrive);
+            var usersFolder = Environment.ExpandEnvironmentVariables(@"%SYSTEMDRIVE%\Users\");
+            string[] dirs = System.IO.Directory.GetDirectories(usersFolder);
             foreach (string dir in dirs)
             {
                 DirectoryInfo di = new DirectoryInfo(dir);
@@ -58,18 +58,18 @@ namespace RemoveFromUserProfile
                     || string.Equals(di.Name, "localservice", StringComparison.OrdinalIgnoreCase)
                     || string.Equals(di.Name, "networkservice", StringComparison.OrdinalIgnoreCase)
                     || string.Equals(di.Name, "public", StringComparison.OrdinalIgnoreCase)
-                    || !System.IO.File.Exists(System.IO.Path.Combine(userDrive, di.Name, "NTUSER.DAT")))
+                    || !System.IO.File.Exists(System.IO.Path.Combine(usersFolder, di.Name, "NTUSER.DAT")))
                 {
                     continue;
                 }
-                string filePath = Path.Combine(di.FullName, safePath.TrimStart('\\'));
+                string targetPath = Path.Combine(di.FullName, safePath.TrimStart('\\'));
                 if (includeDefaultUser && string.Equals(di.Name, "default", StringComparison.OrdinalIgnoreCase))
                 {
-                    Delete(filePath, session);
+                    Delete(targetPath, session);
                 }
                 if (includeUsers && !string.Equals(di.Name, "default", StringComparison.OrdinalIgnoreCase))
                 {
-                    Delete(filePath, session);
+                    Delete(targetPath, session);
                 }
             }
             session.Log("End RemoveFromUserProfile");
