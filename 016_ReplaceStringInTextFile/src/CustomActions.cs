@@ -29,8 +29,8 @@ namespace ReplaceStringInTextFile
             {
                 System.StringComparison stringComparison;
                 RegexOptions regexOptions;
-                string customAction = session.CustomActionData.ToString();
-                string[] parameters = customAction.Split(new char[] { '|' });
+                string customActionData = session.CustomActionData.ToString();
+                string[] parameters = customActionData.Split(new char[] { '|' });
 
                 if (parameters.Length == 6)
                 {
@@ -67,14 +67,14 @@ namespace ReplaceStringInTextFile
                             {
                                 Regex r = new Regex(oldValue, regexOptions);
                                 string[] lines = result.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-                                List<string> resultlines = new List<string>();
+                                List<string> resultLines = new List<string>();
 
                                 for (int i = 0; i < lines.Length; i++)
                                 {
-                                    resultlines.Add(r.Replace(lines[i], newValue));
+                                    resultLines.Add(r.Replace(lines[i], newValue));
                                 }
 
-                                result = string.Join(Environment.NewLine, resultlines);
+                                result = string.Join(Environment.NewLine, resultLines);
                             }
                             else if (string.Equals(useRegex, "false", System.StringComparison.OrdinalIgnoreCase))
                             {
@@ -111,7 +111,7 @@ namespace ReplaceStringInTextFile
                 }
                 else
                 {
-                    session.Log("Incorrect number of parameters " + customAction);
+                    session.Log("Incorrect number of parameters " + customActionData);
                     return ActionResult.Failure;
                 }
             }
@@ -170,10 +170,10 @@ namespace ReplaceStringInTextFile
             while ((foundAt = str.IndexOf(oldValue, startSearchFromIndex, comparisonType)) != valueNotFound)
             {
                 // Append all characters until the found replacement.
-                int charsUntilReplacment = foundAt - startSearchFromIndex;
-                bool isNothingToAppend = charsUntilReplacment == 0;
+                int charsUntilReplacement = foundAt - startSearchFromIndex;
+                bool isNothingToAppend = charsUntilReplacement == 0;
                 if (!isNothingToAppend)
-                    resultStringBuilder.Append(str, startSearchFromIndex, charsUntilReplacment);
+                    resultStringBuilder.Append(str, startSearchFromIndex, charsUntilReplacement);
 
                 // Process the replacement.
                 if (!isReplacementNullOrEmpty)
