@@ -25,11 +25,11 @@ namespace SAP.Middleware.Connector
             if (!uniqueFileNames.Contains(filePath))
             {
                 uniqueFileNames.Add(filePath);
-                XmlDocument xmlDoc1 = new XmlDocument();
-                xmlDoc1.XmlResolver = null;
-                xmlDoc1.Load(filePath);
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
+                xmlDoc.Load(filePath);
 
-                xmlFiles.Enqueue(xmlDoc1);
+                xmlFiles.Enqueue(xmlDoc);
             }
         }
 
@@ -385,14 +385,14 @@ namespace SAP.Middleware.Connector
             if (sysInfo.Mode != null && sysInfo.Mode.Equals("1"))
             {
                 String hostname, systemnumber;
-                int f = sysInfo.Server.IndexOf(":");
-                if (f < 1 || f > (sysInfo.Server.Length - 2))
+                int colonIndex = sysInfo.Server.IndexOf(":");
+                if (colonIndex < 1 || colonIndex > (sysInfo.Server.Length - 2))
                 {
                     setStringValue(error, 4096, "Entry " + sysInfo.Name + " has invalid format in \"server\" attribute: " + sysInfo.Server + ".");
                     return -1;
                 }
 
-                hostname = sysInfo.Server.Substring(0, f);
+                hostname = sysInfo.Server.Substring(0, colonIndex);
                 systemnumber = sysInfo.Server.Substring(sysInfo.Server.Length - 2);
                 setStringValue(serverHost, 1024, hostname);
                 setStringValue(sysNo_service, 40, systemnumber);
@@ -506,7 +506,7 @@ namespace SAP.Middleware.Connector
             {
                 LinkedList<XMLIncludeInfo> ordered = new LinkedList<XMLIncludeInfo>();
 
-                // add Includes in their statet order
+                // add Includes in their stated order
                 foreach (XmlNode mNode in node.ChildNodes)
                 {
                     if (mNode.NodeType != XmlNodeType.Element)
