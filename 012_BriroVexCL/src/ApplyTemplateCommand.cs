@@ -102,11 +102,11 @@ namespace BriroVexCL
 
             // Validate that the following argument exists
             int msiPathArgIndex = args.Select(arg => arg.ToLower()).ToList().IndexOf(MsiPathArgName.ToLower());
-            int msiPathValueIdnex = msiPathArgIndex + 1;
+            int msiPathValueIndex = msiPathArgIndex + 1;
             string msiPath = string.Empty;
-            if (msiPathArgIndex >= 0 && args.Length > msiPathValueIdnex)
+            if (msiPathArgIndex >= 0 && args.Length > msiPathValueIndex)
             {
-                msiPath = args.ElementAt(msiPathValueIdnex);
+                msiPath = args.ElementAt(msiPathValueIndex);
             }
 
             if (StringExtensions.IsEmpty(msiPath))
@@ -124,11 +124,11 @@ namespace BriroVexCL
             {
                 // Validate that the following argument exists
                 int mstPathArgIndex = args.Select(arg => arg.ToLower()).ToList().IndexOf(MstPathArgName.ToLower());
-                int mstPathValueIdnex = mstPathArgIndex + 1;
+                int mstPathValueIndex = mstPathArgIndex + 1;
                 string mstPath = string.Empty;
-                if (mstPathArgIndex >= 0 && args.Length > mstPathValueIdnex)
+                if (mstPathArgIndex >= 0 && args.Length > mstPathValueIndex)
                 {
-                    mstPath = args.ElementAt(mstPathValueIdnex);
+                    mstPath = args.ElementAt(mstPathValueIndex);
                 }
 
                 if (StringExtensions.IsEmpty(mstPath))
