@@ -68,22 +68,22 @@ namespace BriroVexCL
 
             // Calculate file system difference
             progressCallback.SetMessage("Finding file system differences...");
-            List<FileSnapshot> capturedFileDiffCollector = DependencyManager.Find<FileDiffCollector>().GetDiff(firstSnapshot, secondSnapshot);
+            List<FileSnapshot> capturedFileDiff = DependencyManager.Find<FileDiffCollector>().GetDiff(firstSnapshot, secondSnapshot);
 
             // Exclude folders and files that user provided as a part of options file
             progressCallback.SetMessage("Excluding files...");
             FileSystemExclusionConfig fileExclusionConfig = DependencyManager.Find<FileSystemExclusionConfig>();
-            List<string> files = new CapturedFileTreeBuilder().Build(capturedFileDiffCollector, fileExclusionConfig)
+            List<string> files = new CapturedFileTreeBuilder().Build(capturedFileDiff, fileExclusionConfig)
                 .IncludedPaths.Select(fs => fs.SourcePath).ToList();
 
             // Calculate registry difference
             progressCallback.SetMessage("Finding registry differences...");
-            List<RegistryImportItem> capturedRegistryDiffCollector = DependencyManager.Find<RegistryDiffCollector>().GetDiff(firstSnapshot, secondSnapshot);
+            List<RegistryImportItem> capturedRegistryDiff = DependencyManager.Find<RegistryDiffCollector>().GetDiff(firstSnapshot, secondSnapshot);
 
             // Exclude registries that user provided as a part of options file
             progressCallback.SetMessage("Excluding registries...");
             RegistryExclusionConfig registryExclusionConfig = DependencyManager.Find<RegistryExclusionConfig>();
-            List<RegistryImportItem> registries = new CapturedRegistryTreeBuilder().Build(capturedRegistryDiffCollector, registryExclusionConfig)
+            List<RegistryImportItem> registries = new CapturedRegistryTreeBuilder().Build(capturedRegistryDiff, registryExclusionConfig)
                 .IncludedRegistries
                 .ToList();
 
