@@ -23,7 +23,7 @@ namespace SelraTix.Licensing
                 var licenseKeyFormatted = validationParams.LicenseKey.Replace(" ", string.Empty).Replace(Environment.NewLine, string.Empty);
                 License license = null;
 
-                TryReadLicense(ref license, () => MpSignedXml.Verify<License>(licenseKeyFormatted, key));
+                TryReadLicense(ref license, () => MpSingedXml.Verify<License>(licenseKeyFormatted, key));
                 TryReadLicense(ref license, () =>
                 {
                     using (var cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(key))

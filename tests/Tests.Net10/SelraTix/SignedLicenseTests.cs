@@ -39,13 +39,13 @@ namespace Tests.SelraTix
             var key = SignXml("<License><Email>user@example.com</Email><Type>Pro</Type><ExpiresInVersion>9600</ExpiresInVersion></License>", rsa);
             var tampered = Convert.ToBase64String(Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(Convert.FromBase64String(key)).Replace("9600", "9900")));
 
-            var license = MpSignedXml.Verify<License>(key, NewCertificate(rsa).RawData);
+            var license = MpSingedXml.Verify<License>(key, NewCertificate(rsa).RawData);
 
             Assert.Equal("user@example.com", license.Email);
             Assert.Equal(LicenseEdition.Pro, license.Edition);
             Assert.Equal(9600, license.ExpiresInVersion);
-            Assert.Null(MpSignedXml.Verify<License>(key, NewCertificate(other).RawData));
-            Assert.Null(MpSignedXml.Verify<License>(tampered, NewCertificate(rsa).RawData));
+            Assert.Null(MpSingedXml.Verify<License>(key, NewCertificate(other).RawData));
+            Assert.Null(MpSingedXml.Verify<License>(tampered, NewCertificate(rsa).RawData));
         }
 
         [Fact]

@@ -245,7 +245,7 @@ namespace BriroVex.MsixValidation
 
         private string ExtractAsJson(string rules)
         {
-            var verifiedFile = MpSignedXml.Verify<string>(rules, Properties.Resources.SelraTixCert);
+            var verifiedFile = MpSingedXml.Verify<string>(rules, Properties.Resources.SelraTixCert);
             return SimpleStringObfuscator.Deobfuscate(verifiedFile, Properties.Resources.SelraTixCert);
         }
 

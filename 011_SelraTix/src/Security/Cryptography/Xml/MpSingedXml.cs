@@ -13,7 +13,7 @@ namespace SelraTix.Security.Cryptography.Xml
     /// an enveloped XML signature (one reference to the whole document) made with the private key
     /// of the given certificate. The root, without the signature, is the XmlSerializer form of T.
     /// </summary>
-    public static class MpSignedXml
+    public static class MpSingedXml
     {
         /// <returns>The payload, or null when the signature is missing or does not verify.</returns>
         public static T Verify<T>(string signedXml, byte[] cert) where T : class
