@@ -52,7 +52,7 @@ namespace BriroVexCL
 
             // Load rules
             progressCallback.SetMessage("Loading validation rules...");
-            MsixValidationRules rules = DependencyManager.Find<MsixValidationSerivce>().LoadRules().Result;
+            MsixValidationRules rules = DependencyManager.Find<MsixValidationService>().LoadRules().Result;
             if (rules.Error.IsNotEmpty())
             {
                 Logger.Info(rules.Error);
@@ -90,7 +90,7 @@ namespace BriroVexCL
 
             // Validate files and registries
             progressCallback.SetMessage("Validating...");
-            List<MsixValidationResult> validationResult = DependencyManager.Find<MsixValidationSerivce>().Validate(files, registries, rules);
+            List<MsixValidationResult> validationResult = DependencyManager.Find<MsixValidationService>().Validate(files, registries, rules);
             if (validationResult.IsEmpty())
             {
                 Logger.Info("MSIX validation passed. Package is MSIX compatible");

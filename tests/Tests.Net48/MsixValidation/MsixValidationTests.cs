@@ -44,7 +44,7 @@ namespace Tests.MsixValidation
         [Fact]
         public void RulesCannotBeLoadedHereSoValidationIsNotExecuted()
         {
-            var rules = new MsixValidationSerivce().LoadRules().Result;
+            var rules = new MsixValidationService().LoadRules().Result;
 
             Assert.Equal("Application failed to download latest MSIX validation rules from remote server and load local validations file. Validation will not be executed.", rules.Error);
             Assert.Null(rules.Rules);
@@ -56,7 +56,7 @@ namespace Tests.MsixValidation
             SetLicense(LicenseEdition.Pro);
             var (files, registries) = Diff();
 
-            var results = new MsixValidationSerivce().Validate(files, registries, new MsixValidationRules { Rules = Rules.ToList() });
+            var results = new MsixValidationService().Validate(files, registries, new MsixValidationRules { Rules = Rules.ToList() });
 
             Assert.Equal(new[]
             {
@@ -88,10 +88,10 @@ namespace Tests.MsixValidation
             var (files, registries) = Diff();
             var rules = new MsixValidationRules { Rules = Rules.ToList() };
             SetLicense(LicenseEdition.Pro);
-            var pro = new MsixValidationSerivce().Validate(files, registries, rules);
+            var pro = new MsixValidationService().Validate(files, registries, rules);
 
             SetLicense(null);
-            var results = new MsixValidationSerivce().Validate(files, registries, rules);
+            var results = new MsixValidationService().Validate(files, registries, rules);
 
             Assert.Equal(pro.Select(r => (r.Type, r.Description, ProText)), results.Select(r => (r.Type, r.Description, r.Path)));
         }

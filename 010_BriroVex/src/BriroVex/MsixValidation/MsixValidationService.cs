@@ -18,7 +18,7 @@ using SelraTix.Security.Cryptography.Xml;
 
 namespace BriroVex.MsixValidation
 {
-    public class MsixValidationSerivce
+    public class MsixValidationService
     {
         private static readonly string ProText = "Available only with professional license";
 

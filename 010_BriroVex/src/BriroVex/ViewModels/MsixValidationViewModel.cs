@@ -37,7 +37,7 @@ namespace BriroVex.ViewModels
 
         public async Task Validate(ProgressCallback callback)
         {
-            var msixValidationService = DependencyManager.Find<MsixValidationSerivce>();
+            var msixValidationService = DependencyManager.Find<MsixValidationService>();
             callback.SetMessage("Loading validation rules...");
             var loadResult = await msixValidationService.LoadRules();
             
@@ -53,7 +53,7 @@ namespace BriroVex.ViewModels
             // the results window.
             await Task.Run(() =>
             {
-                var result = DependencyManager.Find<MsixValidationSerivce>().Validate(FileDiff, RegistryDiff, loadResult);
+                var result = DependencyManager.Find<MsixValidationService>().Validate(FileDiff, RegistryDiff, loadResult);
                 if (result.IsNotEmpty())
                 {
                     foreach (var item in result)
