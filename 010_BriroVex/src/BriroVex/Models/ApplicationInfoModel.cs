@@ -24,7 +24,7 @@ namespace BriroVex.Models
         public string Name
         {
             get => _name;
-            set => SetPropertyWithValidaton(ref _name, value);
+            set => SetPropertyWithValidation(ref _name, value);
         }
 
         public string PackageName
@@ -43,14 +43,14 @@ namespace BriroVex.Models
         public string Version
         {
             get => _version;
-            set => SetPropertyWithValidaton(ref _version, value);
+            set => SetPropertyWithValidation(ref _version, value);
         }
 
         [PropertyValidator(Validator = typeof(FieldRequiredValidator), Error = "Manufacturer is required", UpdateSourceOnError = true)]
         public string Vendor
         {
             get => _vendor;
-            set => SetPropertyWithValidaton(ref _vendor, value);
+            set => SetPropertyWithValidation(ref _vendor, value);
         }
 
         public bool IsMsix

@@ -21,7 +21,7 @@ namespace BriroVex.Models
         public string Path
         {
             get => _path;
-            set => SetPropertyWithValidaton(ref _path, value);
+            set => SetPropertyWithValidation(ref _path, value);
         }
 
         public bool IsRegex

@@ -103,7 +103,7 @@ namespace BriroVex.ViewModels
         public string WorkingDirectory
         {
             get { return _workingDirectory; }
-            set { SetPropertyWithValidaton(ref _workingDirectory, value); }
+            set { SetPropertyWithValidation(ref _workingDirectory, value); }
         }
 
         [PropertyValidator("SnapshotDir",
@@ -112,7 +112,7 @@ namespace BriroVex.ViewModels
         public string SnapshotDir
         {
             get { return _snapshotDir; }
-            set { SetPropertyWithValidaton(ref _snapshotDir, value); }
+            set { SetPropertyWithValidation(ref _snapshotDir, value); }
         }
 
         [PropertyValidator("FileSystemExclusionsPath",
@@ -121,7 +121,7 @@ namespace BriroVex.ViewModels
         public string FileSystemExclusionsPath
         {
             get { return _fileSystemExclusionsPath; }
-            set { SetPropertyWithValidaton(ref _fileSystemExclusionsPath, value); }
+            set { SetPropertyWithValidation(ref _fileSystemExclusionsPath, value); }
         }
 
         [PropertyValidator("RegistryExclusionsPath",
@@ -130,7 +130,7 @@ namespace BriroVex.ViewModels
         public string RegistryExclusionsPath
         {
             get { return _registryExclusionsPath; }
-            set { SetPropertyWithValidaton(ref _registryExclusionsPath, value); }
+            set { SetPropertyWithValidation(ref _registryExclusionsPath, value); }
         }
 
         [PropertyValidator("DefaultCabName",
@@ -139,7 +139,7 @@ namespace BriroVex.ViewModels
         public string DefaultCabName
         {
             get { return _defaultCabName; }
-            set { SetPropertyWithValidaton(ref _defaultCabName, value); }
+            set { SetPropertyWithValidation(ref _defaultCabName, value); }
         }
 
         [PropertyValidator("TemplatePath",
@@ -148,7 +148,7 @@ namespace BriroVex.ViewModels
         public string TemplatePath
         {
             get { return _templatePath; }
-            set { SetPropertyWithValidaton(ref _templatePath, value); }
+            set { SetPropertyWithValidation(ref _templatePath, value); }
         }
 
         public CabBuildMethod DefaultBuildMethod
@@ -171,7 +171,7 @@ namespace BriroVex.ViewModels
         public string DefaultInnerCabSize
         {
             get { return _defaultInnerCabSize; }
-            set { SetPropertyWithValidaton(ref _defaultInnerCabSize, value); }
+            set { SetPropertyWithValidation(ref _defaultInnerCabSize, value); }
         }
 
         [PropertyValidator("DefaultOuterCabSize",
@@ -182,7 +182,7 @@ namespace BriroVex.ViewModels
         public string DefaultOuterCabSize
         {
             get { return _defaultOuterCabSize; }
-            set { SetPropertyWithValidaton(ref _defaultOuterCabSize, value); }
+            set { SetPropertyWithValidation(ref _defaultOuterCabSize, value); }
         }
 
         public ObservableList<ExclusionModel> FileSystemExclusions

@@ -4,7 +4,7 @@
  * on the public properties of the derived class. Each rule names a validator type, and a new
  * validator is created through its parameterless constructor for every check. Validate rechecks
  * everything, ValidateProperty rechecks one property from its current value, and the
- * SetPropertyWithValidaton overloads check the incoming value before storing it. A failing rule
+ * SetPropertyWithValidation overloads check the incoming value before storing it. A failing rule
  * whose UpdateSourceOnError is false makes a setter throw ValidationException, which keeps the old
  * value but leaves the error recorded.
  */
@@ -107,7 +107,7 @@ namespace SelraTix.Presentation
 
             ClearErrors();
 
-            errors.ToList().ForEach(error =>
+            errors.ForEach(error =>
             {
                 AddError(error.Key, error.Value);
             });
@@ -137,12 +137,12 @@ namespace SelraTix.Presentation
             }
         }
 
-        protected void SetPropertyWithValidaton<T>(Action<T> delegateSetter, T value, [CallerMemberName] string propertyName = null)
+        protected void SetPropertyWithValidation<T>(Action<T> delegateSetter, T value, [CallerMemberName] string propertyName = null)
         {
             // Rules are matched by their Property name across all public properties, so an
             // attribute placed elsewhere that names this property also applies.
             var validators = GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
-                                         .SelectMany(inx => inx.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
+                                         .SelectMany(p => p.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
                                                           .Cast<PropertyValidatorAttribute>())
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
@@ -177,10 +177,10 @@ namespace SelraTix.Presentation
         /// <summary>
         /// Same flow as the delegate overload, but assigns the backing field directly.
         /// </summary>
-        protected void SetPropertyWithValidaton<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        protected void SetPropertyWithValidation<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             var validators = GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
-                                         .SelectMany(inx => inx.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
+                                         .SelectMany(p => p.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
                                                           .Cast<PropertyValidatorAttribute>())
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
@@ -205,10 +205,10 @@ namespace SelraTix.Presentation
             OnPropertyChanged(propertyName);
         }
 
-        protected void SetPropertyWithValidaton<T>(Action<T> delegateSetter, T currentValue, T newValue, [CallerMemberName] string propertyName = null)
+        protected void SetPropertyWithValidation<T>(Action<T> delegateSetter, T currentValue, T newValue, [CallerMemberName] string propertyName = null)
         {
             var validators = GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
-                                         .SelectMany(inx => inx.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
+                                         .SelectMany(p => p.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
                                                           .Cast<PropertyValidatorAttribute>())
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
