@@ -36,7 +36,7 @@ namespace BriroVex.Snapshots
 
         public Snapshot Capture(string snapshotPath, ProgressCallback progressCallback = null)
         {
-            FileSystemExclusionConfig fileExclusionConfg   = DependencyManager.Find<FileSystemExclusionConfig>();
+            FileSystemExclusionConfig fileExclusionConfig  = DependencyManager.Find<FileSystemExclusionConfig>();
             RegistryExclusionConfig   registryExclusionConfig = DependencyManager.Find<RegistryExclusionConfig>();
 
             var snapshot = new Snapshot
@@ -46,7 +46,7 @@ namespace BriroVex.Snapshots
 
             progressCallback?.SetMessage("Capturing current state of the system...");
 
-            Task filesSnapshotTask = _taskFactory.StartNew(() => CaptureFiles(snapshot, fileExclusionConfg));
+            Task filesSnapshotTask = _taskFactory.StartNew(() => CaptureFiles(snapshot, fileExclusionConfig));
             Task registrySnapshotTask = _taskFactory.StartNew(() => CaptureRegistry(snapshot, registryExclusionConfig));
 
             Task.WaitAll(filesSnapshotTask, registrySnapshotTask);
@@ -89,9 +89,8 @@ namespace BriroVex.Snapshots
             return snapshot;
         }
 
-        private void CaptureFiles(Snapshot snapshot, FileSystemExclusionConfig fileExclusionConfg)
+        private void CaptureFiles(Snapshot snapshot, FileSystemExclusionConfig fileExclusionConfig)
         {
-            DriveInfo[] allDrives = DriveInfo.GetDrives();
             var rootDrives = DriveInfo.GetDrives().Where(x =>
                                                             {
                                                                 return x.DriveType == DriveType.Fixed
@@ -101,15 +100,15 @@ namespace BriroVex.Snapshots
 
             foreach (DriveInfo driveInfo in rootDrives)
             {
-                ProcessDirectory(snapshot, driveInfo.RootDirectory.FullName, fileExclusionConfg);
+                ProcessDirectory(snapshot, driveInfo.RootDirectory.FullName, fileExclusionConfig);
             }
         }
 
-        private void ProcessDirectory(Snapshot snapshot, string directoryToProcess, FileSystemExclusionConfig fileExclusionConfg)
+        private void ProcessDirectory(Snapshot snapshot, string directoryToProcess, FileSystemExclusionConfig fileExclusionConfig)
         {
             _taskFactory.StartNew(() =>
                                     {
-                                        if (fileExclusionConfg.IsExcludedAtCapture(directoryToProcess, true))
+                                        if (fileExclusionConfig.IsExcludedAtCapture(directoryToProcess, true))
                                         {
                                             return;
                                         }
@@ -118,34 +117,34 @@ namespace BriroVex.Snapshots
 
                                         foreach (string subDirectory in directories)
                                         {
-                                            ProcessDirectory(snapshot, subDirectory, fileExclusionConfg);
+                                            ProcessDirectory(snapshot, subDirectory, fileExclusionConfig);
                                         }
 
-                                        var fileSnaphot = new FileSnapshot
+                                        var fileSnapshot = new FileSnapshot
                                                           {
                                                               IsDirectory   = true,
                                                               FilePath      = directoryToProcess,
                                                               LastWriteTime = Directory.GetLastWriteTime(directoryToProcess)
                                                           };
 
-                                        snapshot.FileSnapshots.Add(fileSnaphot);
+                                        snapshot.FileSnapshots.Add(fileSnapshot);
 
                                         IEnumerable<string> files = GetFiles(directoryToProcess);
 
                                         foreach (string file in files)
                                         {
-                                            if (fileExclusionConfg.IsExcludedAtCapture(file, false))
+                                            if (fileExclusionConfig.IsExcludedAtCapture(file, false))
                                             {
                                                 continue;
                                             }
 
-                                            fileSnaphot = new FileSnapshot
+                                            fileSnapshot = new FileSnapshot
                                                           {
                                                               FilePath      = file,
                                                               LastWriteTime = File.GetLastWriteTime(file)
                                                           };
 
-                                            snapshot.FileSnapshots.Add(fileSnaphot);
+                                            snapshot.FileSnapshots.Add(fileSnapshot);
                                         }
                                     });
         }

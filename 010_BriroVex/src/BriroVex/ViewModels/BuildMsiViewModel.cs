@@ -258,14 +258,14 @@ public class BuildMsiViewModel : MrpNavigableViewModel
             return productName;
         }
 
-        private static bool HandleFileImportErrorsCallback(IReadOnlyCollection<FileImportError> fir)
+        private static bool HandleFileImportErrorsCallback(IReadOnlyCollection<FileImportError> fileImportErrors)
         {
-            if (fir.IsEmpty())
+            if (fileImportErrors.IsEmpty())
             {
                 return true;
             }
 
-            var viewModel = new FileImportErrorViewModel(fir);
+            var viewModel = new FileImportErrorViewModel(fileImportErrors);
             return PresentationExtensions.RunOnUIThread(() =>
             {
                 WindowManager.CreateWindow<FileImportErrorWindow>(viewModel, isWiderDialog: false);

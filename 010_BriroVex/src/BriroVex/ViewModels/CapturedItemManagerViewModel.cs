@@ -219,7 +219,7 @@ namespace BriroVex.ViewModels
         private void ExcludeNode()
         {
             SelectedNode.SetExclusionsDownTheTree(true);
-            var parent = (CapturedTreeNode<TN, TI>)SelectedNode.Parent;
+            var parent = SelectedNode.Parent;
             if (parent is null) { return; }
             parent.EvaluateExclusionsUpTheTree();
         }
@@ -234,7 +234,7 @@ namespace BriroVex.ViewModels
         private void IncludeNode()
         {
             SelectedNode.SetExclusionsDownTheTree(false);
-            var parent = (CapturedTreeNode<TN, TI>)SelectedNode.Parent;
+            var parent = SelectedNode.Parent;
             if (parent is null) { return; }
             parent.EvaluateExclusionsUpTheTree();
         }
