@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 
 namespace SelraTix.Converters;
-public class Icon2ImageSourceConveter : IValueConverter
+public class Icon2ImageSourceConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
