@@ -60,8 +60,7 @@ namespace BriroVex.Views {
 
             // Any setting missing from the config falls back to its type's default, so a null
             // WindowWidth becomes 0.
-            Action<WindowStartupPostionSettings> smallAction;
-            smallAction = (win) => {
+            Action<WindowStartupPositionSettings> loadingAction = (win) => {
                 win.WindowTop = appConfig.WindowTop ?? default;
                 win.WindowLeft = appConfig.WindowLeft ?? default;
                 win.WindowHeight = appConfig.WindowHeight ?? default;
@@ -69,9 +68,8 @@ namespace BriroVex.Views {
                 win.WindowState = appConfig.WindowState ?? default;
             };
 
-            Action<WindowStartupPostionSettings> savingAction;
             // Copies the current geometry back and persists the config at once with Save.
-            savingAction = (win) => {
+            Action<WindowStartupPositionSettings> savingAction = (win) => {
                 appConfig.WindowTop = win.WindowTop;
                 appConfig.WindowLeft = win.WindowLeft;
                 appConfig.WindowHeight = win.WindowHeight;
@@ -80,7 +78,7 @@ namespace BriroVex.Views {
                 appConfig.Save ();
             };
 
-            _ = WindowStartupPostionManager.Setup (this, smallAction, savingAction);
+            _ = WindowStartupPositionManager.Setup (this, loadingAction, savingAction);
         }
     }
 }

@@ -9,11 +9,11 @@ using System.Windows;
 
 namespace SelraTix.WPF.Commons
 {
-    public static class WindowStartupPostionManager
+    public static class WindowStartupPositionManager
     {
-        public static WindowStartupPostionSettings Setup(Window window, Action<WindowStartupPostionSettings> load, Action<WindowStartupPostionSettings> save)
+        public static WindowStartupPositionSettings Setup(Window window, Action<WindowStartupPositionSettings> load, Action<WindowStartupPositionSettings> save)
         {
-            var settings = new WindowStartupPostionSettings();
+            var settings = new WindowStartupPositionSettings();
             load(settings);
 
             if (settings.WindowWidth > 0 && settings.WindowHeight > 0)

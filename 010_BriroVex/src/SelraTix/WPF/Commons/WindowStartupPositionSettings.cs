@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace SelraTix.WPF.Commons
 {
-    public class WindowStartupPostionSettings
+    public class WindowStartupPositionSettings
     {
         public double WindowTop { get; set; }
         public double WindowLeft { get; set; }
