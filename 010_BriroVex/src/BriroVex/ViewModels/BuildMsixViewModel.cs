@@ -21,9 +21,9 @@ namespace BriroVex.ViewModels
 
         /// <summary>
         /// The trees that validation reads are built with the build tab (BuildMsiViewModel), so
-        /// selecting or leaving it does no work here.
+        /// selecting it, forwards or backwards, does no work here.
         /// </summary>
-        public override async Task HandleTabItemSelected(bool leaving = false)
+        public override async Task HandleTabItemSelected(bool backwards = false)
         {
             await Task.CompletedTask;
         }

@@ -7,12 +7,12 @@ namespace BriroVex.ViewModels
 {
     public class BuildViewModel : MrpNavigableViewModel
     {
-        public async override Task HandleTabItemSelected(bool leaving = false)
+        public async override Task HandleTabItemSelected(bool backwards = false)
         {
             await SelraTix.Presentation.ActionWithProgressDialog.Create().WithInitialMessage("Initializing build view...").WithoutDelay().InvokeAsync(async awpd =>
             {
-                await DependencyManager.Find<BuildMsiViewModel>().HandleTabItemSelected(leaving);
-                await DependencyManager.Find<BuildMsixViewModel>().HandleTabItemSelected(leaving);
+                await DependencyManager.Find<BuildMsiViewModel>().HandleTabItemSelected(backwards);
+                await DependencyManager.Find<BuildMsixViewModel>().HandleTabItemSelected(backwards);
             });
         }    
     }

@@ -46,7 +46,7 @@ namespace BriroVex.ViewModels
 
             // The manager gets the context's own root nodes rather than a copy of the tree.
             var capFileManagerViewModel = new CapturedFileManagerViewModel(context.FileTree.Roots);
-            var filesWindow = WindowManager.CreateWindow<CapturedFileManagerWindow>(capFileManagerViewModel, true);
+            WindowManager.CreateWindow<CapturedFileManagerWindow>(capFileManagerViewModel, true);
             capFileManagerViewModel.ShowModalWindow();
         }
         private async Task ManageCapturedRegistries()
@@ -64,14 +64,14 @@ namespace BriroVex.ViewModels
             });
 
             var capRegistryManagerViewModel = new CapturedRegistryManagerViewModel(context.RegistryTree.Roots);
-            var registriesWindow = WindowManager.CreateWindow<CapturedRegistryManagerWindow>(capRegistryManagerViewModel, true);
+            WindowManager.CreateWindow<CapturedRegistryManagerWindow>(capRegistryManagerViewModel, true);
             capRegistryManagerViewModel.ShowModalWindow();
         }
 
         /// <summary>
-        /// Selecting or leaving this tab does no work.
+        /// Selecting this tab, forwards or backwards, does no work.
         /// </summary>
-        public override async Task HandleTabItemSelected(bool leaving = false)
+        public override async Task HandleTabItemSelected(bool backwards = false)
         {
             await Task.CompletedTask;
         }

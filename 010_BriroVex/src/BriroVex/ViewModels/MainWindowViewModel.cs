@@ -62,7 +62,7 @@ namespace BriroVex.ViewModels
             set => SetProperty(ref _isPhysicalPC, value);
         }
 
-        public override async Task HandleTabItemSelected(bool leaving = false) => await Task.CompletedTask;
+        public override async Task HandleTabItemSelected(bool backwards = false) => await Task.CompletedTask;
 
         private static bool IsVirtualMachine()
         {

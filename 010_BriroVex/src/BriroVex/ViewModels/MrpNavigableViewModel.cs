@@ -19,7 +19,7 @@ namespace BriroVex.ViewModels
 
         public IAsyncCommand BackCommand => DependencyManager.Find<TabControlViewModel>().BackCommand;
 
-        public abstract Task HandleTabItemSelected(bool leaving = false);
+        public abstract Task HandleTabItemSelected(bool backwards = false);
 
         protected async Task ShowProRequiredWindow()
         {

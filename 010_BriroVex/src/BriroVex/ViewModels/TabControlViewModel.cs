@@ -43,9 +43,9 @@ namespace BriroVex.ViewModels
 
         private async Task Back()
         {
-            int nextIndex = SelectedTabIndex - 1;
-            await ((MrpNavigableViewModel)DependencyManager.Find(VMsByTab[nextIndex])).HandleTabItemSelected(true);
-            SelectedTabIndex = nextIndex;
+            int previousIndex = SelectedTabIndex - 1;
+            await ((MrpNavigableViewModel)DependencyManager.Find(VMsByTab[previousIndex])).HandleTabItemSelected(true);
+            SelectedTabIndex = previousIndex;
         }
     }
 }
