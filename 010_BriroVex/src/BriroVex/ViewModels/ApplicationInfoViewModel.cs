@@ -111,11 +111,11 @@ namespace BriroVex.ViewModels
 
                 if (uninstallIcon == null)
                 {
-                    var keyItems = uninstallRegistryKey.Key.SafeSubstring(uninstallRegistryKey.Key.LastIndexOf(@"\") + 1, 38);
-                    if (keyItems.Length == 38 && Guid.TryParse(keyItems.Trim('{').Trim('}'), out var guid))
+                    var productCode = uninstallRegistryKey.Key.SafeSubstring(uninstallRegistryKey.Key.LastIndexOf(@"\") + 1, 38);
+                    if (productCode.Length == 38 && Guid.TryParse(productCode.Trim('{').Trim('}'), out var guid))
                     {
                         // Check for Installer key.
-                        var installerGuid = GetInstallerGUID(keyItems);
+                        var installerGuid = GetInstallerGUID(productCode);
 
                         var uninstallIconFileItem = applicationRegistryItems.Where(x => ($@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\Installer\Products\{installerGuid}").Equals(x.Key, StringComparison.OrdinalIgnoreCase))
                                                                         .Where(x => "ProductIcon".Equals(x.Name, StringComparison.OrdinalIgnoreCase))
