@@ -135,7 +135,7 @@ namespace BriroVex.Services {
                 var parentDirectory = buildContext.DirectoriesByPath[parentPath];
                 if (parentDirectory == null)
                 {
-                    // The direcotry does not exist yet, so add it.
+                    // The directory does not exist yet, so add it.
                     AddDirectory(parentPath, buildContext);
                     parentDirectory = buildContext.DirectoriesByPath[parentPath];
                 }

@@ -60,15 +60,15 @@ namespace BriroVex.Services {
 
                     // Root
                     CapturedRegistry rootNode;
-                    string rootLocation = registryParts[0].Value;
-                    if (!tree.NodeMap.TryGetValue(rootLocation, out rootNode)) {
-                        rootNode = new CapturedRegistry(rootLocation, rootLocation);
+                    string keyPath = registryParts[0].Value;
+                    if (!tree.NodeMap.TryGetValue(keyPath, out rootNode)) {
+                        rootNode = new CapturedRegistry(keyPath, keyPath);
                         rootNode.IsRoot = true;
 
                         // Evaluate exclusions rules
                         EvaluateNodeExclusionRules(rootNode, exclusions);
 
-                        tree.NodeMap[rootLocation] = rootNode;
+                        tree.NodeMap[keyPath] = rootNode;
                         tree.Roots.Add(rootNode);
                     }
 
@@ -76,17 +76,17 @@ namespace BriroVex.Services {
                     CapturedRegistry parentNode = rootNode;
 
                     foreach (var part in registryParts.Skip(1)) {
-                        rootLocation += $@"\{part.Value}";
+                        keyPath += $@"\{part.Value}";
 
                         CapturedRegistry node;
-                        if (!tree.NodeMap.TryGetValue(rootLocation, out node)) {
-                            node = new CapturedRegistry(rootLocation, part.Value);
+                        if (!tree.NodeMap.TryGetValue(keyPath, out node)) {
+                            node = new CapturedRegistry(keyPath, part.Value);
                             parentNode.AddChildNode(node);
 
                             // Evaluate exclusions rules
                             EvaluateNodeExclusionRules(node, exclusions);
 
-                            tree.NodeMap[rootLocation] = node;
+                            tree.NodeMap[keyPath] = node;
                         }
 
                         // prepare for next iteration
@@ -147,7 +147,7 @@ namespace BriroVex.Services {
 
             if (exclusions != null) {
 
-                // We or our parents our excluded
+                // We or our parents are excluded
                 capturedRegistry.IsExcluded = (capturedRegistry.Parent?.IsExcluded ?? false) || exclusions.IsExcluded(capturedRegistry.Key, null, false);
 
             } else {

@@ -71,20 +71,20 @@ namespace BriroVex.ViewModels
         private void AddFilesInDirectory(CapturedDirectory targetDirectory, IEnumerable<string> filePaths)
         {
             var existingItems = targetDirectory.Items.ToDictionary(item => item.FileName, StringComparer.OrdinalIgnoreCase);
-            foreach (var f in filePaths)
+            foreach (var filePath in filePaths)
             {
-                var fileName = Path.GetFileName(f);
+                var fileName = Path.GetFileName(filePath);
                 if (existingItems.TryGetValue(fileName, out var existingFile))
                 {
-                    // update exsting file
+                    // update existing file
                     // replace the new file
                     // uncheck the file if it was previously excluded
-                    existingFile.SourcePath = f;
+                    existingFile.SourcePath = filePath;
                     existingFile.IsExcluded = false;
                 }
                 else
                 {
-                    var newFile = new CapturedFile(targetDirectory, f);
+                    var newFile = new CapturedFile(targetDirectory, filePath);
                     targetDirectory.AddItem(newFile);
                 }
             }

@@ -135,7 +135,7 @@ namespace BriroVex.ViewModels
             var viewModel = new LicenseKeyViewModel();
             // Created as non-modal here, then shown through ShowModalWindow before its key is
             // read.
-            var addLicenseView = WindowManager.CreateWindow<LicenseKeyWindow>(viewModel, isModal: false);
+            WindowManager.CreateWindow<LicenseKeyWindow>(viewModel, isModal: false);
             viewModel.LicenseKey = _licenseKey;
             viewModel.ShowModalWindow();
 
