@@ -37,10 +37,10 @@ namespace BriroVex.Presentation
                 }
                 else
                 {
-                    var strs = requestException.Message?.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                    if (strs != null && strs.Length > 1)
+                    var lines = requestException.Message?.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    if (lines != null && lines.Length > 1)
                     {
-                        message = string.Join(Environment.NewLine, strs.Take(2));
+                        message = string.Join(Environment.NewLine, lines.Take(2));
                     }
                     else
                     {
@@ -52,15 +52,14 @@ namespace BriroVex.Presentation
             {
                 message = msixPackageException.Message + " " + msixPackageException.Reason;
             }
-            else if (e is CabBuildFilesNotFoundException)
+            else if (e is CabBuildFilesNotFoundException missingFilesException)
             {
-                var missingFilesException = e as CabBuildFilesNotFoundException;
-                var missingErrorHandler = new MultiErrorMessageViewModel();
-                WindowManager.CreateWindow<MultiErrorMessageWindow>(missingErrorHandler, true, false);
-                missingErrorHandler.Title = "Missing Files";
-                missingErrorHandler.ColumnHeader = "PATH";
-                missingErrorHandler.Errors = missingFilesException.MissingFiles;
-                missingErrorHandler.ShowModalWindow();
+                var missingFilesViewModel = new MultiErrorMessageViewModel();
+                WindowManager.CreateWindow<MultiErrorMessageWindow>(missingFilesViewModel, true, false);
+                missingFilesViewModel.Title = "Missing Files";
+                missingFilesViewModel.ColumnHeader = "PATH";
+                missingFilesViewModel.Errors = missingFilesException.MissingFiles;
+                missingFilesViewModel.ShowModalWindow();
                 return Task.FromResult(MessageDialogResult.Affirmative);
             }
             else if (e is System.IO.IOException || e is System.UnauthorizedAccessException)

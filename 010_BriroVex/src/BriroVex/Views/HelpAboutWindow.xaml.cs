@@ -38,13 +38,13 @@ namespace BriroVex.Views {
         }
         public HelpAboutWindow () {
             InitializeComponent ();
-            Loaded += MainWindow_Loaded;
+            Loaded += HelpAboutWindow_Loaded;
         }
         /// <summary>
         /// Runs on Loaded because the handle read in EnableBlur exists only after the window has
         /// been created.
         /// </summary>
-        private void MainWindow_Loaded (object sender, RoutedEventArgs e) {
+        private void HelpAboutWindow_Loaded (object sender, RoutedEventArgs e) {
             EnableBlur ();
         }
     }
