@@ -79,9 +79,9 @@ namespace SelraTix.Presentation
             {
                 // Items.Remove drops only the first equal entry and skips items not present; the
                 // notifications are raised even if nothing was removed.
-                foreach (var time in range)
+                foreach (var item in range)
                 {
-                    Items.Remove(time);
+                    Items.Remove(item);
                 }
 
                 OnPropertyChanged(new PropertyChangedEventArgs(CountString));
@@ -96,9 +96,9 @@ namespace SelraTix.Presentation
             {
                 Items.Clear();
 
-                foreach (var time in range)
+                foreach (var item in range)
                 {
-                    Items.Add(time);
+                    Items.Add(item);
                 }
 
                 OnPropertyChanged(new PropertyChangedEventArgs(CountString));
@@ -124,13 +124,13 @@ namespace SelraTix.Presentation
             {
                 // List.Sort is unstable, so equal items may swap; the sorted copy replaces the
                 // contents, with no move event per item.
-                var aux = Items.ToList();
+                var sortedItems = Items.ToList();
 
-                aux.Sort(comparison);
+                sortedItems.Sort(comparison);
 
                 Items.Clear();
 
-                foreach (var item in aux)
+                foreach (var item in sortedItems)
                 {
                     Items.Add(item);
                 }

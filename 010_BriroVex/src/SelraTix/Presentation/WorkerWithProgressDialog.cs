@@ -19,7 +19,7 @@ namespace SelraTix.Presentation
         private ProgressDialogController progressDialogController;
         private string message;
         private double progress;
-        private int waitMillisecondsBeforeShowingAnimation = 500;
+        private int waitMillisBeforeShowingAnimation = 500;
         private IEnumerable<Window> visibleWindows;
         private SemaphoreSlim locker = new SemaphoreSlim(1);
         private Boolean waitProgressWithBlocking;
@@ -36,10 +36,10 @@ namespace SelraTix.Presentation
         {
             try
             {
-                Task delayTask = Task.Delay(waitMillisecondsBeforeShowingAnimation);
+                Task delayTask = Task.Delay(waitMillisBeforeShowingAnimation);
                 Task actionTask = Task.Run(new Action(() => { action.Invoke(); }));
 
-                if (waitMillisecondsBeforeShowingAnimation == 0)
+                if (waitMillisBeforeShowingAnimation == 0)
                 {
                     await ShowProgressDialog(delayTask, actionTask, cancellationTokenSource);
                 }
@@ -49,7 +49,7 @@ namespace SelraTix.Presentation
                 }
 
 
-                if (waitMillisecondsBeforeShowingAnimation > 0 && waitProgressWithBlocking)
+                if (waitMillisBeforeShowingAnimation > 0 && waitProgressWithBlocking)
                 {
                     Task.WaitAny(delayTask, actionTask);
                 }
@@ -66,10 +66,10 @@ namespace SelraTix.Presentation
         {
             try
             {
-                Task delayTask = Task.Delay(waitMillisecondsBeforeShowingAnimation);
+                Task delayTask = Task.Delay(waitMillisBeforeShowingAnimation);
                 Task<T> actionTask = Task.Run(() => action.Invoke());
 
-                if (waitMillisecondsBeforeShowingAnimation == 0)
+                if (waitMillisBeforeShowingAnimation == 0)
                 {
                     await ShowProgressDialog(delayTask, actionTask);
                 }
@@ -78,7 +78,7 @@ namespace SelraTix.Presentation
                     ShowProgressDialog(delayTask, actionTask);
                 }
 
-                if (waitMillisecondsBeforeShowingAnimation > 0 && waitProgressWithBlocking)
+                if (waitMillisBeforeShowingAnimation > 0 && waitProgressWithBlocking)
                 {
                     Task.WaitAny(delayTask, actionTask);
                 }
@@ -171,12 +171,12 @@ namespace SelraTix.Presentation
 
         public void ShowProgressImmediately()
         {
-            waitMillisecondsBeforeShowingAnimation = 0;
+            waitMillisBeforeShowingAnimation = 0;
         }
 
         public void SetDelay(Int32 milliseconds)
         {
-            waitMillisecondsBeforeShowingAnimation = milliseconds;
+            waitMillisBeforeShowingAnimation = milliseconds;
         }
 
         public void WaitProgressWithBlocking()
