@@ -14,11 +14,11 @@ namespace GarvoMex.Services
     {
         private static readonly List<string> SupportedExtensions = [".msi", ".mst", ".msp"];
 
-        private readonly IDialogService _dialogManager;
+        private readonly IDialogService _dialogService;
 
-        public OpenDatabaseService(IDialogService dialogManager)
+        public OpenDatabaseService(IDialogService dialogService)
         {
-            _dialogManager = dialogManager;
+            _dialogService = dialogService;
         }
 
         public async Task<OpenDatabaseFiles> CollectDatabaseFiles(IEnumerable<string> filePaths)
@@ -135,7 +135,7 @@ namespace GarvoMex.Services
 
             if (msiPath.IsEmpty())
             {
-                msiPath = await _dialogManager.PickFile([".msi"]);
+                msiPath = await _dialogService.PickFile([".msi"]);
             }
             return msiPath;
         }
