@@ -34,11 +34,11 @@ internal class ExeExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
         return false;
     }
 
-    private static string DoBuildCommand(string filePathArg, AdtVersion version)
+    private static string DoBuildCommand(string filePath, AdtVersion version)
     {
         // Only the file name is kept, and each single quote is doubled so it stays literal inside
         // single quotes: x'y.exe becomes 'x''y.exe'.
-        string fileName = Path.GetFileName(filePathArg)?.Replace("'", "''");
+        string fileName = Path.GetFileName(filePath)?.Replace("'", "''");
         // Only V4 gets Start-ADTProcess; every other version falls to Execute-Process. Both pass
         // empty arguments.
         return version == AdtVersion.V4
