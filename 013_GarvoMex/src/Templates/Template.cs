@@ -4,12 +4,12 @@ public class Template
 {
     public Template() { }
 
-    public Template(Template self)
+    public Template(Template other)
     {
-        Name        = self.Name;
-        Path        = self.Path;
-        Default     = self.Default;
-        AppTemplate = self.AppTemplate;
+        Name        = other.Name;
+        Path        = other.Path;
+        Default     = other.Default;
+        AppTemplate = other.AppTemplate;
     }
 
     public string Name { get; set; }
