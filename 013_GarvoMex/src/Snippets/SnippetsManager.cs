@@ -97,9 +97,9 @@ internal class SnippetsManager
     private static Dictionary<string, Snippet> Merge(params Dictionary<string, Snippet>[] snippets)
     {
         IEnumerable<KeyValuePair<string, Snippet>> merged = [];
-        foreach (Dictionary<string, Snippet> snippet in snippets)
+        foreach (Dictionary<string, Snippet> sourceSnippets in snippets)
         {
-            merged = merged.Concat(snippet);
+            merged = merged.Concat(sourceSnippets);
         }
 
         return merged.ToLookup(entry => entry.Key, entry => entry.Value)
