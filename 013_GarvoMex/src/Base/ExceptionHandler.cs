@@ -26,22 +26,22 @@ namespace GarvoMex.Base
             {
                 message = e.Message;
             }
-            else if (e is RequestFailedException afe)
+            else if (e is RequestFailedException requestFailed)
             {
-                if (afe.Status == 403)
+                if (requestFailed.Status == 403)
                 {
                     message = "Trusted Signing failed. Please verify signing settings.";
                 }
                 else
                 {
-                    var lines = afe.Message?.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    var lines = requestFailed.Message?.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     if (lines is not null && lines.Length > 1)
                     {
                         message = string.Join(Environment.NewLine, lines.Take(2));
                     }
                     else
                     {
-                        message = afe.Message;
+                        message = requestFailed.Message;
                     }
                 }
             }
