@@ -10,9 +10,9 @@ public class RegionFragment : CompositeTextFragment
     {
         get
         {
-            string regionName = Children[0].Text.TrimStart();
+            string markerLine = Children[0].Text.TrimStart();
             int markerLength = RegionMarker.Length;
-            return regionName.Substring(markerLength, regionName.Length-markerLength).Trim();
+            return markerLine.Substring(markerLength, markerLine.Length-markerLength).Trim();
         }
     }
 
