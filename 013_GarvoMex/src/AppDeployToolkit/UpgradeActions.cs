@@ -47,9 +47,7 @@ public abstract class UpgradeActions : IUpgradeActions
                 fragmentsToAdd.Add(TextFragment.NewLine);
                 for (int i = 0; i < value.Count; i++)
                 {
-                    IUpgradeAction upgradeAction = value[i];
-                    BaseUpgradeAction baseUpgradeAction = (BaseUpgradeAction)upgradeAction;
-                    fragmentsToAdd.Add(baseUpgradeAction.Fragment);
+                    fragmentsToAdd.Add(((BaseUpgradeAction)value[i]).Fragment);
                     if (i < value.Count - 1)
                     {
                         // newlines between consecutive upgrade actions
