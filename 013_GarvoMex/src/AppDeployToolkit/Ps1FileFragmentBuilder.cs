@@ -108,13 +108,11 @@ internal class Ps1FileFragmentBuilder : ITextFragmentBuilder<RootFragment>
 
         if (fragment is RegionFragment region)
         {
-            CommentFragment regionMarker = new CommentFragment(rawText);
-            region.Children.Add(regionMarker);
+            region.Children.Add(new CommentFragment(rawText));
         }
         else if (fragment is CompositeTextFragment composite)
         {
-            TextFragment text = new TextFragment(rawText);
-            composite.Children.Add(text);
+            composite.Children.Add(new TextFragment(rawText));
         }
 
         return fragment;
@@ -131,7 +129,7 @@ internal class Ps1FileFragmentBuilder : ITextFragmentBuilder<RootFragment>
             var prefixLength = currentToken.Extent.StartColumnNumber - 1;
             if (currentLine.Length >= prefixLength)
             {
-                return currentLine[..(currentToken.Extent.StartColumnNumber - 1)];
+                return currentLine[..prefixLength];
             }
         }
         else
