@@ -41,14 +41,14 @@ internal class SnippetsMigration
             foreach (var action in actions)
             {
                 var actionName = Path.GetFileNameWithoutExtension(action);
-                var data = File.ReadAllText(action);
-                if (data.IsNotEmpty())
+                var script = File.ReadAllText(action);
+                if (script.IsNotEmpty())
                 {
                     snippets[actionName] = new Snippet
                     {
                         Prefix = new[]{actionName.ToLower().Replace(" ", "-")},
                         Description = new [] { "-" },
-                        Body = data.Replace("$", "\\$").Split(Environment.NewLine),
+                        Body = script.Replace("$", "\\$").Split(Environment.NewLine),
                     };
                 }
             }
