@@ -14,12 +14,12 @@ public class AlphanumericComparer : IComparer<string>
         {
             if (char.IsDigit(x[i]) && char.IsDigit(y[j]))
             {
-                int si = i, sj = j;
+                int startX = i, startY = j;
                 while (i < x.Length && char.IsDigit(x[i])) i++;
                 while (j < y.Length && char.IsDigit(y[j])) j++;
-                var a = x[si..i].TrimStart('0');
-                var b = y[sj..j].TrimStart('0');
-                var byNumber = a.Length != b.Length ? a.Length.CompareTo(b.Length) : string.CompareOrdinal(a, b);
+                var digitsX = x[startX..i].TrimStart('0');
+                var digitsY = y[startY..j].TrimStart('0');
+                var byNumber = digitsX.Length != digitsY.Length ? digitsX.Length.CompareTo(digitsY.Length) : string.CompareOrdinal(digitsX, digitsY);
                 if (byNumber != 0) return byNumber;
             }
             else
