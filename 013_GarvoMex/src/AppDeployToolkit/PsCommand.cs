@@ -205,9 +205,9 @@ public class PsCommand
             var candidateFragment = OwnerFragment.Children[i];
             foreach (var prevCommand in prevCommands)
             {
-                if (candidateFragment is CommandFragment candidateFunction &&
-                    candidateFunction.Text.IsNotEmpty() &&
-                    candidateFunction.Text.TrimStart().StartsWith(prevCommand))
+                if (candidateFragment is CommandFragment candidateCommand &&
+                    candidateCommand.Text.IsNotEmpty() &&
+                    candidateCommand.Text.TrimStart().StartsWith(prevCommand))
                 {
                     commandIdx = i;
                 }
