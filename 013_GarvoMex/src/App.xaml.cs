@@ -214,17 +214,17 @@ public partial class App : Application
             licenseManager.ValidateFromFile(Ioc.Default.GetService<MwFilesAndDirectories>().BaseLicenseFilePath);
         }
 
-        var signtoolbase = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignTool");
+        var signToolDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignTool");
 
-        var signtoolexe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "SignTool");
+        var rootInstallSignToolDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "SignTool");
 
-        if (Directory.Exists(signtoolbase))
+        if (Directory.Exists(signToolDirectory))
         {
-            SignTool.ConfigureBinaries(signtoolbase);
+            SignTool.ConfigureBinaries(signToolDirectory);
         }
-        else if (Directory.Exists(signtoolexe))
+        else if (Directory.Exists(rootInstallSignToolDirectory))
         {
-            SignTool.ConfigureBinaries(signtoolexe);
+            SignTool.ConfigureBinaries(rootInstallSignToolDirectory);
         }
 
         Ioc.Default.GetService<MainWindowViewModel>();

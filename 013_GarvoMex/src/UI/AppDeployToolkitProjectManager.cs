@@ -247,7 +247,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
     {
         var args = new ProjectActionProcessorArgs(state, _project!);
         var processors = Ioc.Default.GetServices<IProjectActionProcessor>()
-            .OrderBy(pla => pla.Order(args));
+            .OrderBy(p => p.Order(args));
         foreach (var p in processors)
         {
             //async/await handling

@@ -26,7 +26,7 @@ public sealed partial class MainWindow : Window
 
         ExtendsContentIntoTitleBar = true;
         SetTitleBar(TitleBar);
-        WindowHelpers.SetWidowTitleAndIcon(AppWindow, TitleBar.WindowTitle, TitleBar.WindowIcon);
+        WindowHelpers.SetWindowTitleAndIcon(AppWindow, TitleBar.WindowTitle, TitleBar.WindowIcon);
         WindowHelpers.ApplyTitleBarActionButtonBackgroundCorrection(AppWindow);
         WindowHelpers.ConfigureClickableTitleBarElements(AppWindow.Id, TitleBar,
             TitleBar.ClickableSnippets, TitleBar.ClickableTemplate, TitleBar.ClickableTitleBarButtons);

@@ -80,8 +80,8 @@ public class DropFilesHelper
             return;
         }
 
-        object? obj = GetData(e.DataView);
-        DragInfo dragInfo = new(obj);
+        object? data = GetData(e.DataView);
+        DragInfo dragInfo = new(data);
 
         if (element.DataContext is IAsyncDropTarget asyncDropTarget)
         {

@@ -18,7 +18,7 @@ internal static class WindowHelpers
     /// <summary>
     /// Sets the title and icon of the AppWindow from TextBlock and Image
     /// </summary>
-    public static void SetWidowTitleAndIcon(AppWindow window, TextBlock windowTitleSource, Image windowIconSource)
+    public static void SetWindowTitleAndIcon(AppWindow window, TextBlock windowTitleSource, Image windowIconSource)
     {
         window.Title = windowTitleSource.Text;
         windowTitleSource.RegisterPropertyChangedCallback(TextBlock.TextProperty, (DependencyObject sender, DependencyProperty dp) =>

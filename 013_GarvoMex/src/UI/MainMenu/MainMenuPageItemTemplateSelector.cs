@@ -9,13 +9,13 @@ namespace GarvoMex.UI.MainMenu;
 class MainMenuPageItemTemplateSelector : DataTemplateSelector
 {
     public DataTemplate? PageTemplate { get; set; }
-    public DataTemplate? SeperatorTemplate { get; set; }
+    public DataTemplate? SeparatorTemplate { get; set; }
 
     protected override DataTemplate? SelectTemplateCore(object item)
     {
         if (((MainMenuPageItem)item).Id == MainMenuPageItemId.Separator)
         {
-            return SeperatorTemplate;
+            return SeparatorTemplate;
         }
 
         return PageTemplate;

@@ -252,40 +252,40 @@ internal partial class BasePreActionViewModel : AbstractAppDeployToolkitViewMode
             {
                 // v4 lists are PowerShell hashtable entries. v4.1 builds them in
                 // AppProcessesToClose, other v4 projects in ProcessesToClose.
-                string? c;
+                string? processesToClose;
                 if (IsV41Project)
                 {
-                    c = AppProcessesToClose;
+                    processesToClose = AppProcessesToClose;
                 }
                 else
                 {
-                    c = ProcessesToClose;
+                    processesToClose = ProcessesToClose;
                 }
                 foreach (var process in processes)
                 {
-                    var p = $"Name = '{process}'";
-                    // With an empty list and process "app", c becomes "@{ Name = 'app';
+                    var nameEntry = $"Name = '{process}'";
+                    // With an empty list and process "app", processesToClose becomes "@{ Name = 'app';
                     // Description = $null }". A second process "tool" is appended after ", ".
                     // Comparison goes through NormalizeForCompare, so an existing Name="app" also
                     // counts as present.
-                    if(c.IsEmpty() || c.Equals("@()"))
+                    if(processesToClose.IsEmpty() || processesToClose.Equals("@()"))
                     {
-                        c = $"@{{ {p}; Description = $null }}";
+                        processesToClose = $"@{{ {nameEntry}; Description = $null }}";
                     }
-                    else if (!NormalizeForCompare(c).Contains(NormalizeForCompare(p)))
+                    else if (!NormalizeForCompare(processesToClose).Contains(NormalizeForCompare(nameEntry)))
                     {
-                        c = $"{c}, @{{ {p}; Description = $null }}";
+                        processesToClose = $"{processesToClose}, @{{ {nameEntry}; Description = $null }}";
                     }
                 }
                 if (IsV41Project)
                 {
                     // The whole result is assigned once, so the countdown cascade runs once per
                     // message rather than once per process.
-                    AppProcessesToClose = c;
+                    AppProcessesToClose = processesToClose;
                 }
                 else
                 {
-                    ProcessesToClose = c;
+                    ProcessesToClose = processesToClose;
                 }
             }
             // Update if needed

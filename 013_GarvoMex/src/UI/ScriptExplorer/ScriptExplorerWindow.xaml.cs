@@ -35,7 +35,7 @@ public sealed partial class ScriptExplorerWindow : Window
         var xOffset = mainWindow.Position.X + (Math.Abs(mainWindow.Size.Width - newWidth) / 2);
         var yOffset = mainWindow.Position.Y + (Math.Abs(mainWindow.Size.Height - newHeight) / 2);
         appWindow.MoveAndResize(new Windows.Graphics.RectInt32(xOffset, yOffset, newWidth, newHeight));
-        Helpers.WindowHelpers.SetWidowTitleAndIcon(appWindow, WindowTitle, WindowIcon);
+        Helpers.WindowHelpers.SetWindowTitleAndIcon(appWindow, WindowTitle, WindowIcon);
         Helpers.WindowHelpers.ConfigureClickableTitleBarElements(
             AppWindow.Id,
             TitleBar,

@@ -57,7 +57,7 @@ namespace GarvoMex.UI.Settings
             _registryKeyDetectionMethod.PropertyChanged += OnPropertyChanged;
             Messenger.Register<SettingsPageViewModel, LicenseActivatedMessage>(
                 this,
-                (pageViewModel, mgs) => pageViewModel.Receive(mgs)
+                (pageViewModel, msg) => pageViewModel.Receive(msg)
             );
         }
 

@@ -16,7 +16,7 @@ namespace GarvoMex.UI.Upgrade;
 internal abstract partial class BaseUpgradeActionViewModel : ObservableValidatorExt
 {
     [ObservableProperty]
-    private bool _hasUnsavedChanged;
+    private bool _hasUnsavedChanges;
 
     protected BaseUpgradeActionViewModel(UpgradeViewModel upgradeActions, IDialogManager dialogManager, IUpgradeAction upgradeAction)
     {
@@ -28,7 +28,7 @@ internal abstract partial class BaseUpgradeActionViewModel : ObservableValidator
     protected BaseUpgradeActionViewModel(BaseUpgradeActionViewModel self)
         : this(self.UpgradeActions, self.DialogManager, self.PSADTUpgradeAction)
     {
-        _hasUnsavedChanged = self._hasUnsavedChanged;
+        _hasUnsavedChanges = self._hasUnsavedChanges;
     }
 
     public UpgradeViewModel UpgradeActions { get; }
@@ -48,7 +48,7 @@ internal abstract partial class BaseUpgradeActionViewModel : ObservableValidator
     public void Commit()
     {
         DoCommit();
-        HasUnsavedChanged = false;
+        HasUnsavedChanges = false;
     }
 
     protected abstract void DoCommit();
@@ -67,7 +67,7 @@ internal abstract partial class BaseUpgradeActionViewModel : ObservableValidator
         if (await DialogManager.ShowDialogAsync(copy) == ContentDialogResult.Primary)
         {
             await copy.PostProcessEdit();
-            copy.HasUnsavedChanged = true;
+            copy.HasUnsavedChanges = true;
             UpgradeActions.SelectedAction = copy;
             UpgradeActions.NavigatingFromCommand.NotifyCanExecuteChanged();
         }

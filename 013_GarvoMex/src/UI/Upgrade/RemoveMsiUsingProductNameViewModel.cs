@@ -181,7 +181,7 @@ internal partial class RemoveMsiUsingProductNameViewModel : BaseUpgradeActionVie
         ).ToList();
 
         // Reset state
-        HasUnsavedChanged = false;
+        HasUnsavedChanges = false;
         IncludedApplications.HasUnsavedChanges = false;
         ExcludedApplications.HasUnsavedChanges = false;
     }
@@ -200,9 +200,9 @@ internal partial class RemoveMsiUsingProductNameViewModel : BaseUpgradeActionVie
 
     private void ChildViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        if (e.PropertyName != nameof(HasUnsavedChanged) && e.PropertyName != nameof(HasErrors))
+        if (e.PropertyName != nameof(HasUnsavedChanges) && e.PropertyName != nameof(HasErrors))
         {
-            HasUnsavedChanged = true;
+            HasUnsavedChanges = true;
             UpgradeActions.NavigatingFromCommand.NotifyCanExecuteChanged();
         }
     }

@@ -129,7 +129,7 @@ namespace GarvoMex.UI.Upgrade
                     Value = app.Value
                 }).ToList();
 
-            HasUnsavedChanged = false;
+            HasUnsavedChanges = false;
             IncludedApplications.HasUnsavedChanges = false;
             ExcludedApplications.HasUnsavedChanges = false;
         }
@@ -153,7 +153,7 @@ namespace GarvoMex.UI.Upgrade
             {
                 return;
             }
-            HasUnsavedChanged = true;
+            HasUnsavedChanges = true;
             UpgradeActions.NavigatingFromCommand.NotifyCanExecuteChanged();
         }
         

@@ -126,7 +126,7 @@ internal partial class RemoveMsiUsingProductNameViewModelV4 : BaseUpgradeActionV
         {
             return;
         }
-        HasUnsavedChanged = true;
+        HasUnsavedChanges = true;
         UpgradeActions.NavigatingFromCommand.NotifyCanExecuteChanged();
     }
 

@@ -237,7 +237,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
         {
             if (SelectedAction is not null)
             {
-                SelectedAction.HasUnsavedChanged = false;
+                SelectedAction.HasUnsavedChanges = false;
             }
 
             UpgradeActions.RemoveAt(upgradeActionIndex);
@@ -251,7 +251,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
     [RelayCommand(CanExecute = nameof(CanCancel))]
     private void Cancel()
     {
-        SelectedAction!.HasUnsavedChanged = false;
+        SelectedAction!.HasUnsavedChanges = false;
 
         Messenger.Send(new RequestMainMenuNavigationMessage(MainMenuPageItemId.Upgrade));
     }
@@ -269,7 +269,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
         }
     }
 
-    private bool CanExecuteOnNavigatingFrom() => SelectedAction is not null && SelectedAction.HasUnsavedChanged;
+    private bool CanExecuteOnNavigatingFrom() => SelectedAction is not null && SelectedAction.HasUnsavedChanges;
 
     [RelayCommand]
     private void OnNavigatedFrom()
