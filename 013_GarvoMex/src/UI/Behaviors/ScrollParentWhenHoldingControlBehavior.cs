@@ -19,11 +19,11 @@ class ScrollParentWhenHoldingControlBehavior : Behavior<UIElement>
     {
         if (e.KeyModifiers == VirtualKeyModifiers.Control)
         {
-            if (sender is DependencyObject obj)
+            if (sender is DependencyObject element)
             {
                 e.Handled = true;
 
-                ScrollViewer parentScrollViewer = (obj as ScrollViewer) ?? VisualTreeHelpers.FindAncestor<ScrollViewer>(obj);
+                ScrollViewer parentScrollViewer = (element as ScrollViewer) ?? VisualTreeHelpers.FindAncestor<ScrollViewer>(element);
                 if (parentScrollViewer != null)
                 {
                     // one wheel click is typically +/-120

@@ -22,7 +22,7 @@ class SelectorBarSelectedIndexBehavior : Behavior<SelectorBar>
     /// This <see cref="DependencyProperty"/> described the SelectedIndex property.
     /// </summary>
     public static readonly DependencyProperty SelectedIndexProperty =
-        DependencyProperty.RegisterAttached("SelectedIndex", typeof(int), typeof(SelectorBarSelectedIndexBehavior), new PropertyMetadata(0, DependencyProperty_SelectedItemChanged));
+        DependencyProperty.RegisterAttached("SelectedIndex", typeof(int), typeof(SelectorBarSelectedIndexBehavior), new PropertyMetadata(0, DependencyProperty_SelectedIndexChanged));
 
     /// <inheritdoc />
     protected override void OnAttached()
@@ -30,21 +30,21 @@ class SelectorBarSelectedIndexBehavior : Behavior<SelectorBar>
         AssociatedObject.Loaded += AssociatedObject_Loaded;
     }
 
-    private static void DependencyProperty_SelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void DependencyProperty_SelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        SelectorBarSelectedIndexBehavior _me = (SelectorBarSelectedIndexBehavior)d;
-        if (_me.AssociatedObject == null)
+        SelectorBarSelectedIndexBehavior behavior = (SelectorBarSelectedIndexBehavior)d;
+        if (behavior.AssociatedObject == null)
             return;
 
-        SelectorBar _bar = _me.AssociatedObject;
-        _bar.SelectedItem = _bar.Items.ElementAtOrDefault((int)e.NewValue);
+        SelectorBar selectorBar = behavior.AssociatedObject;
+        selectorBar.SelectedItem = selectorBar.Items.ElementAtOrDefault((int)e.NewValue);
     }
 
     private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
     {
-        int _indexFromBinding = (int)GetValue(SelectedIndexProperty);
+        int indexFromBinding = (int)GetValue(SelectedIndexProperty);
 
-        AssociatedObject.SelectedItem = AssociatedObject.Items.ElementAtOrDefault(_indexFromBinding);
+        AssociatedObject.SelectedItem = AssociatedObject.Items.ElementAtOrDefault(indexFromBinding);
 
         AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
         AssociatedObject.SelectionChanged += AssociatedObject_SelectionChanged;

@@ -115,7 +115,7 @@ internal partial class TrustedSigningViewModel : SigningMethodViewModel
             // The manifest must exist on disk before the certificate lookup and the SignTool
             // calls, which read it through ManifestFile.
             AzureTrustedSigningManifestSerializer.Serialize(signature);
-            string hashAlg;
+            string hashingAlgorithm;
             try
             {
                 progressCallback.SetMessage("Authenticating...");
@@ -125,7 +125,7 @@ internal partial class TrustedSigningViewModel : SigningMethodViewModel
                 );
                 // The hash algorithm is read from the account's certificate, so each file is
                 // signed with the algorithm that matches it.
-                hashAlg = cert.GetHashingAlgorithmName();
+                hashingAlgorithm = cert.GetHashingAlgorithmName();
             }
             catch (Exception ex)
             {
@@ -157,7 +157,7 @@ internal partial class TrustedSigningViewModel : SigningMethodViewModel
                 progressCallback.SetMessage(FormatSigningFileMessage(signable));
 
                 // The shared timeout and the cancellation token apply to each file separately.
-                SignTool.SignWithTrustedSigning(path, hashAlg, TimeStampServerUrl, signature.ManifestFile, null, null, timeout, progressCallback.CancellationToken);
+                SignTool.SignWithTrustedSigning(path, hashingAlgorithm, TimeStampServerUrl, signature.ManifestFile, null, null, timeout, progressCallback.CancellationToken);
 
                 progressCallback.AddProcessed();
             }

@@ -15,7 +15,7 @@ public class DropFilesHelper
         "AllowDrop",
         typeof(bool),
         typeof(DropFilesHelper),
-        new PropertyMetadata(false, OnCommandChanged));
+        new PropertyMetadata(false, OnAllowDropChanged));
 
     public static bool GetAllowDrop(DependencyObject d)
     {
@@ -27,7 +27,7 @@ public class DropFilesHelper
         d.SetValue(AllowDropProperty, value);
     }
 
-    private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnAllowDropChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (d is UIElement element)
         {

@@ -656,7 +656,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         // Removes a dangling separator: "Tool - 2.0" minus the version leaves "Tool - ", and this
         // step turns it into "Tool".
         appName = EndsWithHyphenRegex().Replace(appName, string.Empty);
-        appName = VersionRegex().Replace(appName, string.Empty);
+        appName = ArchitectureRegex().Replace(appName, string.Empty);
         appName = DoubleSpacesRegex().Replace(appName, " ").Trim();
         GeneralInfo.Name = appName;
     }
@@ -767,7 +767,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
     /// match. Example: "Tool (x64 Edition)" becomes "Tool ".
     /// </summary>
     [GeneratedRegex(@"\(?(?:x86_64|64\.bit|32\.bit|x64|x86)(?:\s+(?:edition|installer))?\)?", RegexOptions.IgnoreCase, "en-US")]
-    private static partial Regex VersionRegex();
+    private static partial Regex ArchitectureRegex();
 
     /// <summary>
     /// Resolves an "ms-resource:" value through the PRI document by its name after removing the
@@ -811,7 +811,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         using MemoryStream memoryStream = new();
         fileStream.CopyTo(memoryStream);
         memoryStream.Position = 0;
-        GeneralInfo.AppLogo = new LogoSource(((MemoryStream)memoryStream).ToArray());
+        GeneralInfo.AppLogo = new LogoSource(memoryStream.ToArray());
     }
 
     /// <summary>
@@ -860,10 +860,10 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         {
             using var cert = X509Certificate.CreateFromSignedFile(filePath);
             var subject = cert.Subject;
-            Match m = CompanyNameRegex().Match(subject);
-            if (m.Success)
+            Match companyNameMatch = CompanyNameRegex().Match(subject);
+            if (companyNameMatch.Success)
             {
-                GeneralInfo.Vendor = m.Groups[1].Value.Trim('\"').Trim();
+                GeneralInfo.Vendor = companyNameMatch.Groups[1].Value.Trim('\"').Trim();
             }
         }
         catch
@@ -989,10 +989,10 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         GeneralInfo.Version = GetAppxValueResourceOrDefault(identityElement.Attribute("Version")?.Value, resourcesDoc)?.Trim();
         string appxArchitecture = identityElement.Attribute("ProcessorArchitecture")?.Value;
         GeneralInfo.Name = GetAppxValueResourceOrDefault(propertiesElement.XPathSelectElement("//*[local-name()='DisplayName']")?.Value, resourcesDoc)?.Trim();
-        string value = GetAppxValueResourceOrDefault(propertiesElement.XPathSelectElement("//*[local-name()='PublisherDisplayName']")?.Value, resourcesDoc);
-        if (value.IsNotEmpty())
+        string publisherDisplayName = GetAppxValueResourceOrDefault(propertiesElement.XPathSelectElement("//*[local-name()='PublisherDisplayName']")?.Value, resourcesDoc);
+        if (publisherDisplayName.IsNotEmpty())
         {
-            GeneralInfo.Vendor = CopyrightRegEx().Replace(value, string.Empty)?.Trim();
+            GeneralInfo.Vendor = CopyrightRegEx().Replace(publisherDisplayName, string.Empty)?.Trim();
         }
         string logoFileName = GetAppxValueResourceOrDefault(propertiesElement.XPathSelectElement("//*[local-name()='Logo']")?.Value, resourcesDoc);
         // Sets x64 when the Identity ProcessorArchitecture matches X64Regex; other values keep the
@@ -1129,7 +1129,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
             using Stream priStream = priEntry.Open();
             using MemoryStream memoryStream = new();
             priStream.CopyTo(memoryStream);
-            string priContent = ResourcesIndexer.Dump(((MemoryStream)memoryStream).ToArray());
+            string priContent = ResourcesIndexer.Dump(memoryStream.ToArray());
             return XDocument.Parse(priContent);
         }
         catch (Exception ex)

@@ -26,11 +26,11 @@ internal partial class IntuneAppCategory : ObservableRecipient
     /// The backing fields are set directly, so building a category fires no change hook and no
     /// recount.
     /// </summary>
-    public IntuneAppCategory(string name, GeneralPageViewModel generalAppInfo, bool isChecked = false)
+    public IntuneAppCategory(string name, GeneralPageViewModel generalPageViewModel, bool isChecked = false)
     {
         _name = name;
         _isChecked = isChecked;
-        _generalPageViewModel = generalAppInfo;
+        _generalPageViewModel = generalPageViewModel;
     }
 
     public void SetCategoryCount(ObservableCollection<IntuneAppCategory> categories)
@@ -40,21 +40,21 @@ internal partial class IntuneAppCategory : ObservableRecipient
         if (_generalPageViewModel?.SelectedIntuneAppCategory == null || categories == null)
             return;
 
-        var checkedCategoriesCount = categories.Where(x => x.IsChecked).ToList();
+        var checkedCategories = categories.Where(x => x.IsChecked).ToList();
 
         // One checked category shows its name. Exactly two are joined, e.g. "Apps; Tools". Zero,
         // or three or more, show a count such as "0 selected" or "3 selected".
-        if (checkedCategoriesCount.Count() == 1)
+        if (checkedCategories.Count() == 1)
         {
-            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = checkedCategoriesCount.FirstOrDefault().Name;
+            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = checkedCategories.FirstOrDefault().Name;
         }
-        else if (checkedCategoriesCount.Count() > 1 && checkedCategoriesCount.Count() <= 2)
+        else if (checkedCategories.Count() > 1 && checkedCategories.Count() <= 2)
         {
-            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = string.Join("; ", checkedCategoriesCount.Select(x => x.Name));
+            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = string.Join("; ", checkedCategories.Select(x => x.Name));
         }
         else
         {
-            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = $"{checkedCategoriesCount.Count()} selected";
+            _generalPageViewModel.SelectedIntuneAppCategory.SelectedCountDisplayValue = $"{checkedCategories.Count()} selected";
         }
     }
 
