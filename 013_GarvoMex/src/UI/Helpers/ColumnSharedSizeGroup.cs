@@ -11,7 +11,7 @@ namespace GarvoMex.UI.Helpers;
 public class ColumnSharedSizeGroup : DependencyObject
 {
 	private readonly List<ColumnDefinition> _columns = [];
-	private double _colSize;
+	private double _columnWidth;
 
 	public void Update(FrameworkElement item)
 	{
@@ -23,16 +23,16 @@ public class ColumnSharedSizeGroup : DependencyObject
 		}
 		List<ColumnDefinition> changed = [];
 		// Example: widths 80, 120, then 100 leave every column at 120; the size never shrinks.
-		if (item.ActualWidth > _colSize)
+		if (item.ActualWidth > _columnWidth)
 		{
-			_colSize = item.ActualWidth;
+			_columnWidth = item.ActualWidth;
 			changed.AddRange(_columns);
 		}
 		else changed.Add(column);
 
 		foreach (var columnDefinition in changed)
 		{
-			columnDefinition.Width = new GridLength(_colSize);
+			columnDefinition.Width = new GridLength(_columnWidth);
 		}
 	}
 }

@@ -32,10 +32,10 @@ public static class ImageHelpers
 
 	private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		var fe = d as FrameworkElement;
+		var element = d as FrameworkElement;
 		// Any target other than a FrameworkElement throws. Other FrameworkElement types pass but
 		// never receive a picture.
-		if (fe == null) throw new ArgumentException("Not FrameworkElement");
+		if (element == null) throw new ArgumentException("Not FrameworkElement");
 
 		var icon = d as ImageIcon;
 		if (icon != null)
@@ -48,21 +48,21 @@ public static class ImageHelpers
 			if (image != null) image.Source = null;
 		}
 
-		var src = GetSource(d);
-		if (src == null) return;
+		var source = GetSource(d);
+		if (source == null) return;
 
-		var width = fe.Width;
+		var width = element.Width;
 		// These are the set Width and Height, not ActualWidth; an explicit 0 stops loading and
 		// leaves the element cleared.
 		if (width == 0)
 			return;
 
-		var height = fe.Height;
+		var height = element.Height;
 		if (height == 0)
 			return;
 
 		byte[] imageBytes;
-		if (src is string path)
+		if (source is string path)
 		{
 			// A missing file leaves the element empty without an error, while a source that is
 			// neither a string nor a byte array throws.
@@ -71,7 +71,7 @@ public static class ImageHelpers
 
 			imageBytes = File.ReadAllBytes(path);
 		}
-		else if (src is byte[] bytes)
+		else if (source is byte[] bytes)
 		{
 			imageBytes = bytes;
 		}
@@ -97,7 +97,7 @@ public static class ImageHelpers
 	{
 		using (MemoryStream ms = new MemoryStream(imageBytes.ImageToPng()))
 		{
-			BitmapImage bi = new BitmapImage();
+			BitmapImage bitmapImage = new BitmapImage();
 			// Only a positive size takes the resize path; otherwise the converted bytes are set
 			// directly.
 			if (size.Height > 0 && size.Width > 0)
@@ -112,16 +112,16 @@ public static class ImageHelpers
 					memory.Position = 0;
 					using (IRandomAccessStream stream = memory.AsRandomAccessStream())
 					{
-						bi.SetSource(stream);
+						bitmapImage.SetSource(stream);
 					}
 				}
 			}
 			else
 			{
-				bi.SetSource(ms.AsRandomAccessStream());
+				bitmapImage.SetSource(ms.AsRandomAccessStream());
 			}
 
-			return bi;
+			return bitmapImage;
 		}
 	}
 }

@@ -4,7 +4,7 @@ namespace GarvoMex.UI.Helpers;
 
 internal static class PSADTHelpers
 {
-    private static readonly string RootDrive = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows))!.TrimEnd(Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
+    private static readonly string RootDrive = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows))!.TrimEnd(Path.DirectorySeparatorChar);
 
     // Important: Do NOT add trailing back slash in keys of VariableMapping.
     private static readonly IDictionary<string, string> VariableMapping = new OrderedDictionary<string, string>(StringComparer.OrdinalIgnoreCase)

@@ -47,11 +47,11 @@ internal class VisualTreeHelpers
 		{
 			DependencyObject child = VisualTreeHelper.GetChild(parent, i);
 
-			if (child is T dependencyObject)
+			if (child is T typedChild)
 			{
-				if (predicate == null || predicate(dependencyObject))
+				if (predicate == null || predicate(typedChild))
 				{
-					foundChild = (T)child;
+					foundChild = typedChild;
 					break;
 				}
 			}

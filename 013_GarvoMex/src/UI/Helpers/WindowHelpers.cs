@@ -35,7 +35,7 @@ internal static class WindowHelpers
     public static void ConfigureClickableTitleBarElements(WindowId windowId, FrameworkElement titleBar, params FrameworkElement[] clickableElementsInTitleBar)
     {
         titleBar.SizeChanged += (object s, SizeChangedEventArgs e) => ShowClickableTitleBar(windowId, clickableElementsInTitleBar);
-        titleBar.RegisterPropertyChangedCallback(UIElement.VisibilityProperty, (DependencyObject s, DependencyProperty e) =>
+        titleBar.RegisterPropertyChangedCallback(UIElement.VisibilityProperty, (DependencyObject sender, DependencyProperty dp) =>
         {
             if (titleBar.Visibility == Visibility.Collapsed)
             {

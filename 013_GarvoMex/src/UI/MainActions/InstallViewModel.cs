@@ -18,8 +18,8 @@ namespace GarvoMex.UI.MainActions {
         public InstallViewModel(
             ExecuteInstallerCommandBuilderLocator executeInstallerCommandBuilderLocator,
             OpenDatabaseService openDatabaseService,
-            PowerShellEditorWorkspaceViewModel powerShellEditorViewModel)
-            : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorViewModel, "__mw/Deploy-Application-Install.ps1") {
+            PowerShellEditorWorkspaceViewModel powerShellEditorWorkspaceViewModel)
+            : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorWorkspaceViewModel, "__mw/Deploy-Application-Install.ps1") {
         }
 
         protected override ImmutableHashSet<string> AllowedExtensions => StaticAllowedExtensions;

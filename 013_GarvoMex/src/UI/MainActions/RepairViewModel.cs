@@ -12,7 +12,7 @@ internal class RepairViewModel : BaseMainActionViewModel
 {
     private static readonly ImmutableHashSet<string> StaticAllowedExtensions = ImmutableHashSet.Create(".msi", ".mst", ".exe");
 
-    public RepairViewModel(ExecuteInstallerCommandBuilderLocator executeInstallerCommandBuilderLocator, OpenDatabaseService openDatabaseService, PowerShellEditorWorkspaceViewModel powerShellEditorViewModel) : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorViewModel, "__mw/Deploy-Application-Repair.ps1")
+    public RepairViewModel(ExecuteInstallerCommandBuilderLocator executeInstallerCommandBuilderLocator, OpenDatabaseService openDatabaseService, PowerShellEditorWorkspaceViewModel powerShellEditorWorkspaceViewModel) : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorWorkspaceViewModel, "__mw/Deploy-Application-Repair.ps1")
     {
         Messenger.Register<RepairViewModel, InstallerAddedToInstallationMessage>(this, static (recipient, message) => recipient.Receive(message));
     }

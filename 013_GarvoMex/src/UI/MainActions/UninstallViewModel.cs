@@ -13,7 +13,7 @@ internal class UninstallViewModel : BaseMainActionViewModel
 {
     private static readonly ImmutableHashSet<string> StaticAllowedExtensions = ImmutableHashSet.Create(".msi", ".msix", ".appx", ".appxbundle", ".msixbundle", ".mst", ".exe");
 
-    public UninstallViewModel(ExecuteInstallerCommandBuilderLocator executeInstallerCommandBuilderLocator, OpenDatabaseService openDatabaseService, PowerShellEditorWorkspaceViewModel powerShellEditorViewModel) : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorViewModel, "__mw/Deploy-Application-Uninstall.ps1")
+    public UninstallViewModel(ExecuteInstallerCommandBuilderLocator executeInstallerCommandBuilderLocator, OpenDatabaseService openDatabaseService, PowerShellEditorWorkspaceViewModel powerShellEditorWorkspaceViewModel) : base(executeInstallerCommandBuilderLocator, openDatabaseService, powerShellEditorWorkspaceViewModel, "__mw/Deploy-Application-Uninstall.ps1")
     {
         Messenger.Register<UninstallViewModel, InstallerAddedToInstallationMessage>(this, static (recipient, message) => recipient.Receive(message));
     }

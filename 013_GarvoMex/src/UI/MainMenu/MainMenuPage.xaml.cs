@@ -148,7 +148,7 @@ public sealed partial class MainMenuPage : Page
 
             // Navigation
 
-            bool isMainPage = PageRegistry.TryGetValue(item.Id, out Type? returnPage);
+            bool isMainPage = PageRegistry.TryGetValue(item.Id, out Type? pageType);
             if (isMainPage)
             {
                 int newSelectedItemIndex = GetIndexOfSelectedItem(item);
@@ -156,15 +156,15 @@ public sealed partial class MainMenuPage : Page
 
                 if (_previousNavViewSelectedItem is null)
                 {
-                    NavViewFrame.Navigate(returnPage);
+                    NavViewFrame.Navigate(pageType);
                 }
                 else if (newSelectedItemIndex > previousSelectedItemIndex)
                 {
-                    NavViewFrame.Navigate(returnPage, null, new SlideNavigationTransitionInfo { Effect = SlideNavigationTransitionEffect.FromRight });
+                    NavViewFrame.Navigate(pageType, null, new SlideNavigationTransitionInfo { Effect = SlideNavigationTransitionEffect.FromRight });
                 }
                 else
                 {
-                    NavViewFrame.Navigate(returnPage, null, new SlideNavigationTransitionInfo { Effect = SlideNavigationTransitionEffect.FromLeft });
+                    NavViewFrame.Navigate(pageType, null, new SlideNavigationTransitionInfo { Effect = SlideNavigationTransitionEffect.FromLeft });
                 }
             }
             else if (SubPageRegistry.TryGetValue(item.Id, out Type? subPage))
@@ -211,7 +211,7 @@ public sealed partial class MainMenuPage : Page
     /// </summary>
     private void UpdateAuxControls()
     {
-        if ((NavViewFrame.Content as DependencyObject) is not DependencyObject frameContent)
+        if (NavViewFrame.Content is not DependencyObject frameContent)
         {
             return;
         }

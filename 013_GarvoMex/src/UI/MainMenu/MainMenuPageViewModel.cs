@@ -61,13 +61,13 @@ namespace GarvoMex.UI.MainMenu {
                     Breadcrumbs.Clear();
                 }
                 else {
-                    var indexOf = Breadcrumbs.IndexOf(value);
-                    if (indexOf != -1) {
-                        for (var i = Breadcrumbs.Count - 1; i > indexOf; i--) {
+                    var index = Breadcrumbs.IndexOf(value);
+                    if (index != -1) {
+                        for (var i = Breadcrumbs.Count - 1; i > index; i--) {
                             Breadcrumbs.Remove(Breadcrumbs[i]);
                         }
                     }
-                    else if (PrimaryPages.Concat(SecondaryPages).Any(subPage => subPage == value)) {
+                    else if (PrimaryPages.Concat(SecondaryPages).Any(page => page == value)) {
                         Breadcrumbs.Clear();
                         Breadcrumbs.Add(value);
                     }
@@ -114,9 +114,9 @@ namespace GarvoMex.UI.MainMenu {
         }
 
         private void Receive(LicenseActivatedMessage message) {
-            foreach (var primaryPage in SecondaryPages) {
-                if (primaryPage.Id == MainMenuPageItemId.GetPro) {
-                    primaryPage.IsVisible = false;
+            foreach (var secondaryPage in SecondaryPages) {
+                if (secondaryPage.Id == MainMenuPageItemId.GetPro) {
+                    secondaryPage.IsVisible = false;
                     return;
                 }
             }

@@ -94,17 +94,17 @@ internal partial class BasePreActionViewModel : AbstractAppDeployToolkitViewMode
     {
         _preInstallPhaseFragmentProvider = preInstallPhaseFragmentProvider;
 
-        Messenger.Register<MainInstallerLoadedMessage>(this, (r, e) =>
+        Messenger.Register<MainInstallerLoadedMessage>(this, (r, m) =>
         {
-            AppendProcessesToClose(e.Executables);
+            AppendProcessesToClose(m.Executables);
         });
-        Messenger.Register<InstallerAddedToInstallationMessage>(this, (r, e) =>
+        Messenger.Register<InstallerAddedToInstallationMessage>(this, (r, m) =>
         {
-            AppendProcessesToClose(e.Executables);
+            AppendProcessesToClose(m.Executables);
         });
-        Messenger.Register<InstallerAddedToUninstallationMessage>(this, (r, e) =>
+        Messenger.Register<InstallerAddedToUninstallationMessage>(this, (r, m) =>
         {
-            AppendProcessesToClose(e.Executables);
+            AppendProcessesToClose(m.Executables);
         });
 
         // Subscribing to this object's own events makes the cascades in ReactOnPropertyChange run

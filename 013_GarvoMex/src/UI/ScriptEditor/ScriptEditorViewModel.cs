@@ -30,12 +30,12 @@ internal partial class ScriptEditorViewModel : ObservableRecipient, IProjectActi
     private string _editedFileName;
     private bool _isSelected;
 
-    public ScriptEditorViewModel(IAppDeployToolkitProjectManager projectManager, PowerShellEditorWorkspaceViewModel powerShellEditorViewModel)
+    public ScriptEditorViewModel(IAppDeployToolkitProjectManager projectManager, PowerShellEditorWorkspaceViewModel powerShellEditorWorkspaceViewModel)
     {
         _projectManager = projectManager;
 
         // Listen for changes of the PowerShell workspace.
-        _powerShellEditorWorkspaceViewModel = powerShellEditorViewModel;
+        _powerShellEditorWorkspaceViewModel = powerShellEditorWorkspaceViewModel;
         _powerShellEditorWorkspaceViewModel.PropertyChanged += PowerShellEditorWorkspaceViewModel_PropertyChanged;
     }
 
