@@ -323,12 +323,12 @@ namespace GarvoMex.UI.PowerShell
             {
                 XamlRoot.Content.Focus(FocusState.Programmatic);
                 var inputInjector = InputInjector.TryCreate();
-                var keyDownVkC = new InjectedInputKeyboardInfo
+                var keyDownVkS = new InjectedInputKeyboardInfo
                 {
                     VirtualKey = (ushort)VirtualKey.S,
                     KeyOptions = InjectedInputKeyOptions.None
                 };
-                inputInjector.InjectKeyboardInput(new[] { keyDownVkC });
+                inputInjector.InjectKeyboardInput(new[] { keyDownVkS });
                 this.Focus(FocusState.Programmatic);
             }
             else if (message.StartsWith("created:"))
@@ -517,14 +517,12 @@ namespace GarvoMex.UI.PowerShell
             string path = HttpUtility.JavaScriptStringEncode(filePath);
             string encodedContent = HttpUtility.JavaScriptStringEncode(content);
 
-            string json = $$"""
+            return $$"""
                 {
                     "path": "{{path}}",
                     "content": "{{encodedContent}}"
                 }
                 """;
-
-            return json;
         }
     }
 }

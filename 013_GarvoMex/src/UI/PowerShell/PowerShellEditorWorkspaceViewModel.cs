@@ -137,20 +137,20 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
     /// <returns></returns>
     private List<string> GetReferenceFiles(AppDeployToolkitProject project)
     {
-        var referencesFiles = new List<string>();
+        var referenceFiles = new List<string>();
         if (project.MajorVersion == AdtVersion.V3)
         {
-            referencesFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitExtensions.ps1"));
-            referencesFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitHelp.ps1"));
-            referencesFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitMain.ps1"));
+            referenceFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitExtensions.ps1"));
+            referenceFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitHelp.ps1"));
+            referenceFiles.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitMain.ps1"));
         }
         else if (project.MajorVersion == AdtVersion.V4)
         {
-            referencesFiles.Add(Path.Combine(Workspace!, "PSAppDeployToolkit", "PSAppDeployToolkit.psm1"));
-            referencesFiles.Add(Path.Combine(Workspace!, "PSAppDeployToolkit.Extensions", "PSAppDeployToolkit.Extensions.psm1"));
+            referenceFiles.Add(Path.Combine(Workspace!, "PSAppDeployToolkit", "PSAppDeployToolkit.psm1"));
+            referenceFiles.Add(Path.Combine(Workspace!, "PSAppDeployToolkit.Extensions", "PSAppDeployToolkit.Extensions.psm1"));
         }
 
-        return referencesFiles;
+        return referenceFiles;
     }
 
     private void Receive(SnippetsUpdatedMessage message)

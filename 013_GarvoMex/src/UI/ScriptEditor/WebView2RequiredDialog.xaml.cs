@@ -25,13 +25,13 @@ internal partial class WebView2RequiredDialogViewModel : ObservableObject
     {
         // Open the download page in the default browser
         string url = "https://developer.microsoft.com/en-us/microsoft-edge/webview2/?form=MA13LH#download";
-        ProcessStartInfo psi = new ProcessStartInfo
+        ProcessStartInfo startInfo = new ProcessStartInfo
         {
             FileName = url,
             UseShellExecute = true // Required to open URL in default browser
         };
         // The returned process handle is disposed at once; the browser keeps running on its own.
-        using var process = Process.Start(psi);
+        using var process = Process.Start(startInfo);
         // Exiting right after the browser launch means the app never continues without the
         // runtime.
         App.Current.Exit();

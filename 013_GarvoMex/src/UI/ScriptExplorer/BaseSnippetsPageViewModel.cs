@@ -46,15 +46,15 @@ internal partial class BaseSnippetsPageViewModel : ObservableRecipient, ISearcha
 
     public void Search(string? text)
     {
-        foreach (var command in Snippets)
+        foreach (var snippet in Snippets)
         {
             if (StringExtensions.IsEmpty(text))
             {
-                command.IsVisible = true;
+                snippet.IsVisible = true;
             }
             else
             {
-                command.IsVisible = Search(text, command.Name!) || Search(text, command.Prefix);
+                snippet.IsVisible = Search(text, snippet.Name!) || Search(text, snippet.Prefix);
             }
         }
     }

@@ -94,10 +94,10 @@ internal partial class EditSnippetDialogViewModel : ObservableValidatorExt
     {
         protected override ValidationResult? IsValid(object? value, ValidationContext validationContext)
         {
-            if (value is string valueStr)
+            if (value is string name)
             {
                 var vm = (EditSnippetDialogViewModel)validationContext.ObjectInstance;
-                if (vm._knownSnippetNames.Contains(valueStr))
+                if (vm._knownSnippetNames.Contains(name))
                 {
                     return new ValidationResult(ErrorMessage);
                 }

@@ -58,7 +58,7 @@ public sealed partial class ScriptExplorerWindow : Window
 
     private void ContentFrame_Navigated(object sender, Microsoft.UI.Xaml.Navigation.NavigationEventArgs e)
     {
-        if (ContentFrame.Content is Page p && p.DataContext is ISearchableScriptExplorerViewModel)
+        if (ContentFrame.Content is Page page && page.DataContext is ISearchableScriptExplorerViewModel)
         {
             SearchTextBox.IsEnabled = true;
         }
@@ -83,9 +83,9 @@ public sealed partial class ScriptExplorerWindow : Window
 
     private void SelectorBar_Tapped(object sender, Microsoft.UI.Xaml.Input.TappedRoutedEventArgs e)
     {
-        if (sender is SelectorBar sb)
+        if (sender is SelectorBar selectorBar)
         {
-            NavigateToPage(sb);
+            NavigateToPage(selectorBar);
         }
     }
 
