@@ -130,10 +130,10 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
             var result = await _dialogManager.ShowDialogAsync("Files", content, "Yes", "No");
             if (result == ContentDialogResult.Primary)
             {
-                using var p = new System.Diagnostics.Process();
-                p.StartInfo.FileName = "explorer.exe";
-                p.StartInfo.Arguments = '"' + filesDirectory + '"';
-                p.Start();
+                using var process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = "explorer.exe";
+                process.StartInfo.Arguments = '"' + filesDirectory + '"';
+                process.Start();
             }
         }
     }

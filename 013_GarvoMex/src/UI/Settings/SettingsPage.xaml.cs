@@ -245,10 +245,10 @@ namespace GarvoMex.UI.Settings
             using (var process = new Process())
             {
                 process.StartInfo.FileName = Environment.ProcessPath;
-                var arguments = "clearcache";
+                var arguments = MainWindowViewModel.ClearCacheCommand;
                 if (!project.IsDraft)
                 {
-                    arguments += $" {"open"} \"{Path.Combine(project.Path, project.FilesAndFolders.ADTScriptRelativePath)}\"";
+                    arguments += $" {MainWindowViewModel.OpenCommand} \"{Path.Combine(project.Path, project.FilesAndFolders.ADTScriptRelativePath)}\"";
                 }
                 process.StartInfo.Arguments = arguments;
                 process.Start();

@@ -51,10 +51,10 @@ namespace GarvoMex.UI.Templates
             _settings = mwAppSettings;
             _licenseManager = licenseManager;
 
-            var templates = _templates = [];
+            _templates = [];
             foreach (TemplateViewModel template in LoadTemplates())
             {
-                templates.Add(template);
+                _templates.Add(template);
             }
             foreach (TemplateViewModel template in _templates)
             {
@@ -156,8 +156,8 @@ namespace GarvoMex.UI.Templates
 
             if (SelectedTemplate.FromCurrentProject)
             {
-                var saveAsTemplate = await _appDeployToolkitProjectManager.SaveAsTemplate(SelectedTemplate.Path);
-                if (!saveAsTemplate)
+                var saved = await _appDeployToolkitProjectManager.SaveAsTemplate(SelectedTemplate.Path);
+                if (!saved)
                 {
                     return;
                 }
@@ -165,14 +165,14 @@ namespace GarvoMex.UI.Templates
                 SelectedTemplate.FromCurrentProject = false;
             }
 
-            AppDeployToolkitProject template = AppDeployToolkitProject.Open(SelectedTemplate.Path);
-            SelectedTemplate.LogoPath = template.Config.Assets_Logo;
-            if (template.Config is IAdtConfig adtConfigV4)
+            AppDeployToolkitProject templateProject = AppDeployToolkitProject.Open(SelectedTemplate.Path);
+            SelectedTemplate.LogoPath = templateProject.Config.Assets_Logo;
+            if (templateProject.Config is IAdtConfig adtConfigV4)
             {
                 SelectedTemplate.LogoDarkPath = adtConfigV4.Assets_LogoDark;
             }
-            SelectedTemplate.Version = template.Version.ToString();
-            SelectedTemplate.LatestVersion = template.Config.LatestVersion;
+            SelectedTemplate.Version = templateProject.Version.ToString();
+            SelectedTemplate.LatestVersion = templateProject.Config.LatestVersion;
 
             SelectedTemplate.HasUnsavedChanges = false;
 

@@ -191,7 +191,7 @@ internal partial class TitleBarViewModel : ObservableRecipient, IProjectActionPr
     {
         if (ProjectPath.IsNotEmpty() && System.IO.Directory.Exists(ProjectPath))
         {
-            using var p = System.Diagnostics.Process.Start("explorer.exe",
+            using var process = System.Diagnostics.Process.Start("explorer.exe",
                 "\"" + ProjectPath + "\"");
         }
     }
