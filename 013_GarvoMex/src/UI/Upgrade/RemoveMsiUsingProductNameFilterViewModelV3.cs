@@ -121,7 +121,7 @@ internal partial class RemoveMsiUsingProductNameFilterViewModelV3 : ObservableVa
             // an unknown value shows as null.
             if (Is64BitApplication && Value is not null)
             {
-                return Is64BitApplicationValues.TryGetValue(Value, out string? value) ? value : null;
+                return Is64BitApplicationValues.TryGetValue(Value, out string? displayName) ? displayName : null;
             }
 
             return Value;

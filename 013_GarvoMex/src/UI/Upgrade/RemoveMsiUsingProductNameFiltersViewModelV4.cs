@@ -93,9 +93,9 @@ internal partial class RemoveMsiUsingProductNameFiltersViewModelV4 : ObservableV
 
         // The collection was just created empty, so this subscribes nothing; AddFilter subscribes
         // each filter added later.
-        foreach (var application in _filters)
+        foreach (var filter in _filters)
         {
-            application.PropertyChanged += Filter_PropertyChanged;
+            filter.PropertyChanged += Filter_PropertyChanged;
         }
 
         SubscribeToChildErrorsChangedEvents();
@@ -115,12 +115,12 @@ internal partial class RemoveMsiUsingProductNameFiltersViewModelV4 : ObservableV
 
         // Each filter is cloned, so the copy and the source share no filter instances; the
         // subscriptions below attach only to the clones.
-        _filters = [.. self._filters.Select(app => app.Clone())];
+        _filters = [.. self._filters.Select(filter => filter.Clone())];
 
         _hasUnsavedChanges = self._hasUnsavedChanges;
-        foreach (var application in _filters)
+        foreach (var filter in _filters)
         {
-            application.PropertyChanged += Filter_PropertyChanged;
+            filter.PropertyChanged += Filter_PropertyChanged;
         }
 
         SubscribeToChildErrorsChangedEvents();
@@ -136,49 +136,49 @@ internal partial class RemoveMsiUsingProductNameFiltersViewModelV4 : ObservableV
     {
         // The new filter joins the list only if the dialog returns Primary; otherwise it is
         // dropped without ever being subscribed.
-        var application = new RemoveMsiUsingProductNameFilterViewModelV4();
+        var filter = new RemoveMsiUsingProductNameFilterViewModelV4();
 
-        var result = await _dialogManager.ShowDialogAsync(application);
+        var result = await _dialogManager.ShowDialogAsync(filter);
         if (result == Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
         {
-            application.PropertyChanged += Filter_PropertyChanged;
+            filter.PropertyChanged += Filter_PropertyChanged;
 
-            Filters.Add(application);
+            Filters.Add(filter);
             HasUnsavedChanges = true;
         }
     }
 
     [RelayCommand]
-    private async Task EditFilter(RemoveMsiUsingProductNameFilterViewModelV4 application)
+    private async Task EditFilter(RemoveMsiUsingProductNameFilterViewModelV4 filter)
     {
         // The dialog edits a clone, so cancelling leaves the listed filter untouched; Validate
         // runs on the clone before the dialog opens.
-        var editedApplication = application.Clone();
-        editedApplication.Validate();
+        var editedFilter = filter.Clone();
+        editedFilter.Validate();
 
-        var result = await _dialogManager.ShowDialogAsync(editedApplication);
+        var result = await _dialogManager.ShowDialogAsync(editedFilter);
         if (result == Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
         {
             // Unlike add and delete, this does not set HasUnsavedChanges itself; the flag relies
             // on the listed filter raising PropertyChanged for these assignments, which
             // Filter_PropertyChanged handles.
-            application.Property = editedApplication.Property;
-            application.MatchType = editedApplication.MatchType;
-            application.Value = editedApplication.Value;
+            filter.Property = editedFilter.Property;
+            filter.MatchType = editedFilter.MatchType;
+            filter.Value = editedFilter.Value;
         }
     }
 
     [RelayCommand]
-    private async Task DeleteFilter(RemoveMsiUsingProductNameFilterViewModelV4 application)
+    private async Task DeleteFilter(RemoveMsiUsingProductNameFilterViewModelV4 filter)
     {
         var result = await _dialogManager.ShowDeleteConfirmation();
         if (result == Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
         {
             // Unsubscribing first means a removed filter can no longer mark this screen as
             // changed.
-            application.PropertyChanged -= Filter_PropertyChanged;
+            filter.PropertyChanged -= Filter_PropertyChanged;
 
-            Filters.Remove(application);
+            Filters.Remove(filter);
             HasUnsavedChanges = true;
         }
     }

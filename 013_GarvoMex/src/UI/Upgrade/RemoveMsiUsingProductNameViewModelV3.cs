@@ -162,8 +162,8 @@ namespace GarvoMex.UI.Upgrade
             MsiDatabaseManager.OpenDatabase(filePath);
             try
             {
-                var queryTable = MsiDatabaseManager.GetDatabase().FindTable("Property");
-                var productNameRow = queryTable?.FindRows().Where("Property", "ProductName").GetSingleResult();
+                var propertyTable = MsiDatabaseManager.GetDatabase().FindTable("Property");
+                var productNameRow = propertyTable?.FindRows().Where("Property", "ProductName").GetSingleResult();
                 GeneralInfo.ProductName = productNameRow?["Value"]!.ValueAsString()!;
             }
             finally

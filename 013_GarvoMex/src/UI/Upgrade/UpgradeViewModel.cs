@@ -91,7 +91,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
 
     protected override void DoWrite(AppDeployToolkitProject project)
     {
-        project.DeployApplicationPs1File.PreInstall.Upgrade.Actions = UpgradeActions.Select(ua => ua.PSADTUpgradeAction).ToList();
+        project.DeployApplicationPs1File.PreInstall.Upgrade.Actions = UpgradeActions.Select(action => action.PSADTUpgradeAction).ToList();
     }
 
     protected override void DoReset()
