@@ -11,7 +11,7 @@ namespace GarvoMex;
 /// GarvoMex's settings: the defaults embedded from Resources/mw.config, an mw.config beside the
 /// program over them, and the user's mw.config in <see cref="UserDataDirectory"/> over both.
 /// </summary>
-public class MwAppSettings : AppSettingsConfig, IWindowStartupPostionSettings
+public class MwAppSettings : AppSettingsConfig, IWindowStartupPositionSettings
 {
     public const string DetectionMethodNone = "None";
     public const string DetectionMethodRegistry = "Registry";

@@ -5,7 +5,7 @@ namespace GarvoMex.UI;
 
 internal static class WindowStartupPositionManager
 {
-    public static void Setup(Window window, IWindowStartupPostionSettings settings)
+    public static void Setup(Window window, IWindowStartupPositionSettings settings)
     {
         var displayArea = GetDisplayArea(settings);
 
@@ -16,7 +16,7 @@ internal static class WindowStartupPositionManager
         SetupWindow(window, displayArea, settings);
     }
 
-    private static void SizeToFit(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void SizeToFit(DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         int workingAreaHeight = displayArea.WorkArea.Height;
 
@@ -33,7 +33,7 @@ internal static class WindowStartupPositionManager
         }
     }
 
-    private static void MoveIntoView(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void MoveIntoView(DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         int workingAreaWidth = displayArea.WorkArea.Width;
         int workingAreaHeight = displayArea.WorkArea.Height;
@@ -69,7 +69,7 @@ internal static class WindowStartupPositionManager
         }
     }
 
-    private static void SetupWindow(Window window, DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void SetupWindow(Window window, DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         var appWindow = window.AppWindow;
 
@@ -145,7 +145,7 @@ internal static class WindowStartupPositionManager
         };
     }
 
-    private static DisplayArea GetDisplayArea(IWindowStartupPostionSettings settings)
+    private static DisplayArea GetDisplayArea(IWindowStartupPositionSettings settings)
     {
         DisplayArea displayArea;
         if (settings.DisplayId != null)

@@ -4,7 +4,7 @@ namespace GarvoMex.UI;
 /// Where and how the main window was last shown; WindowStartupPositionManager restores it at start
 /// and saves it on close. Built with GarvoMex.Core (MwAppSettings implements it).
 /// </summary>
-public interface IWindowStartupPostionSettings
+public interface IWindowStartupPositionSettings
 {
     int? WindowHeight { get; set; }
 
