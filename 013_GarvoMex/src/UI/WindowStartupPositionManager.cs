@@ -128,17 +128,11 @@ internal static class WindowStartupPositionManager
                 return;
             }
 
-            var height = appWindow.Size.Height;
-            var width = appWindow.Size.Width;
+            settings.WindowHeight = appWindow.Size.Height;
+            settings.WindowWidth = appWindow.Size.Width;
 
-            var top = appWindow.Position.Y;
-            var left = appWindow.Position.X;
-
-            settings.WindowHeight = height;
-            settings.WindowWidth = width;
-
-            settings.WindowTop = top;
-            settings.WindowLeft = left;
+            settings.WindowTop = appWindow.Position.Y;
+            settings.WindowLeft = appWindow.Position.X;
             settings.DisplayId = DisplayArea.GetFromWindowId(appWindow.Id, DisplayAreaFallback.Nearest).DisplayId.Value;
 
             settings.Save();

@@ -29,9 +29,9 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
 
         foreach (var field in fields)
         {
-            var propertyAttr = field.GetCustomAttribute<ValidAttribute>();
+            var validAttribute = field.GetCustomAttribute<ValidAttribute>();
 
-            if (propertyAttr is null)
+            if (validAttribute is null)
             {
                 continue;
             }
@@ -50,16 +50,16 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
 
         foreach (var field in fields)
         {
-            var propertyAttr = field.GetCustomAttribute<ValidAttribute>();
+            var validAttribute = field.GetCustomAttribute<ValidAttribute>();
 
-            if (propertyAttr is null)
+            if (validAttribute is null)
             {
                 continue;
             }
 
-            var val = field.GetValue(this);
+            var value = field.GetValue(this);
 
-            if (val is IEnumerable objects)
+            if (value is IEnumerable objects)
             {
                 foreach (var obj in objects)
                 {
@@ -69,7 +69,7 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
                     }
                 }
             }
-            else if (val is ObservableValidatorExt item)
+            else if (value is ObservableValidatorExt item)
             {
                 item.Validate();
             }
@@ -87,7 +87,7 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
             return;
         }
 
-        UnsubscribeToChildErrorChangedEvents(field);
+        UnsubscribeToChildErrorsChangedEvents(field);
     }
 
     [RequiresUnreferencedCode(
@@ -111,28 +111,28 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
         string propertyName = field.Name.TrimStart('_');
         propertyName = $"{propertyName.First().ToString().ToUpper()}{propertyName[1..]}";
 
-        var val = field.GetValue(this);
+        var value = field.GetValue(this);
 
-        if (val is IEnumerable objects)
+        if (value is IEnumerable objects)
         {
             foreach (var obj in objects)
             {
                 if (obj is ObservableValidatorExt item)
                 {
-                    item.ErrorsChangedHandler = (object? o2, DataErrorsChangedEventArgs e2) =>
+                    item.ErrorsChangedHandler = (object? sender, DataErrorsChangedEventArgs args) =>
                     {
-                        ValidateProperty(val, propertyName);
+                        ValidateProperty(value, propertyName);
                     };
 
                     item.ErrorsChanged += item.ErrorsChangedHandler;
                 }
             }
         }
-        else if (val is ObservableValidatorExt item)
+        else if (value is ObservableValidatorExt item)
         {
-            item.ErrorsChangedHandler = (object? o2, DataErrorsChangedEventArgs e2) =>
+            item.ErrorsChangedHandler = (object? sender, DataErrorsChangedEventArgs args) =>
             {
-                ValidateProperty(val, propertyName);
+                ValidateProperty(value, propertyName);
                 return;
             };
 
@@ -140,11 +140,11 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
         }
     }
 
-    private void UnsubscribeToChildErrorChangedEvents(System.Reflection.FieldInfo field)
+    private void UnsubscribeToChildErrorsChangedEvents(System.Reflection.FieldInfo field)
     {
-        object? val = field.GetValue(this);
+        object? value = field.GetValue(this);
 
-        if (val is IEnumerable objects)
+        if (value is IEnumerable objects)
         {
             foreach (var obj in objects)
             {
@@ -155,7 +155,7 @@ public abstract class ObservableValidatorExt : CommunityToolkit.Mvvm.ComponentMo
                 }
             }
         }
-        else if (val is ObservableValidatorExt item)
+        else if (value is ObservableValidatorExt item)
         {
             item.ErrorsChanged -= item.ErrorsChangedHandler;
             item.ErrorsChangedHandler = null;

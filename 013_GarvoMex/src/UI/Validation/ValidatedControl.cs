@@ -53,24 +53,24 @@ public class ValidatedControl : ContentControl
             return;
         }
 
-        var propName = (string)sender.GetValue(ValidatedPropertyProperty);
+        var propertyName = (string)sender.GetValue(ValidatedPropertyProperty);
 
-        if (string.IsNullOrEmpty(propName))
+        if (string.IsNullOrEmpty(propertyName))
         {
             return;
         }
 
         EventHandler<DataErrorsChangedEventArgs> handler = (source, eventArgs) =>
         {
-            if (eventArgs.PropertyName == propName)
+            if (eventArgs.PropertyName == propertyName)
             {
-                sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
+                sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propertyName)));
             }
         };
         validationInfo.ErrorsChanged += handler;
         ErrorsChangedHandlers.AddOrUpdate(sender, handler);
 
-        sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propName)));
+        sender.SetValue(ErrorsProperty, ErrorsToString(validationInfo.GetErrors(propertyName)));
     }
 
     private static string ErrorsToString(IEnumerable errors)
