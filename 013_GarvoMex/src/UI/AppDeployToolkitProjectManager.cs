@@ -316,7 +316,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
                 var regexPattern = regex.ToString();
                 if (regexPattern.EndsWith(@"(\\.*)?$"))
                 {
-                    //generate a more readable message for protected directories - remove regex part and unecape all the backslashes
+                    //generate a more readable message for protected directories - remove regex part and unescape all the backslashes
                     var strippedDir = Regex.Unescape(regexPattern[..^@"(\\.*)?$".Length]);
                     message = $"It is not allowed to save the project under \"{strippedDir}\" or any of its subfolders.";
                 }
