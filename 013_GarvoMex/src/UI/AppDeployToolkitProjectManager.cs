@@ -130,10 +130,10 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
             var result = await _dialogManager.ShowDialogAsync("Files", content, "Yes", "No");
             if (result == ContentDialogResult.Primary)
             {
-                using var p = new System.Diagnostics.Process();
-                p.StartInfo.FileName = "explorer.exe";
-                p.StartInfo.Arguments = '"' + filesDirectory + '"';
-                p.Start();
+                using var process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = "explorer.exe";
+                process.StartInfo.Arguments = '"' + filesDirectory + '"';
+                process.Start();
             }
         }
     }
@@ -247,7 +247,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
     {
         var args = new ProjectActionProcessorArgs(state, _project!);
         var processors = Ioc.Default.GetServices<IProjectActionProcessor>()
-            .OrderBy(pla => pla.Order(args));
+            .OrderBy(p => p.Order(args));
         foreach (var p in processors)
         {
             //async/await handling
@@ -316,7 +316,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
                 var regexPattern = regex.ToString();
                 if (regexPattern.EndsWith(@"(\\.*)?$"))
                 {
-                    //generate a more readable message for protected directories - remove regex part and unecape all the backslashes
+                    //generate a more readable message for protected directories - remove regex part and unescape all the backslashes
                     var strippedDir = Regex.Unescape(regexPattern[..^@"(\\.*)?$".Length]);
                     message = $"It is not allowed to save the project under \"{strippedDir}\" or any of its subfolders.";
                 }

@@ -5,7 +5,7 @@ namespace GarvoMex.UI;
 
 internal static class WindowStartupPositionManager
 {
-    public static void Setup(Window window, IWindowStartupPostionSettings settings)
+    public static void Setup(Window window, IWindowStartupPositionSettings settings)
     {
         var displayArea = GetDisplayArea(settings);
 
@@ -16,7 +16,7 @@ internal static class WindowStartupPositionManager
         SetupWindow(window, displayArea, settings);
     }
 
-    private static void SizeToFit(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void SizeToFit(DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         int workingAreaHeight = displayArea.WorkArea.Height;
 
@@ -33,7 +33,7 @@ internal static class WindowStartupPositionManager
         }
     }
 
-    private static void MoveIntoView(DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void MoveIntoView(DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         int workingAreaWidth = displayArea.WorkArea.Width;
         int workingAreaHeight = displayArea.WorkArea.Height;
@@ -69,7 +69,7 @@ internal static class WindowStartupPositionManager
         }
     }
 
-    private static void SetupWindow(Window window, DisplayArea displayArea, IWindowStartupPostionSettings settings)
+    private static void SetupWindow(Window window, DisplayArea displayArea, IWindowStartupPositionSettings settings)
     {
         var appWindow = window.AppWindow;
 
@@ -128,24 +128,18 @@ internal static class WindowStartupPositionManager
                 return;
             }
 
-            var height = appWindow.Size.Height;
-            var width = appWindow.Size.Width;
+            settings.WindowHeight = appWindow.Size.Height;
+            settings.WindowWidth = appWindow.Size.Width;
 
-            var top = appWindow.Position.Y;
-            var left = appWindow.Position.X;
-
-            settings.WindowHeight = height;
-            settings.WindowWidth = width;
-
-            settings.WindowTop = top;
-            settings.WindowLeft = left;
+            settings.WindowTop = appWindow.Position.Y;
+            settings.WindowLeft = appWindow.Position.X;
             settings.DisplayId = DisplayArea.GetFromWindowId(appWindow.Id, DisplayAreaFallback.Nearest).DisplayId.Value;
 
             settings.Save();
         };
     }
 
-    private static DisplayArea GetDisplayArea(IWindowStartupPostionSettings settings)
+    private static DisplayArea GetDisplayArea(IWindowStartupPositionSettings settings)
     {
         DisplayArea displayArea;
         if (settings.DisplayId != null)

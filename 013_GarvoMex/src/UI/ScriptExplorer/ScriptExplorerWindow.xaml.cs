@@ -35,7 +35,7 @@ public sealed partial class ScriptExplorerWindow : Window
         var xOffset = mainWindow.Position.X + (Math.Abs(mainWindow.Size.Width - newWidth) / 2);
         var yOffset = mainWindow.Position.Y + (Math.Abs(mainWindow.Size.Height - newHeight) / 2);
         appWindow.MoveAndResize(new Windows.Graphics.RectInt32(xOffset, yOffset, newWidth, newHeight));
-        Helpers.WindowHelpers.SetWidowTitleAndIcon(appWindow, WindowTitle, WindowIcon);
+        Helpers.WindowHelpers.SetWindowTitleAndIcon(appWindow, WindowTitle, WindowIcon);
         Helpers.WindowHelpers.ConfigureClickableTitleBarElements(
             AppWindow.Id,
             TitleBar,
@@ -58,7 +58,7 @@ public sealed partial class ScriptExplorerWindow : Window
 
     private void ContentFrame_Navigated(object sender, Microsoft.UI.Xaml.Navigation.NavigationEventArgs e)
     {
-        if (ContentFrame.Content is Page p && p.DataContext is ISearchableScriptExplorerViewModel)
+        if (ContentFrame.Content is Page page && page.DataContext is ISearchableScriptExplorerViewModel)
         {
             SearchTextBox.IsEnabled = true;
         }
@@ -83,9 +83,9 @@ public sealed partial class ScriptExplorerWindow : Window
 
     private void SelectorBar_Tapped(object sender, Microsoft.UI.Xaml.Input.TappedRoutedEventArgs e)
     {
-        if (sender is SelectorBar sb)
+        if (sender is SelectorBar selectorBar)
         {
-            NavigateToPage(sb);
+            NavigateToPage(selectorBar);
         }
     }
 

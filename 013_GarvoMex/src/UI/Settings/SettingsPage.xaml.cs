@@ -57,7 +57,7 @@ namespace GarvoMex.UI.Settings
             _registryKeyDetectionMethod.PropertyChanged += OnPropertyChanged;
             Messenger.Register<SettingsPageViewModel, LicenseActivatedMessage>(
                 this,
-                (pageViewModel, mgs) => pageViewModel.Receive(mgs)
+                (pageViewModel, msg) => pageViewModel.Receive(msg)
             );
         }
 
@@ -245,10 +245,10 @@ namespace GarvoMex.UI.Settings
             using (var process = new Process())
             {
                 process.StartInfo.FileName = Environment.ProcessPath;
-                var arguments = "clearcache";
+                var arguments = MainWindowViewModel.ClearCacheCommand;
                 if (!project.IsDraft)
                 {
-                    arguments += $" {"open"} \"{Path.Combine(project.Path, project.FilesAndFolders.ADTScriptRelativePath)}\"";
+                    arguments += $" {MainWindowViewModel.OpenCommand} \"{Path.Combine(project.Path, project.FilesAndFolders.ADTScriptRelativePath)}\"";
                 }
                 process.StartInfo.Arguments = arguments;
                 process.Start();

@@ -129,7 +129,7 @@ namespace GarvoMex.UI.Upgrade
                     Value = app.Value
                 }).ToList();
 
-            HasUnsavedChanged = false;
+            HasUnsavedChanges = false;
             IncludedApplications.HasUnsavedChanges = false;
             ExcludedApplications.HasUnsavedChanges = false;
         }
@@ -153,7 +153,7 @@ namespace GarvoMex.UI.Upgrade
             {
                 return;
             }
-            HasUnsavedChanged = true;
+            HasUnsavedChanges = true;
             UpgradeActions.NavigatingFromCommand.NotifyCanExecuteChanged();
         }
         
@@ -162,8 +162,8 @@ namespace GarvoMex.UI.Upgrade
             MsiDatabaseManager.OpenDatabase(filePath);
             try
             {
-                var queryTable = MsiDatabaseManager.GetDatabase().FindTable("Property");
-                var productNameRow = queryTable?.FindRows().Where("Property", "ProductName").GetSingleResult();
+                var propertyTable = MsiDatabaseManager.GetDatabase().FindTable("Property");
+                var productNameRow = propertyTable?.FindRows().Where("Property", "ProductName").GetSingleResult();
                 GeneralInfo.ProductName = productNameRow?["Value"]!.ValueAsString()!;
             }
             finally
