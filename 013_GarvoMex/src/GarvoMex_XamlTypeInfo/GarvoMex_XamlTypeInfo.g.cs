@@ -949,7 +949,7 @@ namespace GarvoMex.GarvoMex_XamlTypeInfo
                         userTypeInfo.StaticInitializer = StaticInitializer_98_MainMenuPageItemTemplateSelector;
 
                         userTypeInfo.AddMemberName("PageTemplate");
-                        userTypeInfo.AddMemberName("SeperatorTemplate");
+                        userTypeInfo.AddMemberName("SeparatorTemplate");
                         userTypeInfo.SetIsLocalType();
                         type = userTypeInfo;                    
                     }
