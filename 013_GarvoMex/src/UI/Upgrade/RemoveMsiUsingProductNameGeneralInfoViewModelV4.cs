@@ -93,8 +93,8 @@ partial class RemoveMsiUsingProductNameGeneralInfoViewModelV4 : ObservableValida
     private async Task Edit()
     {
         RemoveMsiUsingProductNameGeneralInfoViewModelV4 copy = Clone();
-        // Clones a model that has errors are validated fully, so the dialog opens already showing
-        // those errors.
+        // Clones of a model that has errors are validated fully, so the dialog opens already
+        // showing those errors.
         if (HasErrors)
         {
             copy.Validate();

@@ -38,11 +38,11 @@ internal partial class RemoveMsiUsingProductNameViewModelV4 : BaseUpgradeActionV
             Header = "Filter applications",
             Description = "Filter applications to uninstall",
             Filters = new ObservableCollection<RemoveMsiUsingProductNameFilterViewModelV4>(
-                upgradeAction.Filters.Select(app => new RemoveMsiUsingProductNameFilterViewModelV4
+                upgradeAction.Filters.Select(filter => new RemoveMsiUsingProductNameFilterViewModelV4
                 {
-                    Property = app.Property,
-                    MatchType = app.MatchType?.ToString(),
-                    Value = app.Value
+                    Property = filter.Property,
+                    MatchType = filter.MatchType?.ToString(),
+                    Value = filter.Value
                 })),
             FiltersText = upgradeAction.FiltersText,
             FiltersEditingMode = upgradeAction.FiltersEditingMode,
@@ -100,11 +100,11 @@ internal partial class RemoveMsiUsingProductNameViewModelV4 : BaseUpgradeActionV
         PSADTUpgradeAction.Parameters = GeneralInfo.Parameters;
         PSADTUpgradeAction.FiltersEditingMode = Filters.FiltersEditingMode;
         PSADTUpgradeAction.FiltersText = Filters.FiltersText;
-        PSADTUpgradeAction.Filters = Filters.Filters.Select(app => new RemoveMsiUsingProductNameFilterScript
+        PSADTUpgradeAction.Filters = Filters.Filters.Select(filter => new RemoveMsiUsingProductNameFilterScript
         {
-            Property = app.Property,
-            MatchType = Enum.TryParse(app.MatchType, out RemoveMsiUsingProductNameFilterScript.RemoveMsiUsingProductNameFilterMatchType result) ? result : null,
-            Value = app.Value
+            Property = filter.Property,
+            MatchType = Enum.TryParse(filter.MatchType, out RemoveMsiUsingProductNameFilterScript.RemoveMsiUsingProductNameFilterMatchType result) ? result : null,
+            Value = filter.Value
         }).ToList();
 
         Filters.HasUnsavedChanges = false;

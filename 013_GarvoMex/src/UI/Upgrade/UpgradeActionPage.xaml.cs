@@ -63,11 +63,11 @@ public sealed partial class UpgradeActionPage : Page
 
     protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
     {
-        MainMenuPageItemId head = MainMenuPage.PageTypeToPageId(e.SourcePageType);
-        if (ViewModel.NavigatingFromCommand.CanExecute(head))
+        MainMenuPageItemId navigatingTo = MainMenuPage.PageTypeToPageId(e.SourcePageType);
+        if (ViewModel.NavigatingFromCommand.CanExecute(navigatingTo))
         {
             e.Cancel = true;
-            ViewModel.NavigatingFromCommand.Execute(head);
+            ViewModel.NavigatingFromCommand.Execute(navigatingTo);
         }
     }
 
