@@ -102,7 +102,7 @@ internal partial class DigitalSignaturePageViewModel : ObservableRecipient, IAsy
             pc.AsIndeterminate(true);
 
             string projectPath = _appDeployToolkitProjectManager.GetProject().Path!;
-            List<string> allFiles = _appDeployToolkitProjectManager.GetProject().FilesAndFolders.Signables.Where(signable =>
+            List<string> filesToSign = _appDeployToolkitProjectManager.GetProject().FilesAndFolders.Signables.Where(signable =>
             {
                 string path = Path.Combine(projectPath, signable);
                 if (!File.Exists(path))
@@ -120,7 +120,7 @@ internal partial class DigitalSignaturePageViewModel : ObservableRecipient, IAsy
                 }
             }).ToList();
 
-            DigitalSignature.SelectedSigningMethod.Sign(projectPath, allFiles, pc);
+            DigitalSignature.SelectedSigningMethod.Sign(projectPath, filesToSign, pc);
         });
         await _dialogManager.ShowProgressDialogAsync(progressDialog);
     }

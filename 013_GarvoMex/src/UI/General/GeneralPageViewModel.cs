@@ -854,7 +854,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
     private void PrefillFromExe(string filePath)
     {
         var fileInfo = FileVersionInfo.GetVersionInfo(filePath);
-        Match match = Match.Empty;
+        Match productNameX64Match = Match.Empty;
 
         try
         {
@@ -876,7 +876,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         if (fileInfo.ProductName.IsNotEmpty())
         {
             GeneralInfo.Name = fileInfo.ProductName?.Trim();
-            match = X64Regex().Match(GeneralInfo.Name);
+            productNameX64Match = X64Regex().Match(GeneralInfo.Name);
         }
         if (fileInfo.ProductVersion.IsNotEmpty())
         {
@@ -888,7 +888,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
         }
         // x64 is chosen when the file name or product name matches the case-sensitive X64Regex,
         // else from the PE header; otherwise the x86 set by ResetGeneralInfo stays.
-        if (X64Regex().Match(Path.GetFileName(filePath)).Success || match.Success)
+        if (X64Regex().Match(Path.GetFileName(filePath)).Success || productNameX64Match.Success)
         {
             GeneralInfo.Architecture = "x64";
         }
@@ -1083,10 +1083,10 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel,
                     InformationUrl = propertyTable.FindRows().Where("Property", "ARPURLINFOABOUT").GetSingleResult()?["Value"].ValueAsString().Trim();
                     // ARPPRODUCTICON names a row in the Icon table; its binary data is converted
                     // to PNG and used as the logo when conversion yields a stream.
-                    string icon = propertyTable.FindRows().Where("Property", "ARPPRODUCTICON").GetSingleResult()?["Value"].ValueAsString();
-                    if (icon.IsNotEmpty())
+                    string iconName = propertyTable.FindRows().Where("Property", "ARPPRODUCTICON").GetSingleResult()?["Value"].ValueAsString();
+                    if (iconName.IsNotEmpty())
                     {
-                        if (database.FindTable("Icon")?.FindRows().Where("Name", icon).GetSingleResult()?["Data"].Value is Stream stream)
+                        if (database.FindTable("Icon")?.FindRows().Where("Name", iconName).GetSingleResult()?["Data"].Value is Stream stream)
                         {
                             using (stream)
                             {

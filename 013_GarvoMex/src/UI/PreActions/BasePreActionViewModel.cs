@@ -241,7 +241,7 @@ internal partial class BasePreActionViewModel : AbstractAppDeployToolkitViewMode
                     {
                         ProcessesToClose = process;
                     }
-                    else if (!ProcessesToClose.Split(',').Any(p => p.Split('=')[0].Trim() == process))
+                    else if (!ProcessesToClose.Split(',').Any(entry => entry.Split('=')[0].Trim() == process))
                     {
                         ProcessesToClose = ProcessesToClose + "," + process;
                     }
