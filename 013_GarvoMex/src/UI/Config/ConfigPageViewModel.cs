@@ -457,7 +457,7 @@ namespace GarvoMex.UI.Config
         [ObservableProperty]
         public partial List<KeyValuePair<string, string>> Languages { get; set; }
 
-        // --- COLLETIONS --- //
+        // --- COLLECTIONS --- //
         public ImmutableList<string> LogStyles => LogStylesValues;
 
         public ImmutableList<string> DialogStyles => DialogStylesValues;

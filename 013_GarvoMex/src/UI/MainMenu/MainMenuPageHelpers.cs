@@ -4,7 +4,7 @@ using GarvoMex.UI.Helpers;
 namespace GarvoMex.UI.MainMenu;
 
 /// <summary>
-/// MainMenuPageHelpers contains helper DependencyProperies for the MainMenuPage
+/// MainMenuPageHelpers contains helper DependencyProperties for the MainMenuPage
 /// </summary>
 public class MainMenuPageHelpers
 {

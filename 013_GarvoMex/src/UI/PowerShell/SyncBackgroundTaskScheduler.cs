@@ -4,7 +4,7 @@ using SelraTix.Logging;
 namespace GarvoMex.UI.PowerShell;
 
 /// <summary>
-/// A synchronized task scheduler that enables sequential execution of tasks on a background worker thread the a high level.
+/// A synchronized task scheduler that enables sequential execution of tasks on a background worker thread at a high level.
 /// </summary>
 public class SyncBackgroundTaskScheduler
 {
