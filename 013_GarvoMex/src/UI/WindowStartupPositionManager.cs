@@ -113,14 +113,12 @@ internal static class WindowStartupPositionManager
         {
             if (appWindow.Presenter is OverlappedPresenter presenter)
             {
-                var windowState = presenter.State switch
+                settings.WindowState = presenter.State switch
                 {
                     OverlappedPresenterState.Maximized => WindowState.Maximized,
                     OverlappedPresenterState.Minimized => WindowState.Minimized,
                     _ => WindowState.Restored
                 };
-
-                settings.WindowState = windowState;
             }
 
             if (settings.WindowState == WindowState.Minimized)

@@ -80,8 +80,7 @@ public class DropFilesHelper
             return;
         }
 
-        object? data = GetData(e.DataView);
-        DragInfo dragInfo = new(data);
+        DragInfo dragInfo = new(GetData(e.DataView));
 
         if (element.DataContext is IAsyncDropTarget asyncDropTarget)
         {

@@ -51,7 +51,7 @@ internal partial class EditSnippetDialogViewModel : ObservableValidatorExt
     [ObservableProperty]
     private bool _usePSES;
 
-    public EditSnippetDialogViewModel(bool usesPSES, IEnumerable<UISnippet> snippets, IAppDeployToolkitProjectManager projectManager, UISnippet? snippet = null)
+    public EditSnippetDialogViewModel(bool usePSES, IEnumerable<UISnippet> snippets, IAppDeployToolkitProjectManager projectManager, UISnippet? snippet = null)
     {
         if (snippet is null)
         {
@@ -74,7 +74,7 @@ internal partial class EditSnippetDialogViewModel : ObservableValidatorExt
 
         _workspace = projectManager.GetProject().Path;
         _editedFile = Path.Combine(_workspace, "__mw/snippet.ps1");
-        _usePSES = usesPSES;
+        _usePSES = usePSES;
     }
 
     public UISnippet Snippet => _snippet;

@@ -189,10 +189,10 @@ namespace GarvoMex.UI.Settings
 
             if (otherProcesses.Length > 0)
             {
-                var progressDialog = new ProgressDialogViewModel((pc) =>
+                var progressDialog = new ProgressDialogViewModel((progressCallback) =>
                 {
-                    pc.SetMessage("Closing other instances of GarvoMex...");
-                    pc.AsIndeterminate(true);
+                    progressCallback.SetMessage("Closing other instances of GarvoMex...");
+                    progressCallback.AsIndeterminate(true);
                     foreach (var process in otherProcesses)
                     {
                         if (process.MainWindowHandle != IntPtr.Zero)
@@ -212,7 +212,7 @@ namespace GarvoMex.UI.Settings
                     {
                         Task.Delay(CheckInterval).Wait();
 
-                        if (pc.CancellationToken.IsCancellationRequested)
+                        if (progressCallback.CancellationToken.IsCancellationRequested)
                         {
                             return;
                         }

@@ -14,24 +14,24 @@ public sealed partial class TemplatePage : Page
 
     protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
     {
-        MainMenuPageItemId head = MainMenuPage.PageTypeToPageId(e.SourcePageType);
+        MainMenuPageItemId targetPageId = MainMenuPage.PageTypeToPageId(e.SourcePageType);
         TemplateViewModel viewModel = (TemplateViewModel)DataContext;
 
-        if (viewModel != null && viewModel.Templates.NavigatingFromCommand.CanExecute(head))
+        if (viewModel != null && viewModel.Templates.NavigatingFromCommand.CanExecute(targetPageId))
         {
             e.Cancel = true;
-            viewModel.Templates.NavigatingFromCommand.Execute(head);
+            viewModel.Templates.NavigatingFromCommand.Execute(targetPageId);
         }
     }
 
     protected override void OnNavigatedFrom(NavigationEventArgs e)
     {
-        MainMenuPageItemId head = MainMenuPage.PageTypeToPageId(e.SourcePageType);
+        MainMenuPageItemId targetPageId = MainMenuPage.PageTypeToPageId(e.SourcePageType);
         TemplateViewModel viewModel = (TemplateViewModel)DataContext;
 
-        if (viewModel != null && viewModel.Templates.NavigatedFromCommand.CanExecute(head))
+        if (viewModel != null && viewModel.Templates.NavigatedFromCommand.CanExecute(targetPageId))
         {
-            viewModel.Templates.NavigatedFromCommand.Execute(head);
+            viewModel.Templates.NavigatedFromCommand.Execute(targetPageId);
         }
     }
 }
