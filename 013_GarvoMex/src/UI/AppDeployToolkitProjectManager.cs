@@ -206,9 +206,8 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
 
     private static Regex CreateRegexForNotAllowedDirectories(string folderPath, bool exact)
     {
-        string pattern = folderPath;
         //escape any regex characters - e.g. backslashes
-        pattern = Regex.Escape(pattern);
+        string pattern = Regex.Escape(folderPath);
         if (exact)
         {
             //ensure that it matches exactly, not allowing subdirectories or filenames
@@ -306,11 +305,11 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
         Process(ProjectAction.Modified);
     }
 
-    private async Task<bool> CheckIfDirectoryAllowed(string filePath)
+    private async Task<bool> CheckIfDirectoryAllowed(string directoryPath)
     {
         foreach (var regex in NotAllowedDirectories)
         {
-            if (regex.Match(filePath).Success)
+            if (regex.Match(directoryPath).Success)
             {
                 var message = string.Empty;
                 var regexPattern = regex.ToString();
@@ -322,7 +321,7 @@ internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager
                 }
                 else
                 {
-                    message = $"Please create a subfolder for this project. It is not allowed to save the project directly to \"{filePath}\".";
+                    message = $"Please create a subfolder for this project. It is not allowed to save the project directly to \"{directoryPath}\".";
                 }
 
                 await _dialogManager.ShowErrorAsync("Invalid directory", message);
