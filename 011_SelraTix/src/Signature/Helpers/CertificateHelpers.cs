@@ -43,12 +43,12 @@ namespace SelraTix.Signature
         /// </summary>
         public static string GetHashingAlgorithmName(this X509Certificate2 certificate)
         {
-            string oid = certificate.SignatureAlgorithm.FriendlyName ?? string.Empty;
-            if (oid.IndexOf("sha512", StringComparison.OrdinalIgnoreCase) >= 0)
+            string algorithmName = certificate.SignatureAlgorithm.FriendlyName ?? string.Empty;
+            if (algorithmName.IndexOf("sha512", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 return HashAlgorithmName.SHA512.Name;
             }
-            if (oid.IndexOf("sha384", StringComparison.OrdinalIgnoreCase) >= 0)
+            if (algorithmName.IndexOf("sha384", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 return HashAlgorithmName.SHA384.Name;
             }
