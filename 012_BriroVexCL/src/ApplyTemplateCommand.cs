@@ -28,7 +28,7 @@ namespace BriroVexCL
             TemplateManager templateManager = DependencyManager.Find<TemplateManager>();
             TemplateService templateService = DependencyManager.Find<TemplateService>();
 
-            // Find and validte templates
+            // Find and validate templates
             List<Template> templates = new List<Template>();
             foreach (string arg in args.ToList().Skip(1))
             {
@@ -94,7 +94,7 @@ namespace BriroVexCL
 
         private string GetMsiPath(string[] args)
         {
-            // Verify that mist path exists
+            // Verify that msi path exists
             if (!args.Where(arg => MsiPathArgName.Equals(arg, StringComparison.OrdinalIgnoreCase)).Any())
             {
                 throw new UnsupportedCLArgException("-MsiPath argument is missing");
@@ -119,7 +119,7 @@ namespace BriroVexCL
 
         private string GetMstPath(string[] args)
         {
-            // Verify that mist path exists
+            // Verify that mst path exists
             if (args.Where(arg => MstPathArgName.Equals(arg, StringComparison.OrdinalIgnoreCase)).Any())
             {
                 // Validate that the following argument exists
