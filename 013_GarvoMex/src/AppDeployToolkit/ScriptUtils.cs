@@ -17,16 +17,16 @@ internal static class ScriptUtils
 
     public static TextLineSearchMatch FindTextLine(Func<string, bool> predicate, ITextFragment fragmentToSearch, CompositeTextFragment parent = null)
     {
-        if (fragmentToSearch is TextFragment tf && predicate(tf.Text))
+        if (fragmentToSearch is TextFragment textFragment && predicate(textFragment.Text))
         {
-            return new TextLineSearchMatch{ CompositeOwner = parent, TextLine = tf };
+            return new TextLineSearchMatch{ CompositeOwner = parent, TextLine = textFragment };
         }
 
-        if (fragmentToSearch is CompositeTextFragment ctf)
+        if (fragmentToSearch is CompositeTextFragment composite)
         {
-            foreach (var child in ctf.Children)
+            foreach (var child in composite.Children)
             {
-                var match = FindTextLine(predicate, child, ctf);
+                var match = FindTextLine(predicate, child, composite);
                 if (match != null)
                     return match;
             }
@@ -134,9 +134,9 @@ internal static class ScriptUtils
             return text;
 
         if(quoteType == "\"")
-            DoubleQuoteStringEscapeSequence.ForEach(ch => text = text.Replace(ch.Key, ch.Value));
+            DoubleQuoteStringEscapeSequence.ForEach(sequence => text = text.Replace(sequence.Key, sequence.Value));
         else if (quoteType == "'")
-            SingleQuoteStringEscapeSequence.ForEach(ch => text = text.Replace(ch.Key, ch.Value));
+            SingleQuoteStringEscapeSequence.ForEach(sequence => text = text.Replace(sequence.Key, sequence.Value));
 
         return text;
     }
@@ -147,7 +147,7 @@ internal static class ScriptUtils
             return text;
 
         if(quoteType == "'")
-            SingleQuoteStringEscapeSequence.ForEach(ch => text = text.Replace(ch.Value, ch.Key));
+            SingleQuoteStringEscapeSequence.ForEach(sequence => text = text.Replace(sequence.Value, sequence.Key));
         else if(quoteType == "\"")
         {
             // One pass from left to right, so that a doubled backtick is read before the character after it
