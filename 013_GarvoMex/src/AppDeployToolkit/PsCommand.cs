@@ -234,9 +234,9 @@ public class PsCommand
                 {
                     composites.Push(composite);
                 }
-                else if (fragment is CommandFragment && textFragment.Text.TrimStart().StartsWith(Command))
+                else if (fragment is CommandFragment commandFragment && textFragment.Text.TrimStart().StartsWith(Command))
                 {
-                    return fragment as CommandFragment;
+                    return commandFragment;
                 }
             }
         }
