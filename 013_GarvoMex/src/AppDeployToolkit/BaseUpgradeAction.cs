@@ -13,9 +13,9 @@ public abstract class BaseUpgradeAction : IUpgradeAction
     private readonly string _regionName;
     private string _readBody;
 
-    protected BaseUpgradeAction(string region, int level)
+    protected BaseUpgradeAction(string regionName, int level)
     {
-        _regionName = region;
+        _regionName = regionName;
         _region = new RegionFragment(level);
     }
 

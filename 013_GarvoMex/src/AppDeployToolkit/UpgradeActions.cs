@@ -31,7 +31,7 @@ public abstract class UpgradeActions : IUpgradeActions
         get => _upgradeActions.ToList();
         set
         {
-            foreach (ITextFragment textFragment in _upgradeActions.OfType<BaseUpgradeAction>().Select(x=>x.Fragment))
+            foreach (ITextFragment textFragment in _upgradeActions.OfType<BaseUpgradeAction>().Select(action => action.Fragment))
             {
                 _fragment.Children.Remove(textFragment);
             }
