@@ -107,7 +107,7 @@ namespace GarvoMex.Services
 
             var multipleExtensionsCount = filePaths
                 .GroupBy((path) => Path.GetExtension(path).ToLower())
-                .Where((x) => x.Count() > 1)
+                .Where((group) => group.Count() > 1)
                 .Count();
             if (multipleExtensionsCount > 0)
             {
@@ -125,12 +125,12 @@ namespace GarvoMex.Services
             var fileWithoutExtension = Path.GetFileNameWithoutExtension(mstFilePath);
             var files = Directory.GetFiles(Path.GetDirectoryName(mstFilePath));
 
-            var msiPath = files.Where((x) => Path.GetExtension(x).ToLower() == ".msi").Count() == 1
-                ? files.Where((x) => Path.GetExtension(x).ToLower() == ".msi").SingleOrDefault()
-                : files.SingleOrDefault((x) =>
-                    Path.GetFileNameWithoutExtension(x) == fileWithoutExtension
+            var msiPath = files.Where((file) => Path.GetExtension(file).ToLower() == ".msi").Count() == 1
+                ? files.Where((file) => Path.GetExtension(file).ToLower() == ".msi").SingleOrDefault()
+                : files.SingleOrDefault((file) =>
+                    Path.GetFileNameWithoutExtension(file) == fileWithoutExtension
                     &&
-                    Path.GetExtension(x).ToLower() == ".msi"
+                    Path.GetExtension(file).ToLower() == ".msi"
                 );
 
             if (msiPath.IsEmpty())

@@ -30,8 +30,8 @@ public class TemplatesSettings: AppSettingsConfig
             foreach (Template appTemplate in Get<List<Template>>(nameof(Templates), true))
             {
                 Template userTemplate = templates
-                    .Where(ut => string.Equals(appTemplate.Name, ut.Name))
-                    .FirstOrDefault(ut => string.Equals(appTemplate.Path, ut.Path));
+                    .Where(template => string.Equals(appTemplate.Name, template.Name))
+                    .FirstOrDefault(template => string.Equals(appTemplate.Path, template.Path));
 
                 if (userTemplate != null)
                 {
