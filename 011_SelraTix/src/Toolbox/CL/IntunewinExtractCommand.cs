@@ -44,18 +44,18 @@ namespace SelraTix.Toolbox.CL
 
                 IntunewinFile intunewinFile = null;
 
-                var intuneProgressCallback = new IntuneProgressCallback(pc =>
+                var intuneProgressCallback = new IntuneProgressCallback(callback =>
                 {
-                    var intuneCallback = (IntuneProgressCallback)pc;
+                    var intuneCallback = (IntuneProgressCallback)callback;
 
                     if (intuneCallback.CurrentStage?.Name == "Extracting"
                         || intuneCallback.CurrentStage?.Name == "Decoding")
                     {
-                        Console.Write($"\rExtracting {Math.Round(pc.Progress * 100)}%");
+                        Console.Write($"\rExtracting {Math.Round(callback.Progress * 100)}%");
                     }
                     else
                     {
-                        Logger.Info(pc.Message);
+                        Logger.Info(callback.Message);
                     }
                 });
 
