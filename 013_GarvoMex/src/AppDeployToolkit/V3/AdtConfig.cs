@@ -91,7 +91,7 @@ namespace GarvoMex.AppDeployToolkit.V3
 
         private void SetValue(object value, [CallerMemberName] string option = null)
         {
-            string text = value switch { null => string.Empty, bool flag => flag ? "True" : "False", _ => value.ToString() };
+            string text = value switch { null => string.Empty, bool boolValue => boolValue ? "True" : "False", _ => value.ToString() };
             XElement element = Find(option, Section(option));
             if (element != null)
             {
