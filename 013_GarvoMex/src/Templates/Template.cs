@@ -4,12 +4,12 @@ public class Template
 {
     public Template() { }
 
-    public Template(Template other)
+    public Template(Template self)
     {
-        Name        = other.Name;
-        Path        = other.Path;
-        Default     = other.Default;
-        AppTemplate = other.AppTemplate;
+        Name        = self.Name;
+        Path        = self.Path;
+        Default     = self.Default;
+        AppTemplate = self.AppTemplate;
     }
 
     public string Name { get; set; }
