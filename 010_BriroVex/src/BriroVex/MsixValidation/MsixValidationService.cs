@@ -94,12 +94,12 @@ namespace BriroVex.MsixValidation
   
                 if (validationResults.IsNotEmpty())
                 {
-                    foreach (var r in validationResults)
+                    foreach (var filePath in validationResults)
                     {
                         var msixValidationResult = new MsixValidationResult();
                         msixValidationResult.Type = rule.Type;
                         msixValidationResult.Description = rule.Description;
-                        msixValidationResult.Path = r;
+                        msixValidationResult.Path = filePath;
                         msixValidationResult.Url = rule.Url;
                         listOfValidations.Add(msixValidationResult);
                     }
@@ -177,10 +177,10 @@ namespace BriroVex.MsixValidation
                 var validationResults = fileDiff.AsEnumerable().Where(x => currentRegEx.IsMatch(x)).ToList();
                 if (validationResults.IsNotEmpty())
                 {
-                    foreach (var r in validationResults)
+                    foreach (var shortcutPath in validationResults)
                     {
-                        var shortcutTarget = MsiDatabaseUtils.GetAdvertisedShortcutTarget(r);
-                        var shortcutTargetFile = GetShortcutTargetFile(r);
+                        var shortcutTarget = MsiDatabaseUtils.GetAdvertisedShortcutTarget(shortcutPath);
+                        var shortcutTargetFile = GetShortcutTargetFile(shortcutPath);
                         if (shortcutTarget.IsEmpty() && (shortcutTargetFile == null || shortcutTargetFile.TargetPath.IsEmpty()))
                         {
                             continue;
@@ -192,7 +192,7 @@ namespace BriroVex.MsixValidation
                             {
                                 Type = rule.Type,
                                 Description = rule.Description + " Target:\"" + target + "\" Arguments: \"" + shortcutTargetFile.Arguments + "\"",
-                                Path = r,
+                                Path = shortcutPath,
                                 Url = rule.Url
                             };
                             listOfValidations.Add(msixValidationResult);
@@ -205,10 +205,10 @@ namespace BriroVex.MsixValidation
                 var validationResults = fileDiff.AsEnumerable().Where(x => currentRegEx.IsMatch(x)).ToList();
                 if (validationResults.IsNotEmpty())
                 {
-                    foreach (var r in validationResults)
+                    foreach (var shortcutPath in validationResults)
                     {
-                        var shortcutTarget = MsiDatabaseUtils.GetAdvertisedShortcutTarget(r);
-                        var shortcutTargetFile = GetShortcutTargetFile(r);
+                        var shortcutTarget = MsiDatabaseUtils.GetAdvertisedShortcutTarget(shortcutPath);
+                        var shortcutTargetFile = GetShortcutTargetFile(shortcutPath);
                         if (shortcutTarget.IsEmpty() && (shortcutTargetFile == null || shortcutTargetFile.TargetPath.IsEmpty()))
                         {
                             continue;
@@ -219,7 +219,7 @@ namespace BriroVex.MsixValidation
                             {
                                 Type = rule.Type,
                                 Description = rule.Description + " Working Directory:\"" + shortcutTargetFile.WorkingDirectory + "\"",
-                                Path = r,
+                                Path = shortcutPath,
                                 Url = rule.Url
                             };
                             listOfValidations.Add(msixValidationResult);
