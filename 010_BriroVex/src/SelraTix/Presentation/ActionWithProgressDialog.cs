@@ -141,7 +141,7 @@ namespace SelraTix.Presentation
         }
 
 
-        public ActionWithProgressDialog ResetToIntermediate()
+        public ActionWithProgressDialog ResetToIndeterminate()
         {
             _progressDialogController?.SetMessage(_message);
             _progressDialogController?.SetIndeterminate();

@@ -86,15 +86,15 @@ namespace SelraTix.Presentation
                 .SelectMany(p => p.GetCustomAttributes(typeof(PropertyValidatorAttribute), false)
                 .Cast<PropertyValidatorAttribute>());
 
-            foreach (var v in validators)
+            foreach (var propertyValidator in validators)
             {
-                var validator = (IPropertyValidator)Activator.CreateInstance(v.Validator);
+                var validator = (IPropertyValidator)Activator.CreateInstance(propertyValidator.Validator);
 
                 // The value is read back by the attribute's Property name, which by default is the
                 // decorated property itself.
-                if (!validator.Validate(this, GetType().GetProperty(v.Property).GetValue(this)))
+                if (!validator.Validate(this, GetType().GetProperty(propertyValidator.Property).GetValue(this)))
                 {
-                    AddError(v.Property, v.Error);
+                    AddError(propertyValidator.Property, propertyValidator.Error);
                 }
             }
         }
@@ -125,13 +125,13 @@ namespace SelraTix.Presentation
                                                  .Cast<PropertyValidatorAttribute>();
                 RemoveError(propertyName);
 
-                foreach (var v in validators)
+                foreach (var propertyValidator in validators)
                 {
-                    var validator = (IPropertyValidator)Activator.CreateInstance(v.Validator);
+                    var validator = (IPropertyValidator)Activator.CreateInstance(propertyValidator.Validator);
 
-                    if (!validator.Validate(this, GetType().GetProperty(v.Property).GetValue(this)))
+                    if (!validator.Validate(this, GetType().GetProperty(propertyValidator.Property).GetValue(this)))
                     {
-                        AddError(v.Property, v.Error);
+                        AddError(propertyValidator.Property, propertyValidator.Error);
                     }
                 }
             }
@@ -147,21 +147,21 @@ namespace SelraTix.Presentation
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
 
-            foreach (var v in validators)
+            foreach (var propertyValidator in validators)
             {
-                var validator = (IPropertyValidator)Activator.CreateInstance(v.Validator);
+                var validator = (IPropertyValidator)Activator.CreateInstance(propertyValidator.Validator);
 
                 // The incoming value is checked, not the stored one, since the setter has not run
                 // yet.
                 if (!validator.Validate(this, value))
                 {
-                    AddError(propertyName, v.Error);
+                    AddError(propertyName, propertyValidator.Error);
 
-                    if (!v.UpdateSourceOnError)
+                    if (!propertyValidator.UpdateSourceOnError)
                     {
                         // Throwing here skips the setter and PropertyChanged, while the error just
                         // added stays recorded.
-                        throw new ValidationException(v.Error);
+                        throw new ValidationException(propertyValidator.Error);
                     }
                 }
             }
@@ -185,17 +185,17 @@ namespace SelraTix.Presentation
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
 
-            foreach (var v in validators)
+            foreach (var propertyValidator in validators)
             {
-                var validator = (IPropertyValidator)Activator.CreateInstance(v.Validator);
+                var validator = (IPropertyValidator)Activator.CreateInstance(propertyValidator.Validator);
 
                 if (!validator.Validate(this, value))
                 {
-                    AddError(propertyName, v.Error);
+                    AddError(propertyName, propertyValidator.Error);
 
-                    if (!v.UpdateSourceOnError)
+                    if (!propertyValidator.UpdateSourceOnError)
                     {
-                        throw new ValidationException(v.Error);
+                        throw new ValidationException(propertyValidator.Error);
                     }
                 }
             }
@@ -213,17 +213,17 @@ namespace SelraTix.Presentation
                                          .Where(x => x.Property.Equals(propertyName));
             RemoveError(propertyName);
 
-            foreach (var v in validators)
+            foreach (var propertyValidator in validators)
             {
-                var validator = (IPropertyValidator)Activator.CreateInstance(v.Validator);
+                var validator = (IPropertyValidator)Activator.CreateInstance(propertyValidator.Validator);
 
                 if (!validator.Validate(this, newValue))
                 {
-                    AddError(propertyName, v.Error);
+                    AddError(propertyName, propertyValidator.Error);
 
-                    if (!v.UpdateSourceOnError)
+                    if (!propertyValidator.UpdateSourceOnError)
                     {
-                        throw new ValidationException(v.Error);
+                        throw new ValidationException(propertyValidator.Error);
                     }
                 }
             }
