@@ -45,10 +45,10 @@ namespace BriroVex.Exclusions
 
         public void Remove(FileSystemExclusion exclusion)
         {
-            var e = Config.Exclusions.Where(exc => exc.Path != null && exc.Path.Equals(exclusion.Path)).FirstOrDefault();
-            if (e != null)
+            var existingExclusion = Config.Exclusions.Where(exc => exc.Path != null && exc.Path.Equals(exclusion.Path)).FirstOrDefault();
+            if (existingExclusion != null)
             {
-                Config.Exclusions.Remove(e);
+                Config.Exclusions.Remove(existingExclusion);
                 Save();
             }
         }

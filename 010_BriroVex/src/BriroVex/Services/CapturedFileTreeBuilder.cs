@@ -48,7 +48,7 @@ namespace BriroVex.Services {
             // Evaluate exclusions rules for directories
             context.DirectoriesByPath.OrderBy(entry => entry.Key).ForEach(entry => {
 
-                // if this directory is excluded than its children are excluded
+                // if this directory is excluded then its children are excluded
                 if (exclusions.IsExcluded(entry.Key, true)) {
                     entry.Value.SetExclusionsDownTheTree(true);
                     entry.Value.Parent?.EvaluateExclusionsUpTheTree();
@@ -78,9 +78,9 @@ namespace BriroVex.Services {
 
             // Find all folders in order until the directory already exists in the structure
             List<string> paths = new List<string>();
-            for (string p = path; p.IsNotEmpty(); p = GetDirectoryName(p))
+            for (string directoryPath = path; directoryPath.IsNotEmpty(); directoryPath = GetDirectoryName(directoryPath))
             {
-                paths.Add(p);
+                paths.Add(directoryPath);
             }
             paths.Reverse();
 
@@ -88,9 +88,9 @@ namespace BriroVex.Services {
             // At the end of the list is the current directory
             // Walking from the root to the end ensures that the tree will not have double entries
 
-            foreach (string p in paths)
+            foreach (string directoryPath in paths)
             {
-                var thisPath = p.TrimEnd(_delimiter);
+                var thisPath = directoryPath.TrimEnd(_delimiter);
                 var parentPath = GetDirectoryName(thisPath)?.TrimEnd(_delimiter);
 
                 var thisDirectory = buildContext.DirectoriesByPath[thisPath];

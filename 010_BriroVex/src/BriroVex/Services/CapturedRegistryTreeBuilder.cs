@@ -47,7 +47,7 @@ namespace BriroVex.Services {
         private void BuildTree(IEnumerable<RegistryImportItem> capturedRegistries, RegistryExclusionConfig exclusions, CapturedRegistryTree tree) {
             foreach (var registry in capturedRegistries) {
 
-                // Check of this is an item for an existing registry
+                // Check if this is an item for an existing registry
                 if (tree.NodeMap.TryGetValue(registry.Key, out CapturedRegistry existingRegistry)) {
 
                     // Process new registry item

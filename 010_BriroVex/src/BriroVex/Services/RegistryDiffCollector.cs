@@ -15,7 +15,7 @@ namespace BriroVex.Services
 
             // Create items for the additions and updates to registry keys
             List<RegistryImportItem> registriesSelected = new List<RegistryImportItem>();
-            var registriesBeforeInstall = beforeInstall.RegistrySnapshots.ToDictionary(f => f.Key, f => f);
+            var registriesBeforeInstall = beforeInstall.RegistrySnapshots.ToDictionary(registry => registry.Key, registry => registry);
 
             foreach (var afterRegistry in afterInstall.RegistrySnapshots) {
 
@@ -61,12 +61,12 @@ namespace BriroVex.Services
                     // Add all registries
                     if (afterRegistry.Values.IsNotEmpty()) {
                         registriesSelected.AddRange(
-                            afterRegistry.Values.Select(val =>
+                            afterRegistry.Values.Select(registryValue =>
                                 new RegistryImportItem {
                                     Key = afterRegistry.Key,
-                                    Type = new RegistryType(val.Value.Type),
-                                    Name = val.Key,
-                                    Value = val.Value.Value
+                                    Type = new RegistryType(registryValue.Value.Type),
+                                    Name = registryValue.Key,
+                                    Value = registryValue.Value.Value
                                 }
                             )
                         );
