@@ -11,11 +11,11 @@ public class BooleanToVisibilityConverter : IValueConverter
 
     public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        return value is bool && (bool)value ? True : False;
+        return value is bool isTrue && isTrue ? True : False;
     }
 
     public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        return value is Visibility && (Visibility)value == True;
+        return value is Visibility visibility && visibility == True;
     }
 }

@@ -9,9 +9,8 @@ public class Icon2ImageSourceConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        if (value is Icon)
+        if (value is Icon icon)
         {
-            Icon? icon = value as Icon;
             try
             {
                 using MemoryStream stream = new();
