@@ -23,10 +23,10 @@ namespace BriroVex.ViewModels
         private ObservableList<ApplicationInfoModel> _models;
         private ApplicationInfoModel _selected;
 
-        private ApplicationInfoViewModel(IEnumerable<AppLibraryKnowledgeArticle> appLibraries, bool isMsix)
+        private ApplicationInfoViewModel(IEnumerable<AppLibraryKnowledgeArticle> appLibraryArticles, bool isMsix)
         {
             Models = new ObservableList<ApplicationInfoModel>();
-            Init(appLibraries, isMsix);
+            Init(appLibraryArticles, isMsix);
         }
 
         public ObservableList<ApplicationInfoModel> Models
@@ -43,8 +43,8 @@ namespace BriroVex.ViewModels
 
         public static async Task<ApplicationInfoViewModel> CreateAsync(bool isMsix = false)
         {
-            var appLibraries = await DependencyManager.Find<AppLibrarySearchService>().AppLibrary;
-            return await Task.Run(() => new ApplicationInfoViewModel(appLibraries, isMsix));
+            var appLibraryArticles = await DependencyManager.Find<AppLibrarySearchService>().AppLibrary;
+            return await Task.Run(() => new ApplicationInfoViewModel(appLibraryArticles, isMsix));
         }
 
         public Platform DetectRecommendedPlatform()
@@ -63,7 +63,7 @@ namespace BriroVex.ViewModels
             return Platform.X64;
         }
 
-        private void Init(IEnumerable<AppLibraryKnowledgeArticle> appLibraries, bool isMsix)
+        private void Init(IEnumerable<AppLibraryKnowledgeArticle> appLibraryArticles, bool isMsix)
         {
             var context = DependencyManager.Find<MrpVmContext>();
 
@@ -139,7 +139,7 @@ namespace BriroVex.ViewModels
                 applicationInfoModel.IsMsix = isMsix;
                 // Add all knowledge articles. They will be shown when a matching application has been selected.
                 applicationInfoModel.AppLibraryKnowledgeArticles = new ObservableList<AppLibraryKnowledgeArticle>();
-                applicationInfoModel.AppLibraryKnowledgeArticles.AddRange(appLibraries);
+                applicationInfoModel.AppLibraryKnowledgeArticles.AddRange(appLibraryArticles);
                 var appLibrarySearchService = DependencyManager.Find<AppLibrarySearchService>();
                 applicationInfoModel.AppLibraryArticleFound = appLibrarySearchService.GetMatchingArticles(applicationInfoModel.Name).IsNotEmpty();
 
@@ -164,7 +164,7 @@ namespace BriroVex.ViewModels
                 applicationInfoModel.IsMsix = isMsix;
                 // Add all knowledge articles. They will be shown when a matching application has been selected.
                 applicationInfoModel.AppLibraryKnowledgeArticles = new ObservableList<AppLibraryKnowledgeArticle>();
-                applicationInfoModel.AppLibraryKnowledgeArticles.AddRange(appLibraries);
+                applicationInfoModel.AppLibraryKnowledgeArticles.AddRange(appLibraryArticles);
                 applicationInfoModel.Vendor = "<Manufacturer>";
                 applicationInfoModel.Icon = GetUninstallIcon(DefaultIconPath);
                 applicationInfoModel.PropertyChanged += HandlePackageDisplayNameChange;

@@ -357,22 +357,22 @@ namespace BriroVex.ViewModels
         /// </summary>
         private void CollapseAll() 
         {
-            foreach (var root in Roots) { root.WalkTreeDownWithAction((next) => next.IsExpanded = false); }
+            foreach (var root in Roots) { root.WalkTreeDownWithAction((node) => node.IsExpanded = false); }
         }
 
         private void ExpandAll()
         {
-            foreach (var root in Roots) { root.WalkTreeDownWithAction((next) => next.IsExpanded = true); }
+            foreach (var root in Roots) { root.WalkTreeDownWithAction((node) => node.IsExpanded = true); }
         }
 
         private void CollapseSubtree()
         {
-            SelectedNode.WalkTreeDownWithAction((next) => next.IsExpanded = false);
+            SelectedNode.WalkTreeDownWithAction((node) => node.IsExpanded = false);
         }
 
         private void ExpandSubtree()
         {
-            SelectedNode.WalkTreeDownWithAction((next) => next.IsExpanded = true);
+            SelectedNode.WalkTreeDownWithAction((node) => node.IsExpanded = true);
         }
         #endregion
     }

@@ -247,9 +247,9 @@ namespace BriroVex.ViewModels
                     {
                         using (var file = File.OpenRead(path))
                         using (var archive = new ZipArchive(file, ZipArchiveMode.Read))
-                        using (var ms = archive.Entries[0].Open())
+                        using (var entryStream = archive.Entries[0].Open())
                         {
-                            snapshot = Serializer.Deserialize<Snapshot>(ms);
+                            snapshot = Serializer.Deserialize<Snapshot>(entryStream);
                         }
                     }
                     catch (Exception)
@@ -266,7 +266,7 @@ namespace BriroVex.ViewModels
         private void ShowAboutWindow()
         {
             var vm = DependencyManager.Find<AboutViewModel>();
-            WindowManager.CreateWindow<HelpAboutWindow>(DependencyManager.Find<AboutViewModel>(), true);
+            WindowManager.CreateWindow<HelpAboutWindow>(vm, true);
             vm.ShowModalWindow();
         }
 
